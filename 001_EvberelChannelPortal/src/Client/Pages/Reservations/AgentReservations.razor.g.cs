@@ -1,0 +1,884 @@
+#pragma warning disable 1591
+#pragma warning disable 0414
+#pragma warning disable 0649
+#pragma warning disable 0169
+
+namespace Evberel.ChannelPortal.Client.Pages.Reservations
+{
+    #line hidden
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Threading.Tasks;
+    using global::Microsoft.AspNetCore.Authorization;
+    using global::Microsoft.AspNetCore.Components;
+    using global::Microsoft.AspNetCore.Components.Forms;
+    using global::Microsoft.AspNetCore.Components.Routing;
+    using global::Microsoft.AspNetCore.Components.Web;
+    using global::Microsoft.Extensions.Localization;
+    using global::Microsoft.JSInterop;
+    using global::Blazored.LocalStorage;
+    using global::Evberel.ChannelPortal.Client;
+    using Evberel.ChannelPortal.Client.Settings;
+    using global::Evberel.ChannelPortal.Client.Services;
+    using global::Evberel.ChannelPortal.Components.Client;
+    using global::ZenlaNia.Core.Essentials.Client;
+    using global::Evberel.ChannelPortal.Components.Shared;
+    using Evberel.ChannelPortal.Client.Shared;
+    using global::Evberel.ChannelPortal.Client.Shared.Components.Atoms;
+    using global::Evberel.ChannelPortal.Client.State.Basket;
+    using global::Evberel.ChannelPortal.Client.Shared.Helpers;
+    using global::Evberel.ChannelPortal.Client.State.Pattern;
+using System.Collections.Generic;
+using ZenlaNia.Core.Shared.Client.StateManagement;
+using ZenlaNia.Core.Essentials.Shared;
+using Evberel.ChannelPortal.ViewModel.Shared.Models;
+using System.Threading;
+using Evberel.ChannelPortal.Client.Features.Cart.CartLines;
+using Evberel.ChannelPortal.Client.Services.Pages;
+using Evberel.ChannelPortal.Client.State.Banner;
+using global::Evberel.ChannelPortal.Client.Features.Cart;
+using global::Evberel.ChannelPortal.ViewModel.Shared.Models;
+using global::Evberel.ChannelPortal.ViewModel.Shared.Models.EProduct;
+using global::Evberel.ChannelPortal.ViewModel.Shared.Models.Product;
+using global::Evberel.ChannelPortal.Client.State.Product;
+using global::Evberel.ChannelPortal.Client.State.Reservation;
+using global::ZenlaNia.Core.Shared.Client.StateManagement.States;
+using global::Evberel.ChannelPortal.Client.Features.Bookings.Reservations;
+using global::Evberel.ChannelPortal.ViewModel.Shared.Models.ReferenceData;
+using global::Evberel.ChannelPortal.Client.Features.Newsletters;
+
+    /// <summary>
+    /// Agent reservations page
+    /// </summary>
+    [Authorize]
+    [Microsoft.AspNetCore.Components.LayoutAttribute(typeof(global::Evberel.ChannelPortal.Client.Shared.Layouts.MainLayout))]
+    [Microsoft.AspNetCore.Components.RouteAttribute("/bookings/{BookingId}/reservations")]
+    public class AgentReservations : ComponentBase, IDisposable
+    {
+        private List<ReservationFilter> _filters;
+        private List<EProductResponse> _products;
+        private EventSearchResult _eventSearchResult;
+        private Evberel.ChannelPortal.ViewModel.Shared.Models.BookingDetails _bookingDetails;
+        private DateTime? _dateFilterValue;
+        private int? _selectedComponentProductId;
+        private Guid? _selectedGuestReference;
+        private int? _selectedCoreProductId;
+        private string _selectedBasketLineReference;
+        private int? _selectedIndex;
+        private int? _selectedComponentProductIndex;
+        private string _selectedTab;
+        private Dictionary<string, bool> _productsExpanded;
+
+        #pragma warning disable 1998
+        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        {
+            __builder.OpenComponent<Microsoft.AspNetCore.Components.Web.PageTitle>(0);
+            __builder.AddAttribute(1, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
+                __builder2.AddContent(2, ChannelPortalExtensions.AdjustTitle(_pageTitle));
+            }
+            ));
+            __builder.CloseComponent();
+            __builder.AddMarkupContent(3, "\r\n\r\n");
+            __builder.OpenComponent<Evberel.ChannelPortal.Client.Shared.Helpers.NavigationContentSetter>(4);
+            __builder.AddAttribute(5, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
+                __builder2.OpenComponent<Evberel.ChannelPortal.Components.Client.Breadcrumbs>(6);
+                __builder2.AddAttribute(7, "Items", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>>(_items));
+                __builder2.CloseComponent();
+                __builder2.AddMarkupContent(8, "\r\n    ");
+                __builder2.OpenComponent<Evberel.ChannelPortal.Client.Shared.Components.Molecules.NavigationAction>(9);
+                __builder2.AddAttribute(10, "Actions", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
+                    __builder3.OpenComponent<Button>(11);
+                    __builder3.AddAttribute(12, "Href", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(_bookingLink));
+                    __builder3.AddAttribute(13, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
+                        __builder4.AddContent(14, _localizer["Done"]);
+                    }
+                    ));
+                    __builder3.CloseComponent();
+                }
+                ));
+                __builder2.CloseComponent();
+            }
+            ));
+            __builder.CloseComponent();
+            __builder.AddMarkupContent(15, "\r\n\r\n");
+            __builder.OpenComponent<global::ZenlaNia.Core.Essentials.Client.Components.ActivityStatusView>(16);
+            __builder.AddAttribute(17, "Monitor", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ZenlaNia.Core.Shared.Client.StateManagement.IStateMonitor>(_activityMonitor));
+            __builder.AddAttribute(18, "Loaded", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
+                __builder2.OpenElement(19, "div");
+                __builder2.AddAttribute(20, "class", "d-flex flex-column");
+                __builder2.OpenElement(21, "div");
+                __builder2.AddAttribute(22, "class", "d-flex align-items-center");
+                __builder2.OpenComponent<Evberel.ChannelPortal.Client.Shared.Components.Atoms.ChannelPortalPageTitle>(23);
+                __builder2.AddAttribute(24, "Title", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(_localizer["Reservation For:"]));
+                __builder2.CloseComponent();
+                __builder2.AddMarkupContent(25, "\r\n                ");
+                __builder2.OpenElement(26, "div");
+                __builder2.AddAttribute(27, "class", "col-3");
+                __builder2.OpenComponent<Microsoft.AspNetCore.Components.Forms.EditForm>(28);
+                __builder2.AddAttribute(29, "Model", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(_bookingDetails));
+                __builder2.AddAttribute(30, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<Microsoft.AspNetCore.Components.Forms.EditContext>)((context) => (__builder3) => {
+                    __builder3.OpenComponent<SelectInput<Guid?>>(31);
+                    __builder3.AddAttribute(32, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.Guid>>(_selectedGuestReference));
+                    __builder3.AddAttribute(33, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Nullable<System.Guid>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Nullable<System.Guid>>(this, GuestChanged)));
+                    __builder3.AddAttribute(34, "ValueExpression", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<System.Func<System.Nullable<System.Guid>>>>(() => _selectedGuestReference));
+                    __builder3.AddAttribute(35, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
+                        foreach (BookingGuestDetail option in _bookingDetails.GuestBookingDetails)
+                        {
+                            __Blazor.Evberel.ChannelPortal.Client.Pages.Reservations.AgentReservations.TypeInference.CreateSelectInputOption_0<Guid>(__builder4, 36, 37, option.Reference, 38, (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
+                                __builder5.AddContent(39, option.FullName);
+                            }
+                            ));
+                        }
+                    }
+                    ));
+                    __builder3.CloseComponent();
+                }
+                ));
+                __builder2.CloseComponent();
+                __builder2.CloseElement();
+                __builder2.AddMarkupContent(40, "\r\n                <div class=\"flex-grow-1\"></div>");
+                if (_bookingDetails.GuestBookingDetails.Any(guest => guest.ProductDetails.Any(product => product.HasTemporaryReservations)))
+                {
+                    __builder2.OpenComponent<Evberel.ChannelPortal.Client.Pages.BookingDetails.Components.ReservationExpiryTimer>(41);
+                    __builder2.AddAttribute(42, "Reservations", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.IEnumerable<Evberel.ChannelPortal.ViewModel.Shared.Models.BookingReservation>>(_bookingDetails.GuestBookingDetails.SelectMany(guest => guest.ProductDetails).SelectMany(product => product.Reservations)));
+                    __builder2.AddAttribute(43, "OnRefresh", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, RefreshReservations)));
+                    __builder2.CloseComponent();
+                }
+                __builder2.CloseElement();
+                __builder2.AddMarkupContent(44, "\r\n            ");
+                __builder2.OpenComponent<global::ZenlaNia.Core.Essentials.Client.Components.ActivityStatusView>(45);
+                __builder2.AddAttribute(46, "Monitor", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ZenlaNia.Core.Shared.Client.StateManagement.IStateMonitor>(_updatingActivityMonitor));
+                __builder2.AddAttribute(47, "Loading", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
+                    __builder3.OpenComponent<LoadingBar>(48);
+                    __builder3.CloseComponent();
+                }
+                ));
+                __builder2.CloseComponent();
+                __builder2.CloseElement();
+                if (_bookingDetails is not null)
+                {
+                    __builder2.OpenElement(49, "div");
+                    __builder2.AddAttribute(50, "class", "row");
+                    __builder2.OpenElement(51, "div");
+                    __builder2.AddAttribute(52, "class", "col-9 pe-0");
+                    if (_currentGuest?.ProductDetails != null && _currentGuest.ProductDetails.Any())
+                    {
+                        __builder2.OpenComponent<Tabs>(53);
+                        __builder2.AddAttribute(54, "LabelTypography", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Evberel.ChannelPortal.Components.Client.Typography>(Typography.Body));
+                        __builder2.AddAttribute(55, "TabSelected", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.String>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, HandleProductSelected)));
+                        __builder2.AddAttribute(56, "Scrollable", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true));
+                        __builder2.AddAttribute(57, "SelectedTab", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(_selectedTab));
+                        __builder2.AddAttribute(58, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
+                            foreach (var product in _currentGuest.ProductDetails.Where(p => p.RequiresReservations))
+                            {
+                                var eProduct = _products.FirstOrDefault(eProduct => eProduct.Id == product.EProductId);
+
+                                if (eProduct is not null)
+                                {
+                                    var eProductVariant = eProduct.EProductVariantInfos.FirstOrDefault(p => p.Id == product.VariantId);
+
+                                    __builder3.OpenComponent<TabsPanel>(59);
+                                    __builder3.AddAttribute(60, "Labels", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<System.String>>(new List<string> { product.ProductFullName }));
+                                    __builder3.AddAttribute(61, "Key", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(GetProductTabKey(product)));
+                                    __builder3.AddAttribute(62, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
+                                        __builder4.OpenComponent<TextCard>(63);
+                                        __builder4.AddAttribute(64, "CardContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
+                                            __builder5.OpenElement(65, "div");
+                                            __builder5.AddAttribute(66, "class", "d-flex flex-column gap-3");
+                                            __builder5.OpenComponent<Text>(67);
+                                            __builder5.AddAttribute(68, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) => {
+                                                __builder6.AddContent(69, (Microsoft.AspNetCore.Components.MarkupString)eProduct.AgentInfo);
+                                            }
+                                            ));
+                                            __builder5.CloseComponent();
+                                            __builder5.AddMarkupContent(70, "\r\n\r\n                                                        ");
+                                            __builder5.OpenComponent<Evberel.ChannelPortal.Client.Pages.Reservations.Components.ReservationFilters>(71);
+                                            __builder5.AddAttribute(72, "FilterOptions", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<Evberel.ChannelPortal.ViewModel.Shared.Models.ReservationFilter>>(_filters));
+                                            __builder5.AddAttribute(73, "AppliedFilters", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.Dictionary<System.Int32, System.Collections.Generic.List<System.Int32>>>(_appliedFilters));
+                                            __builder5.AddAttribute(74, "AppliedFiltersChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Collections.Generic.Dictionary<System.Int32, System.Collections.Generic.List<System.Int32>>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Collections.Generic.Dictionary<System.Int32, System.Collections.Generic.List<System.Int32>>>(this, AppliedFiltersChanged)));
+                                            __builder5.CloseComponent();
+                                            __builder5.AddMarkupContent(75, "\r\n\r\n                                                        ");
+                                            __builder5.OpenComponent<Evberel.ChannelPortal.Client.Pages.Reservations.Components.EventView>(76);
+                                            __builder5.AddAttribute(77, "SelectedDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.DateTime>>(_dateFilterValue));
+                                            __builder5.AddAttribute(78, "ComponentProducts", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<Evberel.ChannelPortal.ViewModel.Shared.Models.EProduct.EProductComponentResponse>>(eProductVariant?.ComponentProducts));
+                                            __builder5.AddAttribute(79, "CurrentProductDetail", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Evberel.ChannelPortal.ViewModel.Shared.Models.BookingProductDetail>(product));
+                                            __builder5.AddAttribute(80, "Events", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<Evberel.ChannelPortal.ViewModel.Shared.Models.Event>>(_eventSearchResult?.Content));
+                                            __builder5.AddAttribute(81, "SelectedCoreProductId", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.Int32>>(_selectedComponentProductId));
+                                            __builder5.AddAttribute(82, "SelectedIndex", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.Int32>>(_selectedComponentProductIndex));
+                                            __builder5.AddAttribute(83, "EventTabSelected", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<(System.Int32, System.Int32)>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<(System.Int32, System.Int32)>(this, ((change) => {
+    ComponentProductTabChanged(change.Item1, change.Item2);
+}
+))));
+                                            __builder5.AddAttribute(84, "ParentHasActivities", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(eProductVariant.HasActivities));
+                                            __builder5.AddAttribute(85, "ReserveEvent", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<(System.Boolean, Evberel.ChannelPortal.ViewModel.Shared.Models.Event, System.Int32, System.Int32)>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<(System.Boolean, Evberel.ChannelPortal.ViewModel.Shared.Models.Event, System.Int32, System.Int32)>(this, async (v) => await ReserveEvent(v.Item1, v.Item2, product.BasketLineReference, product.Index, v.Item4, v.Item3))));
+                                            __builder5.AddAttribute(86, "TravelDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.DateTimeOffset>(_bookingDetails.TravelDate));
+                                            __builder5.AddAttribute(87, "FilterContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) => {
+                                                __builder6.OpenComponent<EditForm>(88);
+                                                __builder6.AddAttribute(89, "Model", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Object>(_dateFilterModel));
+                                                __builder6.AddAttribute(90, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<Microsoft.AspNetCore.Components.Forms.EditContext>)((context) => (__builder7) => {
+                                                    __builder7.OpenElement(91, "div");
+                                                    __builder7.AddAttribute(92, "class", "row");
+                                                    __builder7.OpenElement(93, "div");
+                                                    __builder7.AddAttribute(94, "class", "col-4");
+                                                    __builder7.OpenComponent<DateInput<System.Nullable<System.DateTime>>>(95);
+                                                    __builder7.AddAttribute(96, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.DateTime>>(_dateFilterValue));
+                                                    __builder7.AddAttribute(97, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Nullable<System.DateTime>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Nullable<System.DateTime>>(this, SetDate)));
+                                                    __builder7.AddAttribute(98, "ValueExpression", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<System.Func<System.Nullable<System.DateTime>>>>(() => _dateFilterValue));
+                                                    __builder7.AddAttribute(99, "ValidateFor", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<System.Func<System.Nullable<System.DateTime>>>>(() => _dateFilterValue));
+                                                    __builder7.AddAttribute(100, "min", _bookingDetails.TravelDate.ToString("yyyy-MM-dd"));
+                                                    __builder7.CloseComponent();
+                                                    __builder7.CloseElement();
+                                                    __builder7.CloseElement();
+                                                    __builder7.AddMarkupContent(101, "\r\n                                                                    ");
+                                                    __builder7.OpenComponent<WeekSelector>(102);
+                                                    __builder7.AddAttribute(103, "BaseDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.DateTime>(_dateFilterValue ?? DateTime.Now));
+                                                    __builder7.AddAttribute(104, "OnSetDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.DateTime>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.DateTime>(this, ((DateTime v) => { SetDate(v); }))));
+                                                    __builder7.AddAttribute(105, "EarliestSelectableDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.DateTimeOffset>(_bookingDetails.TravelDate));
+                                                    __builder7.CloseComponent();
+                                                    __builder7.AddMarkupContent(106, "\r\n                                                                    ");
+                                                    __builder7.OpenElement(107, "div");
+                                                    __builder7.AddAttribute(108, "class", "text-primary");
+                                                    __builder7.OpenComponent<Text>(109);
+                                                    __builder7.AddAttribute(110, "Class", "evberel-text--primary");
+                                                    __builder7.AddAttribute(111, "Typography", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Evberel.ChannelPortal.Components.Client.Typography>(Typography.Body));
+                                                    __builder7.AddAttribute(112, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder8) => {
+                                                        __builder8.AddContent(113, _dateFilterValue?.ToLongDateString());
+                                                    }
+                                                    ));
+                                                    __builder7.CloseComponent();
+                                                    __builder7.CloseElement();
+                                                }
+                                                ));
+                                                __builder6.CloseComponent();
+                                            }
+                                            ));
+                                            __builder5.CloseComponent();
+                                            __builder5.CloseElement();
+                                        }
+                                        ));
+                                        __builder4.CloseComponent();
+                                    }
+                                    ));
+                                    __builder3.CloseComponent();
+                                }
+                            }
+                        }
+                        ));
+                        __builder2.CloseComponent();
+                    }
+                    __builder2.CloseElement();
+                    __builder2.AddMarkupContent(114, "\r\n                ");
+                    __builder2.OpenComponent<Evberel.ChannelPortal.Client.Pages.Reservations.Components.ReservationSummary>(115);
+                    __builder2.AddAttribute(116, "OnApplyReservationToAll", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Evberel.ChannelPortal.ViewModel.Shared.Models.ApplyReservationToAllRequest>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Evberel.ChannelPortal.ViewModel.Shared.Models.ApplyReservationToAllRequest>(this, ApplyGuestsReservationsToAll)));
+                    __builder2.AddAttribute(117, "OnRemoveAllReservations", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Evberel.ChannelPortal.ViewModel.Shared.Models.ReleaseAllReservationsRequest>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Evberel.ChannelPortal.ViewModel.Shared.Models.ReleaseAllReservationsRequest>(this, RemoveAllGuestsReservations)));
+                    __builder2.AddAttribute(118, "OnRemoveReservation", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Evberel.ChannelPortal.ViewModel.Shared.Models.ReleaseReservationRequest>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Evberel.ChannelPortal.ViewModel.Shared.Models.ReleaseReservationRequest>(this, RemoveGuestsReservation)));
+                    __builder2.AddAttribute(119, "BookingDetails", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Evberel.ChannelPortal.ViewModel.Shared.Models.BookingDetails>(_bookingDetails));
+                    __builder2.AddAttribute(120, "ProductsExpanded", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.Dictionary<System.String, System.Boolean>>(_productsExpanded));
+                    __builder2.AddAttribute(121, "UpdateExpandedProducts", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<(System.String, System.Boolean)>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<(System.String, System.Boolean)>(this, UpdateExpandedProducts)));
+                    __builder2.CloseComponent();
+                    __builder2.CloseElement();
+                }
+                else
+                {
+                    __builder2.OpenComponent<Text>(122);
+                    __builder2.AddAttribute(123, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
+                        __builder3.AddContent(124, _localizer["Booking not found."]);
+                    }
+                    ));
+                    __builder2.CloseComponent();
+                }
+            }
+            ));
+            __builder.AddAttribute(125, "Loading", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
+                __builder2.OpenElement(126, "div");
+                __builder2.AddAttribute(127, "class", "mb-3 w-100");
+                __builder2.OpenComponent<Skeleton>(128);
+                __builder2.AddAttribute(129, "Width", "100%");
+                __builder2.AddAttribute(130, "Height", "50px");
+                __builder2.CloseComponent();
+                __builder2.CloseElement();
+                __builder2.AddMarkupContent(131, "\r\n        ");
+                __builder2.OpenElement(132, "div");
+                __builder2.AddAttribute(133, "class", "mb-3 w-100");
+                __builder2.OpenComponent<Skeleton>(134);
+                __builder2.AddAttribute(135, "Width", "100%");
+                __builder2.AddAttribute(136, "Height", "50px");
+                __builder2.CloseComponent();
+                __builder2.CloseElement();
+                __builder2.AddMarkupContent(137, "\r\n        ");
+                __builder2.OpenElement(138, "div");
+                __builder2.AddAttribute(139, "class", "d-flex w-100");
+                __builder2.OpenComponent<Skeleton>(140);
+                __builder2.AddAttribute(141, "Width", "75%");
+                __builder2.AddAttribute(142, "Height", "50vh");
+                __builder2.CloseComponent();
+                __builder2.AddMarkupContent(143, "\r\n            <div class=\"me-3\"></div>\r\n            ");
+                __builder2.OpenComponent<Skeleton>(144);
+                __builder2.AddAttribute(145, "Width", "25%");
+                __builder2.AddAttribute(146, "Height", "50vh");
+                __builder2.CloseComponent();
+                __builder2.CloseElement();
+            }
+            ));
+            __builder.CloseComponent();
+        }
+        #pragma warning restore 1998
+        [global::Microsoft.AspNetCore.Components.ParameterAttribute] public string BookingId { get; set; }
+
+        private string _bookingLink => "/bookings/edit/" + BookingId;
+
+        private BookingGuestDetail _currentGuest => _selectedGuestReference is null
+            ? _bookingDetails?.GuestBookingDetails.FirstOrDefault()
+            : _bookingDetails?.GuestBookingDetails.FirstOrDefault(g => g.Reference == _selectedGuestReference.Value);
+
+        private string _dateFilterKey => "date";
+        private string _selectedComponentProductKey => "componentproduct";
+        private string _selectedGuestKey => "guest";
+        private string _selectedCoreProductKey => "coreproduct";
+        private string _selectedBasketLineReferenceKey => "line";
+        private string _selectedIndexKey => "index";
+        private string _selectedComponentProductIndexKey => "componentproductindex";
+
+        private string _pageTitle => _localizer["Add New Booking"];
+
+        private List<KeyValuePair<string, string>> _items { get; set; }
+
+        protected override async Task OnInitializedAsync()
+        {
+            _breadcrumbsHandler.Add(new KeyValuePair<string, string>(_pageTitle, _navigationManager.Uri));
+            _items = _breadcrumbsHandler.List();
+            await _activityMonitor.RunTask(InitialisePage());
+            await base.OnInitializedAsync();
+        }
+
+        private async Task InitialisePage()
+        {
+            _subs.Subscribe(
+                () => _globalServiceLayer.Subscribe(ToastFailedBanner, new Enum[] { ReservationEvents.ReservationFailedToBeAdded, ReservationEvents.ReservationFailedToBeRemoved }),
+                () => _globalServiceLayer.Unsubscribe(ToastFailedBanner, new Enum[] { ReservationEvents.ReservationFailedToBeAdded, ReservationEvents.ReservationFailedToBeRemoved }));
+            _subs.Subscribe(
+                () => _globalServiceLayer.Subscribe(ToastSuccessBanner, new Enum[] { ReservationEvents.ReservationAdded }),
+                () => _globalServiceLayer.Unsubscribe(ToastSuccessBanner, new Enum[] { ReservationEvents.ReservationAdded }));
+            _subs.Subscribe(
+                () => _globalServiceLayer.Subscribe(UpdateBookingDetails, new Enum[]
+                {
+                    ReservationEvents.ReservationAdded,
+                    ReservationEvents.ApplyAllSucceeded,
+                    ReservationEvents.ApplyAllFailed,
+                    ReservationEvents.ReleaseAllSucceeded,
+                    ReservationEvents.ReleaseAllFailed,
+                    ReservationEvents.ReservationsRefreshed,
+                    ReservationEvents.ReservationRemoved
+                }),
+                () => _globalServiceLayer.Unsubscribe(UpdateBookingDetails, new Enum[]
+                {
+                    ReservationEvents.ReservationAdded,
+                    ReservationEvents.ApplyAllSucceeded,
+                    ReservationEvents.ApplyAllFailed,
+                    ReservationEvents.ReleaseAllSucceeded,
+                    ReservationEvents.ReleaseAllFailed,
+                    ReservationEvents.ReservationsRefreshed,
+                    ReservationEvents.ReservationRemoved
+                }));
+
+            if (string.IsNullOrWhiteSpace(BookingId))
+            {
+                return;
+            }
+
+            (_appliedFilters, _dateFilterValue, _selectedComponentProductId, _selectedGuestReference, _selectedCoreProductId, _selectedBasketLineReference, _selectedIndex, _selectedComponentProductIndex) = GetVariablesFromUrl();
+
+            _bookingDetails = await _basketService.GetFlatBooking(BookingId);
+            _productsExpanded = _bookingDetails.GuestBookingDetails
+                .SelectMany(guest => guest.ProductDetails.Select(product => guest.Reference + product.ProductFullName))
+                .Distinct()
+                .ToDictionary(key => key, _ => true);
+
+            var products = await GetManyProductsByIds(_currentGuest.ProductDetails.Where(p => p.RequiresReservations).Select(s => s.EProductId));
+            _products = products.ToList();
+
+            if (_selectedGuestReference is null)
+            {
+                _selectedGuestReference = _bookingDetails.GuestBookingDetails.FirstOrDefault()?.Reference;
+                _navigationManager.NavigateTo(_navigationManager.GetUriWithQueryParameter(_selectedGuestKey, _selectedGuestReference));
+            }
+
+            if (_selectedBasketLineReference is null)
+            {
+                var productDetail = _bookingDetails.GuestBookingDetails
+                    .FirstOrDefault(guest => guest.Reference == _selectedGuestReference)?.ProductDetails
+                    ?.FirstOrDefault(detail => detail.CoreProductId == _selectedCoreProductId);
+
+                if (productDetail is not null)
+                {
+                    _selectedBasketLineReference = productDetail.BasketLineReference;
+                    _navigationManager.NavigateTo(_navigationManager.GetUriWithQueryParameter(_selectedBasketLineReferenceKey, productDetail.BasketLineReference));
+                }
+            }
+
+            var selectedProductDetail = GetBookingProductDetail(_selectedBasketLineReference, _selectedCoreProductId);
+            EProductResponse selectedProduct = null;
+            if (selectedProductDetail is not null)
+            {
+                selectedProduct = _products.FirstOrDefault(product => product.Id == selectedProductDetail.EProductId);
+                if (selectedProduct is not null)
+                {
+                    _filters = selectedProduct.AvailableEventFilterAttributes.Select(attributeFilter => new ReservationFilter
+                    {
+                        DisplayName = attributeFilter.Name,
+                        Key = attributeFilter.Id,
+                        Options = attributeFilter.ValueOptions.Select(option => new ReservationFilterOption
+                        {
+                            DisplayText = option.Value,
+                            Id = option.Id
+                        }).ToList()
+                    }).ToList();
+                }
+            }
+
+            if (_selectedComponentProductId is null && selectedProductDetail is not null && selectedProduct is not null)
+            {
+                var selectedVariant = selectedProduct.EProductVariantInfos.FirstOrDefault(variant => variant.Id == selectedProductDetail.VariantId);
+                if (selectedVariant?.ComponentProducts != null && selectedVariant.ComponentProducts.Any(componentProduct => componentProduct.AllowReservation))
+                {
+                    _selectedComponentProductId = selectedVariant.ComponentProducts.FirstOrDefault(componentProduct => componentProduct.AllowReservation).CoreProductId;
+                    _navigationManager.NavigateTo(_navigationManager.GetUriWithQueryParameter(_selectedComponentProductKey, _selectedComponentProductId));
+                }
+            }
+
+            if (_dateFilterValue is null)
+            {
+                if (selectedProductDetail is not null && selectedProduct is not null && selectedProduct.EProductVariantInfos.FirstOrDefault(variant => variant.Id == selectedProductDetail.VariantId) is not null)
+                {
+                    var reservation = _selectedComponentProductId is null
+                        ? selectedProductDetail.Reservations?.FirstOrDefault()
+                        : selectedProductDetail.Reservations?.FirstOrDefault(r => r.CoreProductId == _selectedComponentProductId.Value);
+
+                    if (reservation is not null)
+                    {
+                        _dateFilterValue = reservation.ReservationStartTime.GetValueOrDefault().Date;
+                    }
+                }
+
+                _dateFilterValue ??= _bookingDetails.TravelDate.Date;
+
+                _navigationManager.NavigateTo(SearchExtensions.AddFilterToUrl(_navigationManager, _dateFilterKey, _dateFilterValue.Value.Date.ToString(), null));
+            }
+
+            if (selectedProductDetail is not null)
+            {
+                var request = new EventSearchRequest
+                {
+                    EProductId = selectedProductDetail.EProductId,
+                    CoreProductId = _selectedComponentProductId ?? selectedProductDetail.CoreProductId,
+                    Filters = new EventSearchFilters
+                    {
+                        AppliedReservationFilters = _appliedFilters,
+                        Date = _dateFilterValue
+                    }
+                };
+
+                if (request.Filters.Date.HasValue)
+                {
+                    var result = await _reservationService.SearchReservations(request);
+                    if (result is not null)
+                    {
+                        _eventSearchResult = result;
+                    }
+                }
+
+                _selectedTab = GetProductTabKey(selectedProductDetail);
+            }
+
+            _subs.Subscribe(
+                () => { _navigationManager.LocationChanged += HandleLocationChanged; },
+                () => { _navigationManager.LocationChanged -= HandleLocationChanged; });
+        }
+
+        private void UpdateBookingDetails(IStore store)
+        {
+            if (store is ReservationState reservationState)
+            {
+                _bookingDetails = reservationState.ReservationBookingDetails;
+                Search();
+            }
+        }
+
+        private async void HandleLocationChanged(object sender, LocationChangedEventArgs args)
+        {
+            if (!args.IsNavigationIntercepted)
+            {
+                await _activityMonitor.RunTask(Search());
+                StateHasChanged();
+            }
+        }
+
+        private async Task Search()
+        {
+            (_appliedFilters, _dateFilterValue, _selectedComponentProductId, _selectedGuestReference, _selectedCoreProductId, _selectedBasketLineReference, _selectedIndex, _selectedComponentProductIndex) = GetVariablesFromUrl();
+
+            var selectedProductDetail = GetBookingProductDetail(_selectedBasketLineReference, _selectedComponentProductId);
+            var request = new EventSearchRequest
+            {
+                EProductId = selectedProductDetail?.EProductId ?? 0,
+                CoreProductId = _selectedComponentProductId ?? selectedProductDetail?.CoreProductId ?? 0,
+                Filters = new EventSearchFilters
+                {
+                    AppliedReservationFilters = _appliedFilters,
+                    Date = _dateFilterValue
+                }
+            };
+
+            if (request.Filters.Date.HasValue)
+            {
+                var result = await _reservationService.SearchReservations(request);
+                if (result is not null)
+                {
+                    _eventSearchResult = result;
+                }
+            }
+
+            _selectedTab = GetProductTabKey(_currentGuest.ProductDetails.FirstOrDefault(product => product.BasketLineReference == _selectedBasketLineReference && product.Index == _selectedIndex));
+            StateHasChanged();
+        }
+
+        private BookingProductDetail GetBookingProductDetail(string basketLineReference, int? coreProductId)
+        {
+            var productDetail = _bookingDetails.GuestBookingDetails
+                .FirstOrDefault(guest => guest.Reference == _selectedGuestReference)?.ProductDetails
+                .FirstOrDefault(product => product.BasketLineReference == basketLineReference);
+
+            if (productDetail is null && coreProductId.HasValue)
+            {
+                productDetail = _bookingDetails.GuestBookingDetails
+                    .FirstOrDefault(guest => guest.Reference == _selectedGuestReference)?.ProductDetails
+                    .FirstOrDefault(product => product.CoreProductId == coreProductId.Value);
+            }
+
+            return productDetail;
+        }
+
+        private (Dictionary<int, List<int>> appliedFilters, DateTime? date, int? componentProductId, Guid? guestReference, int? coreProductId, string basketLineReference, int? index, int? componentProductIndex) GetVariablesFromUrl()
+        {
+            var filters = SearchExtensions.DecodeFiltersFromUrl(_navigationManager, null).Item2;
+            var appliedFilters = filters
+                .Where(f => int.TryParse(f.Key, out _))
+                .ToDictionary(
+                    f => int.Parse(f.Key),
+                    f => f.Value.Split('+').Where(v => int.TryParse(v, out _)).Select(v => int.Parse(v)).ToList());
+
+            DateTime? date = null;
+            var dateFilter = filters.FirstOrDefault(f => f.Key == _dateFilterKey);
+            if (dateFilter != null && DateTime.TryParse(dateFilter.Value, out var parsedDate))
+            {
+                date = parsedDate;
+            }
+
+            var queryParameters = SearchExtensions.ParseQueryParameters(_navigationManager);
+
+            int? componentProductId = null;
+            if (queryParameters.ContainsKey(_selectedComponentProductKey) && int.TryParse(queryParameters[_selectedComponentProductKey], out var parsedComponentProductId))
+            {
+                componentProductId = parsedComponentProductId;
+            }
+
+            Guid? guestReference = null;
+            if (queryParameters.ContainsKey(_selectedGuestKey) && Guid.TryParse(queryParameters[_selectedGuestKey], out var parsedGuestReference))
+            {
+                guestReference = parsedGuestReference;
+            }
+
+            int? coreProductId = null;
+            if (queryParameters.ContainsKey(_selectedCoreProductKey) && int.TryParse(queryParameters[_selectedCoreProductKey], out var parsedCoreProductId))
+            {
+                coreProductId = parsedCoreProductId;
+            }
+
+            string basketLineReference = null;
+            if (queryParameters.ContainsKey(_selectedBasketLineReferenceKey) && queryParameters[_selectedBasketLineReferenceKey] != null)
+            {
+                basketLineReference = queryParameters[_selectedBasketLineReferenceKey];
+            }
+
+            var index = 0;
+            if (queryParameters.ContainsKey(_selectedIndexKey) && int.TryParse(queryParameters[_selectedIndexKey], out var parsedIndex))
+            {
+                index = parsedIndex;
+            }
+
+            int? componentProductIndex = null;
+            if (queryParameters.ContainsKey(_selectedComponentProductIndexKey) && int.TryParse(queryParameters[_selectedComponentProductIndexKey], out var parsedComponentProductIndex))
+            {
+                componentProductIndex = parsedComponentProductIndex;
+            }
+
+            return (appliedFilters, date, componentProductId, guestReference, coreProductId, basketLineReference, index, componentProductIndex);
+        }
+
+        private async Task ReserveEvent(bool reserve, Event eventOption, string bookingLineId, int index, int? coreProductId, int componentIndex)
+        {
+            if (reserve)
+            {
+                var optimisticUpdate = new BookingReservation
+                {
+                    EventId = eventOption.Id,
+                    Index = index,
+                    CoreProductId = coreProductId,
+                    ReservationStartTime = eventOption.ReservationStartTime,
+                    ComponentIndex = componentIndex,
+                    ActivityName = eventOption.Description
+                };
+
+                _currentGuest.ProductDetails
+                    .FirstOrDefault(detail => detail.BasketLineReference == bookingLineId && detail.Index == index)
+                    .Reservations.Add(optimisticUpdate);
+
+                var created = await _reservationService.CreateReservation(new CreateReservationRequest
+                {
+                    BookingLineReference = bookingLineId,
+                    EventId = eventOption.Id,
+                    BookingId = BookingId,
+                    LineIndex = index,
+                    CoreProductId = coreProductId,
+                    TravelDate = _bookingDetails.TravelDate,
+                    ComponentIndex = componentIndex
+                });
+
+                if (!created)
+                {
+                    _currentGuest.ProductDetails
+                        .FirstOrDefault(detail => detail.BasketLineReference == bookingLineId && detail.Index == index)
+                        .Reservations.Remove(optimisticUpdate);
+                    await Search();
+                }
+            }
+            else
+            {
+                var reservation = _currentGuest.ProductDetails
+                    .FirstOrDefault(detail => detail.BasketLineReference == bookingLineId && detail.Index == index)
+                    .Reservations.FirstOrDefault(r => r.EventId == eventOption.Id);
+
+                _currentGuest.ProductDetails
+                    .FirstOrDefault(detail => detail.BasketLineReference == bookingLineId && detail.Index == index)
+                    .Reservations.Remove(reservation);
+
+                await _reservationService.ReleaseReservation(new ReleaseReservationRequest
+                {
+                    BookingLineId = bookingLineId,
+                    EventId = eventOption.Id,
+                    BookingId = BookingId,
+                    LineIndex = index
+                });
+            }
+        }
+
+        private async void ToastFailedBanner(IStore store)
+        {
+            if (store is ReservationState reservationState)
+            {
+                await _bannerService.Open(reservationState.ErrorMessage, BannerVariant.Error);
+            }
+        }
+
+        private async void ToastSuccessBanner(IStore store)
+        {
+            await _bannerService.Open(_localizer["Successfully created a reservation"], BannerVariant.Success);
+        }
+
+        private void AppliedFiltersChanged(Dictionary<int, List<int>> appliedFilters)
+        {
+            var filtersToApply = appliedFilters.Where(f => f.Value.Any());
+            var filtersToRemove = appliedFilters.Where(f => !f.Value.Any()).Select(f => f.Key.ToString());
+
+            var url = SearchExtensions.RemoveFiltersFromUrl(_navigationManager, filtersToRemove);
+            url = SearchExtensions.AddFiltersToUrl(_navigationManager, filtersToApply.ToDictionary(k => k.Key.ToString(), v => string.Join('+', v.Value)), url);
+            _navigationManager.NavigateTo(url);
+        }
+
+        private void GuestChanged(Guid? guestReference)
+        {
+            var guest = _bookingDetails.GuestBookingDetails.First(g => g.Reference == guestReference);
+            var selectedBasketLineReference = _selectedBasketLineReference;
+            var selectedCoreProductId = _bookingDetails.GuestBookingDetails
+                .First(g => g.ProductDetails.Any(p => p.BasketLineReference == _selectedBasketLineReference))
+                .ProductDetails.First(p => p.BasketLineReference == _selectedBasketLineReference)
+                .CoreProductId;
+
+            if (guest.ProductDetails.All(product => product.BasketLineReference != selectedBasketLineReference))
+            {
+                selectedBasketLineReference = guest.ProductDetails.First().BasketLineReference;
+            }
+
+            var selectedVariant = _products
+                .SelectMany(product => product.EProductVariantInfos)
+                .First(variant => variant.CoreProductId == selectedCoreProductId);
+
+            var selectedComponentProductId = _selectedComponentProductId;
+            if (selectedComponentProductId != selectedCoreProductId)
+            {
+                if (selectedVariant.ComponentProducts.Any(componentProduct => componentProduct.AllowReservation)
+                    && selectedVariant.ComponentProducts.All(componentProduct => componentProduct.CoreProductId != selectedComponentProductId))
+                {
+                    selectedComponentProductId = selectedVariant.ComponentProducts.First(componentProduct => componentProduct.AllowReservation).CoreProductId;
+                }
+            }
+
+            _navigationManager.NavigateTo(_navigationManager.GetUriWithQueryParameters(new Dictionary<string, object>
+            {
+                { _selectedBasketLineReferenceKey, selectedBasketLineReference },
+                { _selectedIndexKey, 0 },
+                { _selectedComponentProductKey, selectedComponentProductId },
+                { _selectedGuestKey, guestReference }
+            }));
+        }
+
+        private void ComponentProductTabChanged(int componentProductId, int componentProductIndex = 0)
+        {
+            _navigationManager.NavigateTo(_navigationManager.GetUriWithQueryParameters(new Dictionary<string, object>
+            {
+                { _selectedComponentProductIndexKey, componentProductIndex },
+                { _selectedComponentProductKey, componentProductId }
+            }));
+        }
+
+        private void CoreProductTabChanged(string selectedBasketLineReference, int index, int? componentProductId = null)
+        {
+            _navigationManager.NavigateTo(_navigationManager.GetUriWithQueryParameters(new Dictionary<string, object>
+            {
+                { _selectedBasketLineReferenceKey, selectedBasketLineReference },
+                { _selectedIndexKey, index },
+                { _selectedComponentProductKey, componentProductId }
+            }));
+        }
+
+        private void SetDate(DateTime? dateTime)
+        {
+            var url = string.Empty;
+            if (dateTime.HasValue)
+            {
+                url = SearchExtensions.AddFilterToUrl(_navigationManager, _dateFilterKey, dateTime.Value.Date.ToString(), null);
+            }
+            else
+            {
+                url = SearchExtensions.RemoveFilterFromUrl(_navigationManager, _dateFilterKey, null);
+            }
+
+            _navigationManager.NavigateTo(url);
+        }
+
+        public void Dispose()
+        {
+            _subs.Dispose();
+        }
+
+        private void HandleProductSelected(string tabId)
+        {
+            var detailsReference = tabId.Split(",").First();
+            var index = int.Parse(tabId.Split(",").ElementAt(1));
+
+            var selectedDetail = _currentGuest?.ProductDetails.FirstOrDefault(detail => detail.BasketLineReference == detailsReference && detail.Index == index);
+            if (selectedDetail is not null)
+            {
+                var selectedVariant = _products
+                    .FirstOrDefault(product => product.Id == selectedDetail.EProductId)
+                    .EProductVariantInfos.FirstOrDefault(variant => variant.Id == selectedDetail.VariantId);
+
+                CoreProductTabChanged(
+                    selectedDetail.BasketLineReference,
+                    index,
+                    selectedVariant?.ComponentProducts?.FirstOrDefault(componentProduct => componentProduct.AllowReservation)?.CoreProductId);
+            }
+        }
+
+        private static string GetProductTabKey(BookingProductDetail product)
+        {
+            if (product is not null)
+            {
+                return $"{product.BasketLineReference},{product.Index}";
+            }
+
+            return "temp,0";
+        }
+
+        private async Task RefreshReservations()
+        {
+            await _updatingActivityMonitor.RunTask(_reservationService.RefreshReservations(new RefreshReservationsRequest
+            {
+                BookingId = BookingId,
+                FlattenResponse = true
+            }));
+        }
+
+        private async Task RemoveGuestsReservation(ReleaseReservationRequest request)
+        {
+            await _updatingActivityMonitor.RunTask(_reservationService.ReleaseReservation(request));
+        }
+
+        private async Task RemoveAllGuestsReservations(ReleaseAllReservationsRequest request)
+        {
+            await _updatingActivityMonitor.RunTask(_reservationService.ReleaseAllGuestReservations(request));
+        }
+
+        private async Task ApplyGuestsReservationsToAll(ApplyReservationToAllRequest request)
+        {
+            await _updatingActivityMonitor.RunTask(_reservationService.TryApplyReservationToAllGuests(request));
+        }
+
+        private void UpdateExpandedProducts((string, bool) update)
+        {
+            _productsExpanded[update.Item1] = update.Item2;
+        }
+
+        private async Task<IEnumerable<EProductResponse>> GetManyProductsByIds(IEnumerable<int> productIds)
+        {
+            return await _activityMonitor.RunTask<IEnumerable<EProductResponse>>(_productService.GetManyProductsByIds(productIds));
+        }
+
+        [Inject]
+        private Evberel.ChannelPortal.Client.Services.BreadcrumbsHandler _breadcrumbsHandler { get; set; }
+
+        [Inject]
+        private Evberel.ChannelPortal.Client.State.Pattern.GlobalServiceLayer _globalServiceLayer { get; set; }
+
+        [Inject]
+        private Evberel.ChannelPortal.Components.Shared.IEvberelBannerService _bannerService { get; set; }
+
+        [Inject]
+        private Evberel.ChannelPortal.Client.State.Product.ProductService _productService { get; set; }
+
+        [Inject]
+        private Evberel.ChannelPortal.Client.State.Basket.BasketService _basketService { get; set; }
+
+        [Inject]
+        private NavigationManager _navigationManager { get; set; }
+
+        [Inject]
+        private IStringLocalizer<AgentReservations> _localizer { get; set; }
+
+        [Inject]
+        private Evberel.ChannelPortal.Client.State.Reservation.ReservationService _reservationService { get; set; }
+
+        private Dictionary<int, List<int>> _appliedFilters = new Dictionary<int, List<int>>();
+        private ActivityMonitor _activityMonitor = new ActivityMonitor();
+        private ActivityMonitor _updatingActivityMonitor = new ActivityMonitor();
+        private object _dateFilterModel = new object();
+        private SubscriptionSet _subs = new SubscriptionSet();
+    }
+}
+namespace __Blazor.Evberel.ChannelPortal.Client.Pages.Reservations.AgentReservations
+{
+    #line hidden
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.AspNetCore.Components.Razor", "7.0.2.0")]
+    internal static class TypeInference
+    {
+        public static void CreateSelectInputOption_0<TValue>(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder, int seq, int __seq0, global::System.Object __arg0, int __seq1, global::Microsoft.AspNetCore.Components.RenderFragment __arg1)
+        {
+        __builder.OpenComponent<global::Evberel.ChannelPortal.Components.Client.SelectInputOption<TValue>>(seq);
+        __builder.AddAttribute(__seq0, "Value", __arg0);
+        __builder.AddAttribute(__seq1, "ChildContent", __arg1);
+        __builder.CloseComponent();
+        }
+    }
+}
+#pragma warning restore 1591

@@ -1,0 +1,128 @@
+using System;
+using System.Threading.Tasks;
+using Evberel.ChannelPortal.Components.Client;
+using Evberel.ChannelPortal.Components.Shared;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+
+namespace Evberel.ChannelPortal.Components.Client;
+
+/// <summary>
+/// Shows one banner at a time when the banner service asks, and completes the caller's task with
+/// how it was closed.
+/// </summary>
+public class EvberelBannerProvider : ComponentBase, IDisposable
+{
+    [Inject] private NavigationManager _navigationManager { get; set; } = default!;
+    [Inject] private IEvberelBannerService _evberelBannerService { get; set; } = default!;
+    
+    private BannerRequest? _request;
+    private TaskCompletionSource<BannerResult>? _source;
+    private BannerInstance? _instance;
+    private bool _dismissing;
+    /// <summary>
+    /// The dismissing class is applied during the 100 ms before the banner is removed.
+    /// </summary>
+    private string _class => _dismissing ? "banner-holder--dismissing" : "";
+
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "data-context", "evberel-banner-provider");
+        if (_request.HasValue)
+        {
+            builder.OpenComponent<CascadingValue<BannerInstance>>(2);
+            builder.AddAttribute(3, "Value", _instance);
+            builder.AddAttribute(4, "ChildContent", (RenderFragment)RenderBanner);
+            builder.CloseComponent();
+        }
+        builder.CloseElement();
+    }
+
+    private void RenderBanner(RenderTreeBuilder builder)
+    {
+        var request = _request!.Value;
+
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "banner-holder " + _class);
+        builder.OpenComponent<Banner>(2);
+        builder.AddAttribute(3, "BannerInstance", _instance);
+        builder.AddAttribute(4, "Variant", request.BannerVariant);
+        builder.AddAttribute(5, "ChildContent", (RenderFragment)(message => message.AddContent(0, request.Message)));
+        builder.CloseComponent();
+        builder.CloseElement();
+    }
+
+    protected override void OnInitialized()
+    {
+        _evberelBannerService.BannerRequested += EvberelBannerServiceOnBannerRequested;
+        base.OnInitialized();
+    }
+
+    /// <summary>
+    /// async void because it is an event handler; a new request replaces the current one without
+    /// completing the previous caller's task.
+    /// </summary>
+    private async void EvberelBannerServiceOnBannerRequested(object? sender, BannerRequestSource request)
+    {
+        _dismissing = false;
+        _source = request.Source;
+        _request = request.Request;
+        _instance = new BannerInstance {Cancel = CloseBanner, Close = CloseBanner};
+        StateHasChanged();
+
+        // A timeout of zero or less keeps the banner until it is closed by hand.
+        if (request.Request.Timeout > 0)
+        {
+            await Task.Delay(request.Request.Timeout);
+            // If the banner was already closed, _source is null and this call does nothing.
+            CloseBanner();
+        }
+    }
+
+    /// <summary>
+    /// Cancel path: completes with a null result marked as cancelled, and does nothing when no
+    /// banner is open.
+    /// </summary>
+    public void CloseBanner()
+    {
+        //calling _source.SetResult  (set the result as empty banner result)
+        if (_source is not null)
+        {
+            // The result is set before the 100 ms removal delay, so the caller resumes while the
+            // banner is still fading out.
+            _source.SetResult(new BannerResult(null, true));
+            _dismissing = true;
+            StateHasChanged();
+            RemoveBanner();
+        }
+    }
+
+    /// <summary>
+    /// Close path with a caller-supplied result, marked as not cancelled.
+    /// </summary>
+    private void CloseBanner(object result)
+    {
+        _source!.SetResult(new BannerResult(result, false));
+        _dismissing = true;
+        StateHasChanged();
+        RemoveBanner();
+    }
+
+    /// <summary>
+    /// Waits 100 ms so the dismissing style can show before the banner leaves the tree.
+    /// </summary>
+    private async void RemoveBanner()
+    {
+        await Task.Delay(100);
+        _request = null;
+        _source = null;
+        _instance = null;
+        StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        _evberelBannerService.BannerRequested -= EvberelBannerServiceOnBannerRequested;
+    }
+}

@@ -1,0 +1,32 @@
+using Newtonsoft.Json;
+
+namespace Evberel.ChannelPortal.ViewModel.Shared.Models
+{
+	/// <summary>
+	/// The JsonProperty names hold the serialized text for each state, so renaming a member leaves
+	/// that text unchanged, but editing a label changes the stored and exchanged value.
+	/// </summary>
+	public enum BookingStatus
+	{
+		[JsonProperty("Draft")]
+		Draft,
+
+		[JsonProperty("Confirmed")]
+		Confirmed,
+
+		[JsonProperty("Confirmed Edit")]
+		ConfirmedEdit,
+
+		[JsonProperty("Waiting Payment")]
+		WaitingPayment,
+
+		[JsonProperty("Paid")]
+		Paid,
+
+		[JsonProperty("Deleted")]
+		Deleted,
+
+		[JsonProperty("New")]
+		New
+	}
+}
