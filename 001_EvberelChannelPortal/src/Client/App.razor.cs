@@ -60,15 +60,13 @@ public class App : ComponentBase
             boundaryBuilder.OpenComponent<CascadingAuthenticationState>(2);
             boundaryBuilder.AddAttribute(3, "ChildContent", (RenderFragment)(authBuilder =>
             {
-                // The modal and banner providers, stylesheet loader and head outlet render on
-                // every page, ahead of the Router.
+                // The modal and banner providers and stylesheet loader render on every page, ahead
+                // of the Router; the head outlet is a root component of its own, in the page's head.
                 authBuilder.OpenComponent<EvberelModalProvider>(4);
                 authBuilder.CloseComponent();
                 authBuilder.OpenComponent<EvberelBannerProvider>(6);
                 authBuilder.CloseComponent();
                 authBuilder.OpenComponent<StylesheetLoader>(8);
-                authBuilder.CloseComponent();
-                authBuilder.OpenComponent<HeadOutlet>(10);
                 authBuilder.CloseComponent();
                 authBuilder.OpenComponent<Router>(12);
                 authBuilder.AddAttribute(13, "AppAssembly", typeof(App).Assembly);

@@ -8,8 +8,8 @@ using Evberel.ChannelPortal.ViewModel.Shared.Exceptions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 
-using ZenlaNia.Core.Shared;
-using ZenlaNia.Core.Shared.ApiClient;
+using TraderX.Core.Shared;
+using TraderX.Core.Shared.ApiClient;
 
 namespace Evberel.ChannelPortal.Client;
 

@@ -26,38 +26,38 @@ using Evberel.ChannelPortal.ViewModel.Shared.Api.Clients;
 using Evberel.ChannelPortal.ViewModel.Shared.Extensions;
 using Evberel.ChannelPortal.ViewModel.Shared.State;
 using Evberel.ChannelPortal.ViewModel.Shared.StateManagement.Services;
-using ZenlaNia.Core.Essentials.Client.Serialization;
-using ZenlaNia.Core.Essentials.Client.Services;
-using ZenlaNia.Core.Essentials.Client.Startup;
-using ZenlaNia.Core.Essentials.Shared.Services;
-using ZenlaNia.Core.Shared;
-using ZenlaNia.Core.Shared.Client.StateManagement;
-using ZenlaNia.Core.Shared.Serialization;
-using ZenlaNia.Core.FilesModule.Shared;
-using ZenlaNia.Core.ImagesModule.Shared;
-using ZenlaNia.Core.ContentManagement.Shared.Services.Render;
+using TraderX.Core.Essentials.Client.Serialization;
+using TraderX.Core.Essentials.Client.Services;
+using TraderX.Core.Essentials.Client.Startup;
+using TraderX.Core.Essentials.Shared.Services;
+using TraderX.Core.Shared;
+using TraderX.Core.Shared.Client.StateManagement;
+using TraderX.Core.Shared.Serialization;
+using TraderX.Core.FilesModule.Shared;
+using TraderX.Core.ImagesModule.Shared;
+using TraderX.Core.ContentManagement.Shared.Services.Render;
 
-using ZenlaNia.Core.UserAuthenticationModule.Shared;  
-using ZenlaNia.Core.LocalAuthenticationModule.Shared;
+using TraderX.Core.UserAuthenticationModule.Shared;  
+using TraderX.Core.LocalAuthenticationModule.Shared;
 
-using ZenlaNia.Core.SEOModule.Shared.Services;
-using ZenlaNia.Core.SEOModule.Shared.Services.Clients;
+using TraderX.Core.SEOModule.Shared.Services;
+using TraderX.Core.SEOModule.Shared.Services.Clients;
 using Evberel.ChannelPortal.Components.Client;
 using Evberel.ChannelPortal.Client.State;
 using Evberel.ChannelPortal.Client.Shared.TUICs;
 using Toolbelt.Blazor.Extensions.DependencyInjection;
-using ZenlaNia.Core.AuthenticationModule.Client;
-using ZenlaNia.Core.AuthenticationModule.Client.Local;
-using ZenlaNia.Core.ContentManagement.Client;
-using ZenlaNia.Core.Essentials.Shared;
-using ZenlaNia.Core.FilesModule.Shared;
-using ZenlaNia.Core.ImagesModule.Shared;
-using ZenlaNia.Core.Shared.Client.StateManagement;
-using ZenlaNia.Core.Shared.Serialization;
-using ZenlaNia.Core.UserAuthenticationModule.Shared;
-using ZenlaNia.Core.LocalAuthenticationModule.Shared;
-using ZenlaNia.Core.Essentials.Client.Serialization;
-using ZenlaNia.Core.Essentials.Client.Startup;
+using TraderX.Core.AuthenticationModule.Client;
+using TraderX.Core.AuthenticationModule.Client.Local;
+using TraderX.Core.ContentManagement.Client;
+using TraderX.Core.Essentials.Shared;
+using TraderX.Core.FilesModule.Shared;
+using TraderX.Core.ImagesModule.Shared;
+using TraderX.Core.Shared.Client.StateManagement;
+using TraderX.Core.Shared.Serialization;
+using TraderX.Core.UserAuthenticationModule.Shared;
+using TraderX.Core.LocalAuthenticationModule.Shared;
+using TraderX.Core.Essentials.Client.Serialization;
+using TraderX.Core.Essentials.Client.Startup;
 using Microsoft.Extensions.Localization;
 
 namespace Evberel.ChannelPortal.Client
@@ -78,6 +78,8 @@ namespace Evberel.ChannelPortal.Client
         public static async Task Main(string[] args)
         {
             var builder = WebAssemblyHostBuilder.CreateDefault(args);
+            builder.RootComponents.Add<App>("#app");
+            builder.RootComponents.Add<HeadOutlet>("head::after");
 
             var moduleList = new ModuleList();
             RegisterModules(moduleList);

@@ -4,7 +4,7 @@ namespace Evberel;
 
 public static class ChannelPortalExtensions
 {
-    public static string AdjustTitle(string title)
+    public static string AdjustTitle(this string title)
     {
         return title + " - Channel Portal";
     }

@@ -27,6 +27,51 @@ namespace Evberel.ChannelPortal.ViewModel.Shared.Models
 		Deleted,
 
 		[JsonProperty("New")]
-		New
+		New,
+
+		[JsonProperty("Pending")]
+		Pending,
+
+		[JsonProperty("In Progress")]
+		InProgress,
+
+		[JsonProperty("Created")]
+		Created,
+
+		[JsonProperty("Cancelled")]
+		Cancelled,
+
+		[JsonProperty("Contractor Confirmed")]
+		ContractorConfirmed,
+
+		[JsonProperty("Confirmed Pending")]
+		ConfirmedPending,
+
+		[JsonProperty("Provisional")]
+		Provisional,
+
+		[JsonProperty("Incomplete")]
+		Incomplete,
+
+		[JsonProperty("Pending Payment")]
+		PendingPayment,
+
+		[JsonProperty("On Trip")]
+		OnTrip,
+
+		[JsonProperty("Collect Details")]
+		CollectDetails,
+
+		[JsonProperty("Data Captured")]
+		DataCaptured,
+
+		[JsonProperty("Booking Update Required")]
+		BookingUpdateRequired,
+
+		[JsonProperty("Payment Required")]
+		PaymentRequired,
+
+		[JsonProperty("Invoiced")]
+		Invoiced
 	}
 }

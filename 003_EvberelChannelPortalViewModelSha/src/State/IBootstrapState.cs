@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using ZenlaNia.Core.Shared.Client.StateManagement;
+using TraderX.Core.Shared.Client.StateManagement;
 using Evberel.ChannelPortal.ViewModel.Shared.Models;
 
 namespace Evberel.ChannelPortal.ViewModel.Shared.State;

@@ -11,7 +11,8 @@ using Evberel.ChannelPortal.ViewModel.Shared.Models.Table;
 
 namespace Evberel.ChannelPortal.Components.Client;
 
-public class SimpleTable<T> : ComponentBase, IDisposable
+[CascadingTypeParameter(nameof(TItem))]
+public class SimpleTable<TItem> : ComponentBase, IDisposable
 {
     private const string SortArrowIconMarkup =
         "<g clip-path=\"url(#a)\">\r\n    <path fill=\"currentColor\" d=\"m4 12 1.41 1.41L11 7.83V20h2V7.83l5.58 5.59L20 12l-8-8-8 8Z\"/>\r\n  </g>\r\n  <defs>\r\n    <clipPath id=\"a\">\r\n      <path fill=\"currentColor\" d=\"M0 0h24v24H0z\"/>\r\n    </clipPath>\r\n  </defs>";
@@ -23,7 +24,7 @@ public class SimpleTable<T> : ComponentBase, IDisposable
         "<path d=\"M10.11 2.38074L9.70996 0.380737H0.709961V17.3807H2.70996V10.3807H8.30996L8.70996 12.3807H15.71V2.38074H10.11Z\" fill=\"currentColor\"/>";
 
     [Parameter]
-    public IEnumerable<T> Items { get; set; }
+    public IEnumerable<TItem> Items { get; set; }
 
     [Parameter]
     public RenderFragment ChildContent { get; set; }
@@ -41,16 +42,16 @@ public class SimpleTable<T> : ComponentBase, IDisposable
     public bool FixedWidth { get; set; }
 
     [Parameter]
-    public Func<T, TableRowHighlight> HighlightItem { get; set; } = item => new TableRowHighlight();
+    public Func<TItem, TableRowHighlight> HighlightItem { get; set; } = item => new TableRowHighlight();
 
     [Parameter]
-    public Func<T, bool> DisableRowSelectionFunc { get; set; } = _ => false;
+    public Func<TItem, bool> DisableRowSelectionFunc { get; set; } = _ => false;
 
     [Inject]
     private NavigationManager _navigationManager { get; set; }
 
     [Parameter]
-    public Func<T, string> IdFunc { get; set; }
+    public Func<TItem, string> IdFunc { get; set; }
 
     [Parameter]
     public EventCallback<List<string>> SelectedIdsChanged { get; set; }
@@ -81,7 +82,7 @@ public class SimpleTable<T> : ComponentBase, IDisposable
 
     private List<SimpleTableColumn> _columns = new List<SimpleTableColumn>();
 
-    private List<SimpleTableColumn<T>> _columnOverrideInformation = new List<SimpleTableColumn<T>>();
+    private List<SimpleTableColumn<TItem>> _columnOverrideInformation = new List<SimpleTableColumn<TItem>>();
 
     private string _sortBy;
 
@@ -102,7 +103,7 @@ public class SimpleTable<T> : ComponentBase, IDisposable
     {
         // The child content renders inside a cascading value of this table, so column definitions
         // placed in it can reach Register and override or add columns.
-        builder.OpenComponent<CascadingValue<SimpleTable<T>>>(0);
+        builder.OpenComponent<CascadingValue<SimpleTable<TItem>>>(0);
         builder.AddAttribute(1, "Value", this);
         builder.AddAttribute(2, "ChildContent", (RenderFragment)(childBuilder => childBuilder.AddContent(3, ChildContent)));
         builder.CloseComponent();
@@ -283,7 +284,7 @@ public class SimpleTable<T> : ComponentBase, IDisposable
     private void GenerateColumns()
     {
         // Each property becomes one column. A name such as "OrderDate" is shown as "Order Date".
-        var properties = typeof(T).GetProperties();
+        var properties = typeof(TItem).GetProperties();
         foreach (var property in properties)
         {
             _columns.Add(new SimpleTableColumn
@@ -314,7 +315,7 @@ public class SimpleTable<T> : ComponentBase, IDisposable
     /// Callers check HasContentOverride first, because First throws when no override exists for the
     /// column.
     /// </summary>
-    private RenderFragment RenderColumn(SimpleTableColumn column, T value)
+    private RenderFragment RenderColumn(SimpleTableColumn column, TItem value)
     {
         var columnOverrideInfo =
             _columnOverrideInformation.First(c => c.Name == column.ColumnName);
@@ -398,14 +399,14 @@ public class SimpleTable<T> : ComponentBase, IDisposable
     /// Called by child column definitions. Removing earlier entries with the same name keeps one
     /// override per column, so the latest registration wins.
     /// </summary>
-    internal void Register(SimpleTableColumn<T> column)
+    internal void Register(SimpleTableColumn<TItem> column)
     {
         // Ensure the latest overriden content is used.
         _columnOverrideInformation.RemoveAll(c => c.Name == column.Name);
         _columnOverrideInformation.Add(column);
 
         // If this is a new column, and not one that exists in the object just add it to the end
-        var availableColumns = typeof(T).GetProperties().Select(p => p.Name);
+        var availableColumns = typeof(TItem).GetProperties().Select(p => p.Name);
         if (!availableColumns.Contains(column.Name))
         {
             var newColumn = new SimpleTableColumn
@@ -438,7 +439,7 @@ public class SimpleTable<T> : ComponentBase, IDisposable
         return "background-color:mistyrose;box-shadow: inset 0.25rem 0px 0px 0px red;";
     }
 
-    private void SelectRow(T item)
+    private void SelectRow(TItem item)
     {
         var id = IdFunc(item);
         if (_selections.Contains(id))
@@ -475,8 +476,8 @@ public class SimpleTable<T> : ComponentBase, IDisposable
         public string Alignment { get; set; }
         public string ColumnName { get; set; }
         public string DisplayName { get; set; }
-        public RenderFragment<T> RenderTemplate { get; set; }
-        public Func<T, object> GetValue { get; set; }
+        public RenderFragment<TItem> RenderTemplate { get; set; }
+        public Func<TItem, object> GetValue { get; set; }
         public bool DisableSort { get; set; }
     }
 

@@ -3,10 +3,10 @@ using Microsoft.AspNetCore.Components;
 
 namespace Evberel.ChannelPortal.Components.Client;
 
-public partial class SimpleTableColumn<T>
+public partial class SimpleTableColumn<TItem>
 {
     [Parameter]
-    public RenderFragment<T>? ChildContent { get; set; }
+    public RenderFragment<TItem>? ChildContent { get; set; }
 
     [Parameter, EditorRequired]
     public string Name { get; set; } = null!;
@@ -27,10 +27,10 @@ public partial class SimpleTableColumn<T>
     /// Gets or sets the owning SimpleTable.
     /// </summary>
     [CascadingParameter]
-    public SimpleTable<T> Table { get; set; } = null!;
+    public SimpleTable<TItem> Table { get; set; } = null!;
 
     /// <summary>
-    /// Registers once, on first initialization. It needs an enclosing SimpleTable of the same T;
+    /// Registers once, on first initialization. It needs an enclosing SimpleTable of the same TItem;
     /// otherwise Table stays null and Register throws.
     /// </summary>
     protected override void OnInitialized()

@@ -12,5 +12,11 @@ public enum InvoiceStatus
 	Paid,
 
 	[JsonProperty("Waiting Payment")]
-	WaitingPayment
+	WaitingPayment,
+
+	[JsonProperty("Created")]
+	Created,
+
+	[JsonProperty("Sent")]
+	Sent
 }

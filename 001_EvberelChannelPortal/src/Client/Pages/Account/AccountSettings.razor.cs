@@ -8,7 +8,6 @@ using Evberel.ChannelPortal.Client.Shared.Layouts;
 using Evberel.ChannelPortal.Client.State.Account;
 using Evberel.ChannelPortal.Client.State.Pattern;
 using Evberel.ChannelPortal.Client.State.User;
-using Evberel.ChannelPortal.Client.Utils;
 using Evberel.ChannelPortal.Components.Client;
 using Evberel.ChannelPortal.Components.Shared;
 using Evberel.ChannelPortal.ViewModel.Shared;

@@ -3,7 +3,6 @@ using Evberel.ChannelPortal.Client.Pages.Account.Components;
 using Evberel.ChannelPortal.Client.Shared.Layouts;
 using Evberel.ChannelPortal.Client.State.Account;
 using Evberel.ChannelPortal.Client.State.Pattern;
-using Evberel.ChannelPortal.Client.Utils;
 using Evberel.ChannelPortal.Components.Client;
 using Evberel.ChannelPortal.ViewModel.Shared;
 using Evberel.ChannelPortal.ViewModel.Shared.Models;

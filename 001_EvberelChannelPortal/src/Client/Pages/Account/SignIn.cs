@@ -11,6 +11,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
+using TraderX.Core.LocalAuthenticationModule.Shared;
 
 namespace Evberel.ChannelPortal.Client.Pages.Account
 {

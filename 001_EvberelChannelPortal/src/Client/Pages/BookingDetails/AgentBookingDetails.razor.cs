@@ -12,8 +12,8 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using ZenlaNia.Core.Essentials.Shared.Services;
-using ZenlaNia.Core.Shared.Client.StateManagement;
+using TraderX.Core.Essentials.Shared.Services;
+using TraderX.Core.Shared.Client.StateManagement;
 
 namespace Evberel.ChannelPortal.Client.Pages.BookingDetails;
 

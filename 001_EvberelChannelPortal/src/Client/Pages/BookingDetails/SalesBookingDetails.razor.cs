@@ -16,8 +16,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.Localization;
-using ZenlaNia.Core.Essentials.Shared.Services;
-using ZenlaNia.Core.Shared.Client.StateManagement;
+using TraderX.Core.Essentials.Shared.Services;
+using TraderX.Core.Shared.Client.StateManagement;
 using Button = Evberel.ChannelPortal.Components.Client.Button;
 
 namespace Evberel.ChannelPortal.Client.Pages.BookingDetails
@@ -196,8 +196,8 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingDetails
                 status.AddAttribute(6, "style", "max-width: fit-content");
                 status.OpenComponent<Chip>(7);
                 status.AddAttribute(8, "Status", BookingDetailsExtensions.AsChipStatus(_bookingDetail.Status));
-                // The enum name is humanized and then upper-cased, so ConfirmedEdibal displays as
-                // "CONFIRMED EDIBAL".
+                // The enum name is humanized and then upper-cased, so ConfirmedEdit displays as
+                // "CONFIRMED EDIT".
                 status.AddAttribute(9, "DisplayValue", _bookingDetail.Status.ToString().Humanize().ToUpper());
                 status.AddAttribute(10, "Icon", BookingDetailsExtensions.AsIconMarkup(_bookingDetail.Status));
                 status.CloseComponent();
@@ -287,7 +287,7 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingDetails
             // Only these three statuses allow editing. Any other status hides the Edit button
             // whatever the user's permissions.
             var statusCanEdit = bookingDetails.Status == BookingStatus.Provisional
-                      || bookingDetails.Status == BookingStatus.ConfirmedEdibal
+                      || bookingDetails.Status == BookingStatus.ConfirmedEdit
                       || bookingDetails.Status == BookingStatus.Confirmed;
             // The acting trading entity must be a seller and must also hold the CanEditBooking
             // permission. Either one alone is not enough.
@@ -298,9 +298,9 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingDetails
 
         private async Task HandleEditButton()
         {
-            // A ConfirmedEdibal booking has its status updated before the edit page opens. The
+            // A ConfirmedEdit booking has its status updated before the edit page opens. The
             // call is awaited, so navigation waits until it completes.
-            if (_bookingDetail.Status == BookingStatus.ConfirmedEdibal)
+            if (_bookingDetail.Status == BookingStatus.ConfirmedEdit)
             {
                 await _bookingService.UpdateStatusToConfirmedEdit(_bookingDetail);
             }

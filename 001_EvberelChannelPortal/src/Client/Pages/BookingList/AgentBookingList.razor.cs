@@ -15,8 +15,8 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
-using ZenlaNia.Core.SEOModule.Shared.Client;
-using ZenlaNia.Core.SEOModule.Shared.Helpers;
+using TraderX.Core.SEOModule.Shared.Client;
+using TraderX.Core.SEOModule.Shared.Helpers;
 
 namespace Evberel.ChannelPortal.Client.Pages.BookingList
 {

@@ -17,7 +17,6 @@ using Evberel.ChannelPortal.Client.State.Booking;
 using Evberel.ChannelPortal.ViewModel.Shared.Models;
 using Evberel.ChannelPortal.Client.Shared.Components.Molecules;
 using Evberel.ChannelPortal.Client.Pages.BookingList.Components;
-using Evberel.ChannelPortal.Client.Extensions;
 using Evberel.ChannelPortal.Client.Shared.Helpers;
 using Evberel.ChannelPortal.Client.Shared.Layouts;
 using Evberel.ChannelPortal.Client.State.User;

@@ -9,7 +9,6 @@ using Evberel.ChannelPortal.Client.Shared.Components.Modals;
 using Evberel.ChannelPortal.Client.Shared.Components.Molecules;
 using Evberel.ChannelPortal.Client.Shared.Helpers;
 using Evberel.ChannelPortal.Client.Shared.Layouts;
-using Evberel.ChannelPortal.Client.State.Auth;
 using Evberel.ChannelPortal.Client.State.Basket;
 using Evberel.ChannelPortal.Client.State.Booking;
 using Evberel.ChannelPortal.Client.State.Components;

@@ -497,8 +497,8 @@ namespace Evberel.ChannelPortal.Client.Pages.BusinessProfile
             string userFullName = $"{user.FirstName} {user.LastName}";
             var modalResult = await _modalService.Open(new ModalRequest(typeof(ManageTradingEntityRolesModal),
                 _localizer["Manage Roles for {0}", userFullName].Value,
-                showCancelButton: true,
-                showOkButton: true,
+                showCloseButton: true,
+                dismissable: true,
                 parameters: new Dictionary<string, object>
                 {
                     { nameof(ManageTradingEntityRolesModal.CurrentUserIsAdmin) , user.IsAdmin },

@@ -1,10 +1,8 @@
-using Evberel.ChannelPortal.Client.Extensions;
 using Evberel.ChannelPortal.Client.Services;
 using Evberel.ChannelPortal.Client.Shared.Components.Atoms;
 using Evberel.ChannelPortal.Client.Shared.Helpers;
 using Evberel.ChannelPortal.Client.Shared.Layouts;
 using Evberel.ChannelPortal.Client.State.User;
-using Evberel.ChannelPortal.Client.ViewModel;
 using Evberel.ChannelPortal.Components.Client;
 using Evberel.ChannelPortal.Components.Shared;
 using Evberel.ChannelPortal.ViewModel.Shared.Models;
@@ -14,8 +12,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using System.Linq.Expressions;
-using ZenlaNia.Core.Essentials.Client.Components;
-using ZenlaNia.Core.Shared.Client.StateManagement;
+using TraderX.Core.Essentials.Client.Components;
+using TraderX.Core.Shared.Client.StateManagement;
 
 namespace Evberel.ChannelPortal.Client.Pages.BusinessProfile;
 

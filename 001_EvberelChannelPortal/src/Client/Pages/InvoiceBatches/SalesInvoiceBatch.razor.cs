@@ -91,13 +91,13 @@ public partial class SalesInvoiceBatch : IDisposable
 
         var searchResult = await _invoiceService.SearchBookingsByInvoiceId(new InvoiceBookingSearchRequest
         {
-            Page = parameters.Page,
+            Page = parameters.page,
             PageSize = 10,
-            SortDirection = parameters.Direction == "Asc"
-                ? BookingSearchSortDirection.Asc
-                : BookingSearchSortDirection.Desc,
+            SortDirection = parameters.sortDirection == "Asc"
+                ? BookingSearchSortDirection.Ascending
+                : BookingSearchSortDirection.Descending,
             SearchPattern = BatchId,
-            SortField = string.IsNullOrEmpty(parameters.SortBy) ? "Id" : parameters.SortBy
+            SortField = string.IsNullOrEmpty(parameters.sortBy) ? "Id" : parameters.sortBy
         });
         _searchResult = searchResult;
         StateHasChanged();

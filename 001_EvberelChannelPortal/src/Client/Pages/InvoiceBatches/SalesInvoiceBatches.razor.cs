@@ -15,7 +15,6 @@ using Evberel.ChannelPortal.Components.Shared;
 using Evberel.ChannelPortal.ViewModel.Shared.Models;
 using Evberel.ChannelPortal.ViewModel.Shared.Models.Enums;
 using Evberel.ChannelPortal.ViewModel.Shared.Models.Invoice;
-using Evberel.ChannelPortal.ViewModel.Shared.Models.Product.Vehicle;
 using Humanizer;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -113,7 +112,7 @@ namespace Evberel.ChannelPortal.Client.Pages.InvoiceBatches
             {
                 Page = page,
                 PageSize = 10,
-                SortDirection = sortDirection == "Asc" ? BookingSearchSortDirection.Asc : BookingSearchSortDirection.Desc,
+                SortDirection = sortDirection == "Asc" ? BookingSearchSortDirection.Ascending : BookingSearchSortDirection.Descending,
                 SearchPattern = _searchInput.Text ?? string.Empty,
                 SortField = string.IsNullOrEmpty(sortField) ? "Date" : sortField,
                 Filters = new InvoiceSearchFilters()

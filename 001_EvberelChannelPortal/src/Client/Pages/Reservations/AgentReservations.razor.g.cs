@@ -19,10 +19,9 @@ namespace Evberel.ChannelPortal.Client.Pages.Reservations
     using global::Microsoft.JSInterop;
     using global::Blazored.LocalStorage;
     using global::Evberel.ChannelPortal.Client;
-    using Evberel.ChannelPortal.Client.Settings;
     using global::Evberel.ChannelPortal.Client.Services;
     using global::Evberel.ChannelPortal.Components.Client;
-    using global::ZenlaNia.Core.Essentials.Client;
+    using global::TraderX.Core.Essentials.Client;
     using global::Evberel.ChannelPortal.Components.Shared;
     using Evberel.ChannelPortal.Client.Shared;
     using global::Evberel.ChannelPortal.Client.Shared.Components.Atoms;
@@ -30,23 +29,16 @@ namespace Evberel.ChannelPortal.Client.Pages.Reservations
     using global::Evberel.ChannelPortal.Client.Shared.Helpers;
     using global::Evberel.ChannelPortal.Client.State.Pattern;
 using System.Collections.Generic;
-using ZenlaNia.Core.Shared.Client.StateManagement;
-using ZenlaNia.Core.Essentials.Shared;
+using TraderX.Core.Shared.Client.StateManagement;
+using TraderX.Core.Essentials.Shared;
 using Evberel.ChannelPortal.ViewModel.Shared.Models;
 using System.Threading;
-using Evberel.ChannelPortal.Client.Features.Cart.CartLines;
-using Evberel.ChannelPortal.Client.Services.Pages;
-using Evberel.ChannelPortal.Client.State.Banner;
-using global::Evberel.ChannelPortal.Client.Features.Cart;
 using global::Evberel.ChannelPortal.ViewModel.Shared.Models;
 using global::Evberel.ChannelPortal.ViewModel.Shared.Models.EProduct;
 using global::Evberel.ChannelPortal.ViewModel.Shared.Models.Product;
 using global::Evberel.ChannelPortal.Client.State.Product;
 using global::Evberel.ChannelPortal.Client.State.Reservation;
-using global::ZenlaNia.Core.Shared.Client.StateManagement.States;
-using global::Evberel.ChannelPortal.Client.Features.Bookings.Reservations;
-using global::Evberel.ChannelPortal.ViewModel.Shared.Models.ReferenceData;
-using global::Evberel.ChannelPortal.Client.Features.Newsletters;
+using global::TraderX.Core.Shared.Client.StateManagement.States;
 
     /// <summary>
     /// Agent reservations page
@@ -102,8 +94,8 @@ using global::Evberel.ChannelPortal.Client.Features.Newsletters;
             ));
             __builder.CloseComponent();
             __builder.AddMarkupContent(15, "\r\n\r\n");
-            __builder.OpenComponent<global::ZenlaNia.Core.Essentials.Client.Components.ActivityStatusView>(16);
-            __builder.AddAttribute(17, "Monitor", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ZenlaNia.Core.Shared.Client.StateManagement.IStateMonitor>(_activityMonitor));
+            __builder.OpenComponent<global::TraderX.Core.Essentials.Client.Components.ActivityStatusView>(16);
+            __builder.AddAttribute(17, "Monitor", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TraderX.Core.Shared.Client.StateManagement.IStateMonitor>(_activityMonitor));
             __builder.AddAttribute(18, "Loaded", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
                 __builder2.OpenElement(19, "div");
                 __builder2.AddAttribute(20, "class", "d-flex flex-column");
@@ -147,8 +139,8 @@ using global::Evberel.ChannelPortal.Client.Features.Newsletters;
                 }
                 __builder2.CloseElement();
                 __builder2.AddMarkupContent(44, "\r\n            ");
-                __builder2.OpenComponent<global::ZenlaNia.Core.Essentials.Client.Components.ActivityStatusView>(45);
-                __builder2.AddAttribute(46, "Monitor", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ZenlaNia.Core.Shared.Client.StateManagement.IStateMonitor>(_updatingActivityMonitor));
+                __builder2.OpenComponent<global::TraderX.Core.Essentials.Client.Components.ActivityStatusView>(45);
+                __builder2.AddAttribute(46, "Monitor", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TraderX.Core.Shared.Client.StateManagement.IStateMonitor>(_updatingActivityMonitor));
                 __builder2.AddAttribute(47, "Loading", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                     __builder3.OpenComponent<LoadingBar>(48);
                     __builder3.CloseComponent();

@@ -62,6 +62,8 @@ namespace Evberel.ChannelPortal.Client.Shared.Layouts
                 __builder2.AddAttribute(25, "b-29ziv26u77");
                 __builder2.AddContent(26, Body);
                 __builder2.CloseElement();
+                __builder2.OpenComponent<Footer>(27);
+                __builder2.CloseComponent();
                 __builder2.CloseElement();
                 __builder2.CloseElement();
             }

@@ -1,8 +1,8 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using System.Text.Json;
-using ZenlaNia.Core.ContentManagement.Shared.Models;
-using ZenlaNia.Core.ContentManagement.Shared.Services.Render;
+using TraderX.Core.ContentManagement.Shared.Models;
+using TraderX.Core.ContentManagement.Shared.Services.Render;
 
 namespace Evberel.ChannelPortal.Client.Shared.TUICs;
 /// <summary>

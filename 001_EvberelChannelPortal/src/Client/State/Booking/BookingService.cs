@@ -8,7 +8,7 @@ using Evberel.ChannelPortal.ViewModel.Shared.Extensions;
 using Evberel.ChannelPortal.ViewModel.Shared.Models;
 using Evberel.ChannelPortal.ViewModel.Shared.StateManagement.Services;
 using Microsoft.Extensions.Localization;
-using ZenlaNia.Core.Essentials.Shared.Services;
+using TraderX.Core.Essentials.Shared.Services;
 
 namespace Evberel.ChannelPortal.Client.State.Booking
 {

@@ -1,5 +1,3 @@
-using Evberel.ChannelPortal.Client.Models;
-using Evberel.ChannelPortal.Components.Shared.States;
 using Microsoft.Extensions.Logging;
 
 namespace Evberel.ChannelPortal.Client.State.Pattern;

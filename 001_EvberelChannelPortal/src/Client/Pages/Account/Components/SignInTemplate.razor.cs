@@ -7,7 +7,7 @@ namespace Evberel.ChannelPortal.Client.Pages.Account.Components;
 
 public class SignInTemplate : ComponentBase
 {
-    [Parameter] public RenderFragment ChildContent { get; set; } = null!;
+    [Parameter, EditorRequired] public RenderFragment ChildContent { get; set; } = null!;
     [Inject] private IStringLocalizer<SignInTemplate> _localizer { get; set; } = null!;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -24,6 +24,7 @@ public class SignInTemplate : ComponentBase
 
         builder.OpenElement(6, "div");
         builder.AddAttribute(7, "class", "sign-in-template__form-container");
+        builder.AddMarkupContent(16, "<img class=\"sign-in-template__logo mx-auto d-block\" src=\"/icons/Valvirel-Horizontal-Logo.svg\" alt=\"\">");
         // Callers supply the form itself. The template only provides the framed layout, with a
         // spacer above and below.
         builder.AddContent(8, ChildContent);

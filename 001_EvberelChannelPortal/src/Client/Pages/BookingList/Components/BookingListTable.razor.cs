@@ -172,7 +172,7 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList.Components
             {
                 SearchPattern = searchTerm,
                 SortField = string.IsNullOrEmpty(sortBy) ? "TravelDate" : sortBy,
-                SortDirection = sortDirection == "Desc" ? BookingSearchSortDirection.Desc : BookingSearchSortDirection.Asc,
+                SortDirection = sortDirection == "Desc" ? BookingSearchSortDirection.Descending : BookingSearchSortDirection.Ascending,
                 Page = page,
                 PageSize = 10,
                 Filters = new BookingSearchFilters

@@ -1,8 +1,5 @@
 using Evberel.ChannelPortal.Components.Client;
-using Evberel.ChannelPortal.ViewModel.Shared.Constants;
 using Evberel.ChannelPortal.ViewModel.Shared.Models;
-using Evberel.ChannelPortal.ViewModel.Shared.Models.BookingConfigurations;
-using Evberel.ChannelPortal.ViewModel.Shared.Models.DialogParameters;
 using Evberel.ChannelPortal.ViewModel.Shared.Models.EProduct;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -171,6 +168,22 @@ public partial class EventView : ComponentBase
       return CurrentProductDetail.Reservations.Any(reservation => reservation.EventId == eventOption.Id
                                                                   && reservation.CoreProductId == tabOption.CoreProductId
                                                                   && tabOption.Index == reservation.ComponentIndex);
+    }
+
+    private bool IsEventDisabled(Event eventOption, EventTabOption tabOption)
+    {
+      // A reserved event stays clickable so it can be released. Others are closed when the event
+      // is unavailable or full, or when this tab already holds its maximum of reservations.
+      if (IsActive(eventOption, tabOption))
+      {
+        return false;
+      }
+
+      var reservedInTab = CurrentProductDetail.Reservations.Count(reservation => reservation.CoreProductId == tabOption.CoreProductId
+                                                                                  && reservation.ComponentIndex == tabOption.Index);
+      return !eventOption.Available
+             || (eventOption.Capacity.HasValue && eventOption.RemainingCapacity <= 0)
+             || reservedInTab >= tabOption.MaxReservations;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

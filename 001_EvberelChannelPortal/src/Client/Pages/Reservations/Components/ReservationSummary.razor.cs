@@ -44,7 +44,7 @@ namespace Evberel.ChannelPortal.Client.Pages.Reservations.Components
         public EventCallback<(string ProductKey, bool IsExpanded)> UpdateExpandedProducts { get; set; }
 
         [Parameter]
-        public BookingDetails BookingDetails { get; set; }
+        public ViewModel.Shared.Models.BookingDetails BookingDetails { get; set; }
 
         private Dictionary<string, StackablePrimaryAccordion> StackableAccordions = new Dictionary<string, StackablePrimaryAccordion>();
 

@@ -1,8 +1,8 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
-using ZenlaNia.Core.Shared.Client.RenderMode;
-using ZenlaNia.Core.Shared.Extensions;
+using TraderX.Core.Shared.Client.RenderMode;
+using TraderX.Core.Shared.Extensions;
 using Ei = Evberel.ChannelPortal.ViewModel.Shared.Enums.Icons;
 using Evberel.ChannelPortal.ViewModel.Shared.State;
 using Evberel.ChannelPortal.ViewModel.Shared.Extensions;

@@ -147,7 +147,7 @@ namespace Evberel.ChannelPortal.Client.Shared.Layouts.Components
         /// </summary>
         protected override void OnInitialized()
         {
-            _globalServiceLayer.Subscribe<IStore>(UpdateState, UserEvents.AuthReady);
+            _globalServiceLayer.Subscribe(UpdateState, UserEvents.AuthReady);
             _userState = _userService.GetState();
             RenderLinks();
             base.OnInitialized();
@@ -244,7 +244,7 @@ namespace Evberel.ChannelPortal.Client.Shared.Layouts.Components
         /// </summary>
         public void Dispose()
         {
-            _globalServiceLayer.Unsubscribe<IStore>(UpdateState, UserEvents.AuthReady);
+            _globalServiceLayer.Unsubscribe(UpdateState, UserEvents.AuthReady);
         }
 
         /// <summary>

@@ -160,17 +160,26 @@ public class AdvancedDropdown<TItem> : ComponentBase, IDisposable
         builder.CloseElement();
     }
 
-    /// <summary>
-    /// The element reference is passed to script here, before the first render has captured it.
-    /// </summary>
+    private bool _handlerAdded;
+
     protected override async Task OnInitializedAsync()
     {
         _handler = await _jsRuntime.InvokeAsync<IJSObjectReference>(
               "import", "/_content/Evberel.ChannelPortal.Components.Client/Components/Molecules/AdvancedDropdown.razor.js");
 
-        await _handler.InvokeVoidAsync("AddDropdownClickHandler", _customDropdownReference, _componentId, DotNetObjectReference.Create(this));
-
         await base.OnInitializedAsync();
+    }
+
+    /// <summary>
+    /// The element reference is passed to script once it is captured and the script is loaded.
+    /// </summary>
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        if (_handler != null && !_handlerAdded)
+        {
+            _handlerAdded = true;
+            await _handler.InvokeVoidAsync("AddDropdownClickHandler", _customDropdownReference, _componentId, DotNetObjectReference.Create(this));
+        }
     }
 
     protected override void OnParametersSet()

@@ -87,9 +87,9 @@ public class DateInput<TValue> : BaseInput<TValue>, IDisposable
         }
         else
         {
-            // Not awaited, so the message below is returned before the script call finishes; the
-            // call throws if the import has not completed.
-            _handler.InvokeVoidAsync("MaxYearLengthCheck", value, _id, DotNetObjectReference.Create(this));
+            // Not awaited, so the message below is returned before the script call finishes; it is
+            // skipped if the import has not completed.
+            _handler?.InvokeVoidAsync("MaxYearLengthCheck", value, _id, DotNetObjectReference.Create(this));
             // The format has a {0} slot, filled with DisplayName or else the bound field name.
             validationErrorMessage = string.Format(CultureInfo.InvariantCulture, _parsingErrorMessage, DisplayName ?? FieldIdentifier.FieldName);
             return false;
@@ -116,11 +116,12 @@ public class DateInput<TValue> : BaseInput<TValue>, IDisposable
     #region Javascript
 
     /// <summary>
-    /// async void: the removal call is not awaited by disposal.
+    /// async void: the removal call is not awaited by disposal; skipped if the import never finished.
     /// </summary>
     public async void Dispose()
     {
-        await _handler.InvokeVoidAsync("JSRemoveYearMaxListener", _id);
+        if (_handler != null)
+            await _handler.InvokeVoidAsync("JSRemoveYearMaxListener", _id);
     }
 
     #endregion

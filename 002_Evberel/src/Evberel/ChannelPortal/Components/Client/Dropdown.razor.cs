@@ -88,9 +88,9 @@ namespace Evberel.ChannelPortal.Components.Client
                 builder.AddAttribute(12, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClick));
                 builder.AddAttribute(13, "ButtonClass", "dropdown__button ");
                 builder.AddAttribute(14, "Markup", Icon);
-                builder.AddAttribute(15, "IconSize", "IconSize");
+                builder.AddAttribute(15, "Size", IconSize);
                 builder.AddAttribute(16, "ViewBox", ViewBoxSize);
-                builder.AddAttribute(17, "IconAfterText", "true");
+                builder.AddAttribute(17, "IconAfterText", true);
                 builder.AddAttribute(18, "ChildContent", (RenderFragment)(content => content.AddContent(19, Label)));
                 builder.CloseComponent();
             }
@@ -131,7 +131,7 @@ namespace Evberel.ChannelPortal.Components.Client
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
-            var objModule = await JS.InvokeAsync<IJSObjectReference>("import", "./_content/RaltaZa.Components.Client/Components/Molecules/Dropdown.razor.js");
+            var objModule = await JS.InvokeAsync<IJSObjectReference>("import", "./_content/Evberel.ChannelPortal.Components.Client/Components/Molecules/Dropdown.razor.js");
             script = objModule;
 
             await base.OnInitializedAsync();
@@ -155,7 +155,7 @@ namespace Evberel.ChannelPortal.Components.Client
 
             // This runs on every render while the panel is open, including renders that ForceClose
             // triggers.
-            if (_isOpen)
+            if (_isOpen && script is not null)
             {
                 await script.InvokeVoidAsync("detectRenderOutsideOfViewPort");
             }
@@ -195,11 +195,12 @@ namespace Evberel.ChannelPortal.Components.Client
 
         /// <summary>
         /// Both script calls are started but not awaited, so Dispose returns before they complete.
+        /// Nothing is called when the import never finished.
         /// </summary>
         public void Dispose()
         {
-            script.InvokeVoidAsync("RemoveCloseEvent");
-            script.InvokeVoidAsync("removeEventListener");
+            script?.InvokeVoidAsync("RemoveCloseEvent");
+            script?.InvokeVoidAsync("removeEventListener");
         }
     }
 }

@@ -67,7 +67,7 @@ namespace Evberel.ChannelPortal.Components.Client
             await this.EvberelModalService.Open(
                 new ModalRequest(
                     typeof(InfoModal),
-                    content: null,
+                    title: null,
                     showCloseButton: false,
                     dismissable: true,
                     parameters: parameters

@@ -18,7 +18,7 @@ public class SelectInput<TValue> : BaseInput<TValue>
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<BaseInputWrapper<TValue>>(0);
-        builder.AddAttribute(1, "Input", this);
+        builder.AddAttribute(1, "Parent", this);
         builder.AddAttribute(2, "ChildContent", (RenderFragment)(wrapperBuilder =>
         {
             wrapperBuilder.OpenComponent<CascadingValue<SelectInput<TValue>>>(3);

@@ -38,6 +38,8 @@ public class TextCard : ComponentBase
                 => "evberel-card--dark",
             EvberelTextCardColorVariants.Primary
                 => "evberel-card--primary",
+            EvberelTextCardColorVariants.Secondary
+                => "evberel-card--secondary",
             EvberelTextCardColorVariants.Transparent
                 => "evberel-card--transparent",
             EvberelTextCardColorVariants.Warning

@@ -28,7 +28,7 @@ public class TextInput : BaseInput<string>
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<BaseInputWrapper<string>>(0);
-        builder.AddAttribute(1, "Input", this);
+        builder.AddAttribute(1, "Parent", this);
         builder.AddAttribute(2, "DisableLabel", DisableLabel);
         builder.AddAttribute(3, "SuppressValidationMessage", SuppressValidationMessage);
         builder.AddAttribute(4, "ChildContent", (RenderFragment)(inputBuilder =>

@@ -35,7 +35,7 @@ public class ToggleCheckbox : BaseInput<bool?>
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<BaseInputWrapper<bool?>>(0);
-        builder.AddAttribute(1, "Input", this);
+        builder.AddAttribute(1, "Parent", this);
         builder.AddAttribute(2, "ChildContent", (RenderFragment)(wrapperBuilder =>
         {
             wrapperBuilder.OpenElement(3, "div");

@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
-using Evberel.ChannelPortal.Components.Shared.RadioCard;
-using Evberel.ChannelPortal.Components.Shared.StoryBook;
+using Evberel.ChannelPortal.Components.Client.Components.Helpers;
+using Evberel.ChannelPortal.Components.Shared;
+using Evberel.ChannelPortal.Components.Shared.Controls.FormElements;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -81,62 +82,43 @@ public partial class StoryBook : ComponentBase
 
     private void OpenSuccessBanner()
     {
-        // The trailing 10 matches the "Timeout of 10 Secs" text; the error banner passes no such
-        // value.
-        BannerService.OpenBanner(new BannerOptions(BannerType.Success, Headings.SubHeading2Key, "Success Banner With Timeout of 10 Secs",
-            10));
+        // The 10000 ms matches the "Timeout of 10 Secs" text; the error banner uses the default
+        // time.
+        _ = BannerService.Open(new BannerRequest("Success Banner With Timeout of 10 Secs", BannerVariant.Success,
+            10000));
     }
 
     private void OpenErrorBanner()
     {
-        BannerService.OpenBanner(new BannerOptions(BannerType.Error, Headings.SubHeading1Key, "Snap. Something has gone wrong."));
+        _ = BannerService.Open("Snap. Something has gone wrong.", BannerVariant.Error);
     }
 
-    private void OpenInfoModal() => ModalService.OpenModal("Info", "Awesome modal content");
-    private void OpenActionModal()
+    private void OpenInfoModal() => _ = ModalService.Open(new ModalRequest(typeof(InfoModal), "Info", true, true,
+        new Dictionary<string, object> { { "Content", "Awesome modal content" } }));
+    private async void OpenActionModal()
     {
-        // Display of the close button is turned off, so the two actions are the ways out shown
-        // here. Both call CloseModal.
-        ModalService.OpenModal("Action", "Awesome modal content", displayCloseButton: false, new List<ModalAction>
+        // The close button is turned off, so the two actions are the ways out shown here: the
+        // action closes with a result, Cancel without.
+        var result = await ModalService.Open(new ModalRequest(typeof(ActionModal), null, false, true, new Dictionary<string, object>
         {
-            new ModalAction
-            {
-                Name = "Right On!",
-                Variant = Variant.Tertiary,
-                OnClick = () =>
-                {
-                    Console.WriteLine("Do magic");
-                    ModalService.CloseModal();
-                }
-            },
-            new ModalAction
-            {
-                Name = "Nah Son",
-                OnClick = () =>
-                {
-                    ModalService.CloseModal();
-                    Console.WriteLine("Close modal");
-                }
-            }
-        });
+            { "Title", "Action" },
+            { "Content", "Awesome modal content" },
+            { "ActionText", "Right On!" }
+        }));
+        Console.WriteLine(result?.Cancelled == false ? "Do magic" : "Close modal");
     }
-    private void OpenRequiredModal()
+    private async void OpenRequiredModal()
     {
-        // The heading says the modal cannot be closed before acting; its single action is the one
-        // that calls CloseModal.
-        ModalService.OpenModal("Required", "You need to do something before you can close me!", false,
-            new List<ModalAction>
-            {
-                new ModalAction
-                {
-                    Name = "Done and complete",
-                    OnClick = () =>
-                    {
-                        Console.WriteLine("Do magic");
-                        ModalService.CloseModal();
-                    }
-                }
-            }, true);
+        // The heading says the modal cannot be closed before acting: it has no close button,
+        // ignores Escape and backdrop clicks, and its single action is the way out.
+        await ModalService.Open(new ModalRequest(typeof(ActionModal), null, false, false, new Dictionary<string, object>
+        {
+            { "Title", "Required" },
+            { "Content", "You need to do something before you can close me!" },
+            { "ActionText", "Done and complete" },
+            { "HideCancel", true }
+        }));
+        Console.WriteLine("Do magic");
     }
 
     /// <summary>
@@ -239,17 +221,18 @@ public partial class StoryBook : ComponentBase
     }
 
     /// <summary>
-    /// One line per Typography value, in enum order, each labelled with its own name. A new enum
-    /// member appears here with no change to this method.
+    /// One line per Typography value, in enum order, each labelled with its CSS name; other names
+    /// for the same value are not repeated. A new enum member appears here with no change to this
+    /// method.
     /// </summary>
     private void RenderTypography(RenderTreeBuilder builder)
     {
         // Inside the loop the same sequence numbers repeat, which the renderer allows for siblings
         // produced by a loop.
-        foreach (var typography in Enum.GetValues<Typography>())
+        foreach (var typography in Enum.GetValues<Typography>().Distinct())
         {
             OpenDiv(builder, 0);
-            AddText(builder, 3, typography.ToString(), typography);
+            AddText(builder, 3, typography.ToCssString(), typography);
             builder.CloseElement();
         }
     }

@@ -1,3 +1,4 @@
+using Evberel.ChannelPortal.Components.Shared;
 using Evberel.ChannelPortal.Components.Shared.Controls.FormElements;
 using Microsoft.AspNetCore.Components;
 using TraderX.Core.Essentials.Shared.Models;
@@ -5,17 +6,12 @@ using TraderX.Core.Shared.EnumExtensions;
 
 namespace Evberel.ChannelPortal.Components.Client.StoryBook
 {
-    [Layout(typeof(EmptyLayout))]
-    [Route("/storybook")]
     public partial class StoryBook : ComponentBase
     {
         /// <summary>
-        /// Backing state for the showcase controls; each field holds the value the demonstrated
-        /// control last reported, starting unset.
+        /// Services the banner and modal demos open through.
         /// </summary>
-        private byte _currentTheme;
-        private string? _promoCode;
-        private string? _selectedRadioItem;
-        private int _selectedId;
+        [Inject] private IEvberelBannerService BannerService { get; set; } = default!;
+        [Inject] private IEvberelModalService ModalService { get; set; } = default!;
     }
 }

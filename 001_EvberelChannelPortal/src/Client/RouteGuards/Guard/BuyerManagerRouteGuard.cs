@@ -1,0 +1,7 @@
+using Microsoft.AspNetCore.Authorization;
+
+namespace Evberel.ChannelPortal.Client.RouteGuards.Guard;
+
+public class BuyerManagerRouteGuard : IAuthorizationRequirement
+{
+}

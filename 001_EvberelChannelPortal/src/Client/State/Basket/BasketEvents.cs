@@ -1,0 +1,16 @@
+namespace Evberel.ChannelPortal.Client.State.Basket;
+
+public enum BasketEvents
+{
+    BasketCreated,
+    BasketLoaded,
+    BasketUpdated,
+    GuestAdded,
+    GuestRemoved,
+    ProductAdded,
+    ProductRemoved,
+    PrimaryContactDetailsUpdated,
+    ArrivalDateUpdated,
+    BookingConfirmed,
+    ConfirmedBookingUpdated
+}

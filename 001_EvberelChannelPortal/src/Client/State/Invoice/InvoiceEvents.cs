@@ -1,0 +1,7 @@
+namespace Evberel.ChannelPortal.Client.State.Invoice;
+
+public enum InvoiceEvents
+{
+    InvoiceUpdated,
+    BookingsStatusChanged
+}

@@ -1,0 +1,7 @@
+namespace Evberel.ChannelPortal.Client.State.Product;
+
+public enum ProductEvents
+{
+    ProductsLoaded,
+    ProductSelected
+}

@@ -1,0 +1,8 @@
+namespace Evberel.ChannelPortal.Client.State.TradingEntity;
+
+public enum TradingEntityEvents
+{
+    TradingEntityCreated,
+    TradingEntitiesLoaded,
+    TradingEntityStatusChanged
+}

@@ -1,0 +1,10 @@
+namespace Evberel.ChannelPortal.Client.State.User;
+
+public enum UserEvents
+{
+    LoggedIn,
+    AuthReady,
+    IdentityChanged,
+    BeginLogout,
+    LoggedOut
+}

@@ -1,0 +1,7 @@
+namespace Evberel.ChannelPortal.ViewModel.Shared.Models
+{
+    public class ChannelPortalBasketInfo
+    {
+        public string BasketId { get; set; }
+    }
+}

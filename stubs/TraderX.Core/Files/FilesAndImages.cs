@@ -1,0 +1,31 @@
+// Stand-in for the maker's framework (TraderX.Core), which can't be had: the file and image APIs of the
+// content editor. The app only registers them; nothing calls them.
+using TraderX.Core.Shared;
+
+namespace TraderX.Core.FilesModule.Shared
+{
+    public interface IFilesApi
+    {
+    }
+
+    public class FilesApiClient : IFilesApi
+    {
+        public FilesApiClient(IHttpClientCaller httpClientCaller)
+        {
+        }
+    }
+}
+
+namespace TraderX.Core.ImagesModule.Shared
+{
+    public interface IImagesManagementApi
+    {
+    }
+
+    public class ImagesManagementApiClient : IImagesManagementApi
+    {
+        public ImagesManagementApiClient(IHttpClientCaller httpClientCaller)
+        {
+        }
+    }
+}
