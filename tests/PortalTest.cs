@@ -47,6 +47,10 @@ using TraderX.Core.Shared;
 using TraderX.Core.Shared.Client.StateManagement;
 using TraderX.Core.UserAuthenticationModule.Shared;
 
+// The client's GlobalServiceLayer keeps its subscriptions in a static table, so apps of tests running at once would
+// hear each other's sign-in and logout events: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Evberel.ChannelPortal.Tests;
 
 /// <summary>
@@ -207,6 +211,8 @@ public sealed class BrowserStorage : IJSInProcessRuntime
             case "localStorage.clear":
                 Items.Clear();
                 return default;
+            case "localStorage.hasOwnProperty":
+                return (TValue)(object)Items.ContainsKey((string)args[0]);
             case "localStorage.key":
                 return (TValue)(object)Items.Keys.ElementAtOrDefault(Convert.ToInt32(args[0]));
             case "eval":

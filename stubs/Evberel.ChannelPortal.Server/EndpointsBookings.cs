@@ -70,6 +70,7 @@ public static partial class Endpoints
         {
             var old = oldLines.FirstOrDefault(o => o.BasketLineReference != null && o.BasketLineReference == line.BasketLineReference);
             line.Reservations = old?.Reservations.Where(r => r.Index < line.Quantity).ToList() ?? new();
+            line.NewLine = false;
         }
         var kept = guests.SelectMany(g => g.ProductDetails).SelectMany(l => l.Reservations).ToHashSet();
         foreach (var gone in oldLines.SelectMany(l => l.Reservations).Where(r => !kept.Contains(r))) s.Release(gone);
@@ -109,8 +110,11 @@ public static partial class Endpoints
             ? Search(s.Bookings.Where(b => b.AgentTradingEntityId == s.Me.Entity.Id), r)
             : Fail<BookingSearchResult>("Only agents have agent bookings."));
 
+        // The next invoice run takes the entity's confirmed bookings not yet in a batch, in the statuses a confirmed booking
+        // moves through (those the bookings list shows by default, so the page opens on them).
         api.MapPost(agent + "SearchUpcomingInvoices", (BookingSearchRequest r) => s.Me.Entity.IsBuyer && s.Me.Can(P.CanViewUpcomingInvoices)
-            ? Search(s.Bookings.Where(b => b.AgentTradingEntityId == s.Me.Entity.Id && b.Status == BookingStatus.Confirmed && !s.Batches.Any(x => x.BookingIds.Contains(b.Id))), r)
+            ? Search(s.Bookings.Where(b => b.AgentTradingEntityId == s.Me.Entity.Id && b.Status is (BookingStatus.Confirmed or BookingStatus.Incomplete or BookingStatus.PendingPayment
+                or BookingStatus.OnTrip or BookingStatus.CollectDetails or BookingStatus.DataCaptured) && !s.Batches.Any(x => x.BookingIds.Contains(b.Id))), r)
             : Fail<BookingSearchResult>("You may not view upcoming invoices."));
 
         api.MapGet(agent + "BookingDetails", (string bookingId) => Find(s, bookingId) is { } b ? Ok(b) : Fail<BookingDetails>(NotFound));

@@ -39,7 +39,7 @@ public partial class Store
         EProductVariantResponse V(int id, string name, string ages, int core, decimal price, bool reserve, params EProductComponentResponse[] components) => new()
         {
             Id = id, Name = name, AgeRange = ages, AgeGroupIds = new(), CoreProductId = core, Price = price, MinPurchaseLimit = 1, MaxPurchaseLimit = 10,
-            DisplayOrder = id % 10, IsDefault = id % 10 == 1, RequiresReservation = reserve, HasActivities = reserve, ComponentProducts = components.ToList()
+            DisplayOrder = id % 10, IsDefault = id % 10 == 1, RequiresReservation = reserve, HasActivities = reserve && components.Length == 0, ComponentProducts = components.ToList()
         };
         EProductComponentResponse[] Parts() => new EProductComponentResponse[]
         {

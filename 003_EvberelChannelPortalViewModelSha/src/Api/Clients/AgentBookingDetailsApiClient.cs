@@ -100,5 +100,5 @@ public class AgentBookingDetailsApiClient : IAgentBookingDetailsApi
     /// <summary>
     /// POST to the Pricing route; the result holds one price entry per basket line.
     /// </summary>
-    public async Task<Response<IEnumerable<BasketLinePriceResponse>>> GetBasketPricing(BookingDetails booking) => await _httpClientCaller.SendAsync<Response<IEnumerable<BasketLinePriceResponse>>>(HttpMethod.Post, $"/api/ViewModel/AgentBookingDetails/Pricing");
+    public async Task<Response<IEnumerable<BasketLinePriceResponse>>> GetBasketPricing(BookingDetails booking) => await _httpClientCaller.SendAsync<BookingDetails, Response<IEnumerable<BasketLinePriceResponse>>>(HttpMethod.Post, $"/api/ViewModel/AgentBookingDetails/Pricing", booking);
 }

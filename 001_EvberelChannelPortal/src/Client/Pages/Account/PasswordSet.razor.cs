@@ -238,7 +238,7 @@ public class PasswordSet : ComponentBase
 		{
 			// The banner is opened before navigating so the confirmation is shown once the user is
 			// back at sign-in.
-			await _bannerService.Open(_localizer["Password changed"], BannerVariant.Success);
+			_ = _bannerService.Open(_localizer["Password changed"], BannerVariant.Success);
 			_navigationManager.NavigateTo("/sign-in");
 		}
 	}

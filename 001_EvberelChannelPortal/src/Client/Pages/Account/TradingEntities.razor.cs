@@ -209,11 +209,12 @@ public class TradingEntities : ComponentBase, IDisposable
     /// <summary>
     /// This is async void because the subscription takes a void handler. Exceptions here are not
     /// observed by any caller, and the reload runs outside the activity monitor, so no loading
-    /// state is shown.
+    /// state is shown. It runs outside Blazor's own event dispatch, so the page is told to re-render.
     /// </summary>
     private async void ReloadTradingEntities(IStore store)
     {
         await GetTradingEntities();
+        await InvokeAsync(StateHasChanged);
     }
 
     private async Task GetTradingEntities()

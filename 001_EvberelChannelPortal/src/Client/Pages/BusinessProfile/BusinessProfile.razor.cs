@@ -128,10 +128,10 @@ namespace Evberel.ChannelPortal.Client.Pages.BusinessProfile
             builder.AddAttribute(34, "ChildContent", (RenderFragment)(textBuilder => textBuilder.AddContent(35, _localizer["Profile Details"].Value)));
             builder.CloseComponent();
 
-            // _tradingEntityInfo is dereferenced without a null check here. This content is built
-            // inside ChannelPortalActivityStatusView's Loaded fragment, which renders after the
-            // monitored load.
-            if (_tradingEntityInfo.IsTradingEntityDisabled)
+            // This content is built inside ChannelPortalActivityStatusView's Loaded fragment, which
+            // renders after the monitored load; _tradingEntityInfo is still null there when the
+            // access check or the lookup failed and the page is on its way to /not-found.
+            if (_tradingEntityInfo?.IsTradingEntityDisabled == true)
             {
                 builder.OpenComponent<Chip>(36);
                 builder.AddAttribute(37, "Icon", DisabledIconMarkup);
@@ -360,9 +360,7 @@ namespace Evberel.ChannelPortal.Client.Pages.BusinessProfile
             _updateRequest.TradingEntityId = TradingEntityId;
             var updatedInfo = await _tradingEntityService.UpdateTradingEntity(_updateRequest, async errors => 
             {
-                // The errors object is wrapped in a one-element array, so string.Join formats it
-                // with its own ToString rather than joining its items.
-                await _bannerService.Open(_localizer["Error updating trading entity details. {0}", string.Join(". ", new object[] { errors })].Value, BannerVariant.Error);
+                await _bannerService.Open(_localizer["Error updating trading entity details. {0}", string.Join(". ", errors.Errors)].Value, BannerVariant.Error);
             });
 
             if (updatedInfo is not null)
@@ -375,6 +373,8 @@ namespace Evberel.ChannelPortal.Client.Pages.BusinessProfile
                 // CancelEdit resets the request from the values just copied in, so the form shows
                 // what the server saved.
                 CancelEdit();
+                // The banner's task ends only when the banner closes, so the page leaves edit mode now.
+                StateHasChanged();
                 await _bannerService.Open(_localizer["Trading entity details successfully updated."].Value, BannerVariant.Success);
             }
         }

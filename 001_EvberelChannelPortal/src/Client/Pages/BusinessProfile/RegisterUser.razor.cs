@@ -192,13 +192,13 @@ public class RegisterUser : ComponentBase
         // unless this call does it.
         if(_editContext.Validate() is true)
         {
-            // The service result replaces the request object, so after a run the form fields bind
-            // to whatever RegisterUser returns, while the EditContext still points at the object
-            // created in OnInitializedAsync. Navigation on success happens inside the callback,
-            // before this assignment completes.
+            // The service result (the back end's answer) replaces the request object, while the
+            // EditContext still points at the object created in OnInitializedAsync. A refused
+            // request gives null, and the typed values are kept. Navigation on success happens
+            // inside the callback, before this assignment completes.
             _createRequest = await _activityMonitor.RunTask(_userService.RegisterUser(_createRequest, async _ =>
                 await NavigateToBusinessProfile()
-            ));
+            )) ?? _createRequest;
         }
     }
 

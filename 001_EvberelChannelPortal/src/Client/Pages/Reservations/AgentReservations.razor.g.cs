@@ -387,7 +387,7 @@ using global::TraderX.Core.Shared.Client.StateManagement.States;
                 .Distinct()
                 .ToDictionary(key => key, _ => true);
 
-            var products = await GetManyProductsByIds(_currentGuest.ProductDetails.Where(p => p.RequiresReservations).Select(s => s.EProductId));
+            var products = await GetManyProductsByIds(_bookingDetails.GuestBookingDetails.SelectMany(g => g.ProductDetails).Where(p => p.RequiresReservations).Select(s => s.EProductId).Distinct());
             _products = products.ToList();
 
             if (_selectedGuestReference is null)
@@ -400,7 +400,7 @@ using global::TraderX.Core.Shared.Client.StateManagement.States;
             {
                 var productDetail = _bookingDetails.GuestBookingDetails
                     .FirstOrDefault(guest => guest.Reference == _selectedGuestReference)?.ProductDetails
-                    ?.FirstOrDefault(detail => detail.CoreProductId == _selectedCoreProductId);
+                    ?.FirstOrDefault(detail => _selectedCoreProductId is null ? detail.RequiresReservations : detail.CoreProductId == _selectedCoreProductId);
 
                 if (productDetail is not null)
                 {

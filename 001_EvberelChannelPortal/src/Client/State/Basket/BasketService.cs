@@ -157,6 +157,7 @@ namespace Evberel.ChannelPortal.Client.State.Basket
                             AgeRange = product.AgeRange,
                             BasketLineReference = Guid.NewGuid().ToString(),
                             Confirmed = false,
+                            NewLine = true,
                             RequiresReservations = product.RequiresReservations
                         });
                         
@@ -408,6 +409,7 @@ namespace Evberel.ChannelPortal.Client.State.Basket
                         {
                             priceSummary.Add(new BookingProductPriceChangeSummary
                             {
+                                VariantId = matchingProductDetail.VariantId,
                                 ProductName = matchingProductDetail.ProductFullName,
                                 PastPrice = previousPrice,
                                 CurrentPrice = basketLinePrice.UnitPrice.Value

@@ -163,11 +163,9 @@ public class UserService : ServiceBase<UserState>, IDisposable
     }
     public async Task<TradingEntityUserCreateRequest> RegisterUser(TradingEntityUserCreateRequest request, Func<TradingEntityUserCreateRequest, Task> onSuccess)
     {
-        await RunAsync(async () => {
-            await _responseHandler.HandleApiCall(_userClient.RegisterUser(request), null, null, onSuccess);
+        return await RunAsync(async () => {
+            return await _responseHandler.HandleApiCall(_userClient.RegisterUser(request), null, null, onSuccess);
         });
-        // Always returns null; callers get the result through onSuccess.
-        return null;
     }
     
     public async void BeginLogout(IStore store)
@@ -198,7 +196,7 @@ public class UserService : ServiceBase<UserState>, IDisposable
     {
         AuthenticationResult result = await _authenticationClient.Auth();
         // The display name and user id are set even when the user details call returns null.
-        _state = _state with { DisplayName = result.DisplayName, UserId = result.UserId };
+        _state = _state with { DisplayName = result?.DisplayName, UserId = result?.UserId };
         UserDetails? user = await _responseHandler.HandleApiCall<UserDetails>(_userClient.GetUserDetails(), null);
 
         if (user is not null)

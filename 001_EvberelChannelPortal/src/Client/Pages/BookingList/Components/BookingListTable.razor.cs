@@ -41,9 +41,14 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList.Components
         private const string _travelDateFromFilterKey = "travelDateFrom";
         private const string _travelDateToFilterKey = "travelDateTo";
         private const string _referenceNumberFilterKey = "reference";
+        // Dates go into the address in one form whatever the browser's culture, so TryParse reads
+        // them back.
+        private const string _dateFormat = "yyyy-MM-dd";
+        private string _path;
 
         protected override async Task OnInitializedAsync()
         {
+            _path = new Uri(_navigationManager.Uri).AbsolutePath;
             _navigationManager.LocationChanged += HandleLocationChanged;
             _channelPortalBookingConfig = (await _bootstrapService.BootstrapInfoWrapper.LazyGet()).ChannelPortalBookingConfiguration;
             // The initial search reads filters from the current URL. Later URL changes go through
@@ -94,6 +99,10 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList.Components
         /// </summary>
         private async void HandleLocationChanged(object sender, LocationChangedEventArgs args)
         {
+            // Following a link out of the list raises this before the list is disposed; searching
+            // then would write the list's default filters into the next page's address.
+            if (new Uri(args.Location).AbsolutePath != _path)
+                return;
             await _activityMonitor.RunTask(HandleSearch());
             StateHasChanged(); // Re-render the component in case the URL affects the view.
         }
@@ -131,7 +140,7 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList.Components
 
                 // The default range starts at today's midnight with no end date, so by default
                 // only trips from today onward are listed.
-                filters.Add(_travelDateFromFilterKey, DateTime.Now.Date.ToString());
+                filters.Add(_travelDateFromFilterKey, DateTime.Now.Date.ToString(_dateFormat));
                 // Statuses are joined with "+" here and split on "+" when decoded, so both sides
                 // must use the same separator.
                 filters.Add(_bookingStatusFilterKey, string.Join("+", bookingStatuses));
@@ -193,8 +202,8 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList.Components
             var filters = new Dictionary<string, string>();
             // Null or empty values are removed from the URL by ApplySearchFilters, so clearing a
             // date in the form also clears it from the address.
-            filters.Add(_travelDateFromFilterKey, _appliedTravelDateFromFilter?.ToString());
-            filters.Add(_travelDateToFilterKey, _appliedTravelDateToFilter?.ToString());
+            filters.Add(_travelDateFromFilterKey, _appliedTravelDateFromFilter?.ToString(_dateFormat));
+            filters.Add(_travelDateToFilterKey, _appliedTravelDateToFilter?.ToString(_dateFormat));
             filters.Add(_bookingStatusFilterKey, string.Join("+", _appliedBookingStatusFilters));
 
             var searchParams = SearchExtensions.GetSearchParametersFromUrl(_navigationManager);

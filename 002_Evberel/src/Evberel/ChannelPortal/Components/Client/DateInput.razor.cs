@@ -96,6 +96,18 @@ public class DateInput<TValue> : BaseInput<TValue>, IDisposable
         }
     }
 
+    /// <summary>
+    /// The browser's date input accepts only the fixed form of its type (yyyy-MM-dd for a date).
+    /// </summary>
+    protected override string FormatValueAsString(TValue? value) => value switch
+    {
+        DateTime dateTime => dateTime.ToString(_format, CultureInfo.InvariantCulture),
+        DateTimeOffset dateTimeOffset => dateTimeOffset.ToString(_format, CultureInfo.InvariantCulture),
+        DateOnly dateOnly => dateOnly.ToString(_format, CultureInfo.InvariantCulture),
+        TimeOnly timeOnly => timeOnly.ToString(_format, CultureInfo.InvariantCulture),
+        _ => string.Empty
+    };
+
     /// <inheritdoc />
     protected override void OnParametersSet()
     {

@@ -75,8 +75,10 @@ public class EvberelBannerProvider : ComponentBase, IDisposable
         if (request.Request.Timeout > 0)
         {
             await Task.Delay(request.Request.Timeout);
-            // If the banner was already closed, _source is null and this call does nothing.
-            CloseBanner();
+            // If the banner was already closed, _source is null and this call does nothing; a
+            // banner that has replaced this one keeps its own time.
+            if (_source == request.Source)
+                CloseBanner();
         }
     }
 

@@ -1,0 +1,209 @@
+using System.Diagnostics;
+using AngleSharp.Dom;
+using Evberel.ChannelPortal.Client;
+using Evberel.ChannelPortal.Client.State.Booking;
+using Evberel.ChannelPortal.Components.Client;
+using Evberel.ChannelPortal.Components.Shared;
+using Evberel.ChannelPortal.ViewModel.Shared.Models;
+using Microsoft.AspNetCore.Components.Web;
+
+namespace Evberel.ChannelPortal.Tests;
+
+/// <summary>
+/// Jobs J39-J44: upcoming invoices, the home page, the corporate pages, not found, the storybook and the layout; and the
+/// modal and banner services of the component library as App renders their providers.
+/// </summary>
+public class PagesTests : PortalTest
+{
+    private const string BookingManager = "bea@acme.test";
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    private static IElement Button(IRenderedComponent<App> page, string selector, string text) =>
+        page.FindAll(selector).First(b => b.TextContent.Trim() == text);
+
+    [Fact]
+    public async Task J39_UpcomingInvoicesListTheNextRunsBookingsUnderItsDate()
+    {
+        await SignInAs(Agent);
+        var page = Open("/invoices");
+
+        page.WaitForAssertion(() =>
+        {
+            Assert.Contains("Next invoice run: ", page.Find(".account-page-title").TextContent);
+            Assert.Contains("ACME-112", page.Find("table").TextContent);
+        }, Wait);
+    }
+
+    [Fact]
+    public async Task UpcomingInvoicesHoldOnlyTheCallersConfirmedBookingsNotYetInABatch()
+    {
+        await SignInAs(Agent);
+        var result = await Api<BookingService>().SearchAgentUpcomingInvoices(new BookingSearchRequest { Page = 1, PageSize = 50 });
+        var references = result.Content.Select(b => b.AgentReferenceNumber).ToList();
+
+        Assert.Contains("ACME-103", references);     // Confirmed
+        Assert.Contains("ACME-114", references);     // Pending Payment
+        Assert.DoesNotContain("ACME-101", references); // Draft
+        Assert.DoesNotContain("ACME-108", references); // already in batch INV-0001
+        Assert.DoesNotContain("GLB-201", references);  // another agent's
+    }
+
+    [Fact]
+    public async Task UpcomingInvoicesAreRefusedToAnAgentWithoutTheInvoiceRole()
+    {
+        await SignInAs(BookingManager);
+        Assert.Null(await Api<BookingService>().SearchAgentUpcomingInvoices(new BookingSearchRequest { Page = 1, PageSize = 10 }));
+
+        var page = Open("/invoices");
+        page.WaitForAssertion(() => Assert.Contains("/sign-in?redirectUrl=%2Finvoices", Navigation.Uri), Wait);
+    }
+
+    [Fact]
+    public void J40_TheHomePageRendersTheServersLayoutAndItsFaqOpens()
+    {
+        var page = Open("/");
+        page.WaitForAssertion(() =>
+        {
+            Assert.Equal("Welcome", page.Find("h2").TextContent);                      // HTML block
+            Assert.Equal("Getting started", page.Find("h3").TextContent);              // Markdown block
+            Assert.Equal(4, page.FindAll("img[src^='data:image/svg']").Count);         // two banners, the image, the partner logo
+            Assert.NotNull(page.Find("a[href='/corporate/about-us']"));               // footer link
+        }, Wait);
+
+        page.FindAll(".accordion__header")[0].Click();
+        page.WaitForAssertion(() => Assert.Contains("held for", page.Find(".animated-expander--open").TextContent), Wait);
+    }
+
+    [Fact]
+    public void J41_CorporatePagesShowTheirHeadingAndTitleAndTheirScopesMetadataInTheHead()
+    {
+        var head = Render<HeadOutlet>();
+        var page = Open("/corporate/about-us");
+        var pages = new (string Path, string Scope, string Title, string Heading)[]
+        {
+            ("/corporate/about-us", "AboutUs", "About Us", "About Us"),
+            ("/corporate/contact-us", "ContactUs", "Contact Us", "Contact Us"),
+            ("/corporate/cookies", "Cookies", "Cookies", "Cookies Policy"),
+            ("/corporate/help", "Help", "Help", "Help & FAQ"),
+            ("/corporate/privacy", "Privacy", "Privacy", "Privacy Policy"),
+            ("/corporate/terms", "Terms", "Terms & Conditions", "Terms & Conditions")
+        };
+        foreach (var corporate in pages)
+        {
+            Navigation.NavigateTo(corporate.Path);
+            page.WaitForAssertion(() => Assert.Equal(corporate.Heading, page.Find("h1").TextContent), Wait);
+            // The head is another root component: it is watched for its own renders.
+            head.WaitForAssertion(() =>
+            {
+                Assert.Equal($"{corporate.Title} - Channel Portal", head.Find("title").TextContent);
+                Assert.Equal($"Channel Portal - {corporate.Scope}", head.Find("meta[property='og:title']").GetAttribute("content"));
+            }, Wait);
+        }
+    }
+
+    [Fact]
+    public void J42_NotFoundAndUnknownAddressesOfferTheWayHome()
+    {
+        var page = Open("/not-found");
+        page.WaitForAssertion(() =>
+        {
+            Assert.Contains("Page Not Found", page.Markup);
+            Assert.Equal("Home", page.Find("a[href='/']").TextContent);
+        }, Wait);
+
+        Navigation.NavigateTo("/no/such/place");
+        page.WaitForAssertion(() =>
+        {
+            Assert.Contains("Sorry, there's nothing at this address.", page.Markup);
+            Assert.Equal("Go Home", page.Find("a[href='/']").TextContent);
+        }, Wait);
+    }
+
+    [Fact]
+    public void J43_TheStorybooksModalsAndBannersOpenAndClose()
+    {
+        var page = Open("/storybook");
+        page.WaitForAssertion(() => Assert.Contains("Story Book", page.Markup), Wait);
+
+        Button(page, "button", "Open Action Modal").Click();
+        page.WaitForAssertion(() => Assert.Contains("Awesome modal content", page.Find("[data-context=evberel-modal-provider]").TextContent), Wait);
+        Button(page, "[data-context=evberel-modal-provider] button", "Right On!").Click();
+        page.WaitForAssertion(() => Assert.Empty(page.Find("[data-context=evberel-modal-provider]").Children), Wait);
+
+        Button(page, "button", "Open Error Banner").Click();
+        page.WaitForAssertion(() => Assert.Contains("Snap.", page.Find("[data-context=evberel-banner-provider]").TextContent), Wait);
+        page.Find(".banner").Click();
+        page.WaitForAssertion(() => Assert.Empty(page.Find("[data-context=evberel-banner-provider]").Children), Wait);
+    }
+
+    [Theory]
+    [InlineData(Agent, "Bookings|Upcoming Invoices|Business Profile")]
+    [InlineData(BookingManager, "Bookings|Business Profile")]
+    [InlineData(Seller, "Sales Bookings|Invoice Batches|Manage Agents|Business Profile")]
+    public async Task TheSidebarShowsOnlyTheMenusTheUserMayUse(string user, string menus)
+    {
+        await SignInAs(user);
+        var page = Open("/account/settings");
+
+        page.WaitForAssertion(() => Assert.Equal(menus, string.Join("|", page.FindAll(".sidebar a").Select(a => a.TextContent.Trim()))), Wait);
+    }
+
+    [Fact]
+    public async Task J44_TheLayoutShowsTheUserBreadcrumbsActionsAndFooterAndItsButtonsLeadOn()
+    {
+        await SignInAs(Agent);
+        var page = Open("/agent/bookings");
+        page.WaitForAssertion(() =>
+        {
+            Assert.Contains("Alex Agent", page.Find(".header").TextContent);
+            Assert.Equal("Bookings", page.Find(".navigation-actions .breadcrumb").TextContent);
+            Assert.Contains("New Booking", page.Find(".navigation-actions").TextContent);
+            Assert.Contains("Terms and Conditions", page.Find("footer").TextContent);
+            Assert.NotEmpty(page.FindAll("table a"));
+        }, Wait);
+
+        Navigation.NavigateTo(page.FindAll("table a")[0].GetAttribute("href"));
+        page.WaitForAssertion(() => Assert.Equal("Bookings", page.Find(".navigation-actions .breadcrumb a").TextContent), Wait);
+
+        page.FindAll(".header .icon-button")[0].Click();
+        page.WaitForAssertion(() => Assert.EndsWith("/account/settings", Navigation.Uri), Wait);
+        page.FindAll(".header .icon-button")[1].Click();
+        page.WaitForAssertion(() => Assert.EndsWith("/sign-in", Navigation.Uri), Wait);
+    }
+
+    [Fact]
+    public async Task AModalOpenedThroughTheServiceClosesWithItsResult()
+    {
+        var page = Open("/corporate/help");
+        page.WaitForAssertion(() => Assert.NotNull(page.Find("h1")), Wait);
+
+        Task<ModalResult> opened = null;
+        await page.InvokeAsync(() => { opened = Api<IEvberelModalService>().Open(new ModalRequest(typeof(ActionModal), null, false, true,
+            new Dictionary<string, object> { { "Title", "Sure?" }, { "ActionText", "Yes" } })); });
+        page.WaitForAssertion(() => Button(page, "[data-context=evberel-modal-provider] button", "Yes").Click(), Wait);
+
+        Assert.Equal(new ModalResult(true, false), await opened.WaitAsync(Wait));
+        page.WaitForAssertion(() => Assert.Empty(page.Find("[data-context=evberel-modal-provider]").Children), Wait);
+    }
+
+    [Fact]
+    public async Task ABannerThroughTheServiceTimesOutAfterItsOwnTimeEvenWhenItReplacedAnother()
+    {
+        var page = Open("/corporate/help");
+        page.WaitForAssertion(() => Assert.NotNull(page.Find("h1")), Wait);
+        var banners = Api<IEvberelBannerService>();
+
+        var clock = Stopwatch.StartNew();
+        Task<BannerResult> second = null;
+        await page.InvokeAsync(() =>
+        {
+            _ = banners.Open(new BannerRequest("First", BannerVariant.Information, 200));
+            second = banners.Open(new BannerRequest("Second", BannerVariant.Success, 1500));
+        });
+        page.WaitForAssertion(() => Assert.Contains("Second", page.Find("[data-context=evberel-banner-provider]").TextContent), Wait);
+
+        await second.WaitAsync(Wait);
+        Assert.True(clock.ElapsedMilliseconds >= 1400, $"closed after {clock.ElapsedMilliseconds} ms");
+        page.WaitForAssertion(() => Assert.Empty(page.Find("[data-context=evberel-banner-provider]").Children), Wait);
+    }
+}
