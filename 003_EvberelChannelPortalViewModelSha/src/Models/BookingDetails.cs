@@ -45,10 +45,7 @@ namespace Evberel.ChannelPortal.ViewModel.Shared.Models
         /// </summary>
         public decimal GetBookingTotal()
         {
-            return GuestBookingDetails?
-                .Where(guest => guest.ProductDetails != null)
-                .SelectMany(guest => guest.ProductDetails)
-                .Sum(product => product.LineTotal) ?? 0m;
+            return GuestBookingDetails.SelectMany(guest => guest.ProductDetails).Sum(product => product.LineTotal);
         }
     }
 }

@@ -1,7 +1,5 @@
 // Stand-in for the maker's framework (TraderX.Core), which can't be had: the file and image APIs of the
 // content editor. The app only registers them; nothing calls them.
-using TraderX.Core.Shared;
-
 namespace TraderX.Core.FilesModule.Shared
 {
     public interface IFilesApi
@@ -10,9 +8,6 @@ namespace TraderX.Core.FilesModule.Shared
 
     public class FilesApiClient : IFilesApi
     {
-        public FilesApiClient(IHttpClientCaller httpClientCaller)
-        {
-        }
     }
 }
 
@@ -24,8 +19,5 @@ namespace TraderX.Core.ImagesModule.Shared
 
     public class ImagesManagementApiClient : IImagesManagementApi
     {
-        public ImagesManagementApiClient(IHttpClientCaller httpClientCaller)
-        {
-        }
     }
 }

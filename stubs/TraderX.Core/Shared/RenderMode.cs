@@ -4,7 +4,6 @@ namespace TraderX.Core.Shared.Client.RenderMode;
 
 public enum RenderMode
 {
-    Static,
     Interactive
 }
 

@@ -43,7 +43,7 @@ public class State<T> : IStateBinding
     /// </summary>
     public void Persist(bool persist)
     {
-        _persist = persist && _localStorage != null;
+        _persist = persist;
         if (_persist && _localStorage.ContainKey(_key))
         {
             _item = _localStorage.GetItem<T>(_key);

@@ -12,7 +12,7 @@ public abstract class StateContext
         // Property initialisers of the subclass have already run, so the State<T> instances exist.
         foreach (var property in GetType().GetProperties())
         {
-            if (property.GetIndexParameters().Length == 0 && property.CanRead && property.GetValue(this) is IStateBinding state)
+            if (property.GetValue(this) is IStateBinding state)
             {
                 state.Bind(localStorage, $"{GetType().Name}.{property.Name}");
             }

@@ -19,7 +19,7 @@ public class LazyStateWrapper<T>
 
     public async Task<T> LazyGet()
     {
-        var item = _state is null ? default : _state.GetItem();
+        var item = _state.GetItem();
         if (item is not null)
         {
             return item;
@@ -36,10 +36,7 @@ public class LazyStateWrapper<T>
             throw;
         }
 
-        if (_state is not null && _state.GetItem() is null)
-        {
-            _state.SetItem(item);
-        }
+        _state.SetItem(item);
 
         return item;
     }

@@ -34,9 +34,9 @@ public class ManageTradingEntityRolesModal : ComponentBase
     {
         _isAdmin = CurrentUserIsAdmin;
         _roles.Clear();
-        foreach (var role in AvailableRoles ?? new List<TradingEntityUserRole>())
+        foreach (var role in AvailableRoles)
         {
-            _roles[role.RoleId] = CurrentUserRoles?.Contains(role.RoleId) ?? false;
+            _roles[role.RoleId] = CurrentUserRoles.Contains(role.RoleId);
         }
     }
 
@@ -57,7 +57,7 @@ public class ManageTradingEntityRolesModal : ComponentBase
             formBuilder.AddAttribute(10, "ChildContent", (RenderFragment)(label => label.AddContent(11, _localizer["Admin"].Value)));
             formBuilder.CloseComponent();
 
-            foreach (var role in AvailableRoles ?? new List<TradingEntityUserRole>())
+            foreach (var role in AvailableRoles)
             {
                 var roleValue = _roles[role.RoleId];
                 formBuilder.OpenComponent<Checkbox>(12);

@@ -98,7 +98,6 @@ public enum IconPosition
 {
     Start,
     End,
-    Left = Start,
     Right = End,
 }
 

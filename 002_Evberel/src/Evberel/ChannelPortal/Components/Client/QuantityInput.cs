@@ -20,7 +20,7 @@ public class QuantityInput<TValue> : BaseInput<TValue>
 
     [Parameter] public EventCallback<QuantityExceededEvent> ValueExceeded { get; set; }
 
-    private decimal _current => Convert.ToDecimal(CurrentValue ?? default, CultureInfo.InvariantCulture);
+    private decimal _current => Convert.ToDecimal(CurrentValue, CultureInfo.InvariantCulture);
 
     private async Task Step(decimal amount)
     {

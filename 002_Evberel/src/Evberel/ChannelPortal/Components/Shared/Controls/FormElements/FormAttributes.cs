@@ -13,22 +13,14 @@ public enum Operator
 /// </summary>
 public abstract class DateLimitAttribute : ValidationAttribute
 {
+    private readonly int _amount;
+
     protected DateLimitAttribute(Type type, Operator op, int amount, string errorMessage) : base(errorMessage)
     {
-        Amount = amount;
+        _amount = amount;
     }
 
-    public int Amount { get; }
-
-    protected DateTime Bound => DateTime.Today.AddYears(-Amount);
-
-    protected static DateTime? AsDate(object? value) => value switch
-    {
-        DateTime date => date,
-        DateTimeOffset offset => offset.Date,
-        DateOnly date => date.ToDateTime(TimeOnly.MinValue),
-        _ => null,
-    };
+    protected DateTime Bound => DateTime.Today.AddYears(-_amount);
 }
 
 /// <summary>
@@ -39,7 +31,7 @@ public class MinDateAttribute : DateLimitAttribute
 {
     public MinDateAttribute(Type type, Operator op, int amount, string errorMessage) : base(type, op, amount, errorMessage) { }
 
-    public override bool IsValid(object? value) => AsDate(value) is not { } date || date.Date <= Bound;
+    public override bool IsValid(object? value) => value is not DateTime date || date.Date <= Bound;
 }
 
 /// <summary>
@@ -50,7 +42,7 @@ public class MaxDateAttribute : DateLimitAttribute
 {
     public MaxDateAttribute(Type type, Operator op, int amount, string errorMessage) : base(type, op, amount, errorMessage) { }
 
-    public override bool IsValid(object? value) => AsDate(value) is not { } date || date.Date >= Bound;
+    public override bool IsValid(object? value) => value is not DateTime date || date.Date >= Bound;
 }
 
 /// <summary>
