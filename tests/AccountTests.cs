@@ -21,7 +21,6 @@ public class AccountTests : PortalTest
 {
     private const string AuthKey = "ChannelPortal.Auth";
     private const string Booker = "bea@acme.test";
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
     private Store BackEnd => Server.Services.GetRequiredService<Store>();
     private string UserIdOf(string email) => BackEnd.UserByEmail(email).UserId;

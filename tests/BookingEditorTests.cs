@@ -15,7 +15,6 @@ namespace Evberel.ChannelPortal.Tests;
 /// </summary>
 public class BookingEditorTests : PortalTest
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
     private async Task<BookingDetails> Booking(string agentReference)
     {
@@ -34,11 +33,6 @@ public class BookingEditorTests : PortalTest
         return page;
     }
 
-    /// <summary>Finds and acts in one go on the renderer (the page re-renders as its calls come back), without waiting for the handler.</summary>
-    private static void Do(IRenderedComponent<App> page, Func<IElement> find, Func<IElement, Task> act) =>
-        page.InvokeAsync(() => { _ = act(find()); }).Wait();
-
-    private static void Click(IRenderedComponent<App> page, Func<IElement> find) => Do(page, find, e => e.ClickAsync(new MouseEventArgs()));
 
     private static void Change(IRenderedComponent<App> page, Func<IElement> find, string value) => Do(page, find, e => e.ChangeAsync(new ChangeEventArgs { Value = value }));
 

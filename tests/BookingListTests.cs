@@ -15,7 +15,6 @@ namespace Evberel.ChannelPortal.Tests;
 /// </summary>
 public class BookingListTests : PortalTest
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
     private async Task<string> BookingId(string agentReference)
     {
@@ -24,11 +23,6 @@ public class BookingListTests : PortalTest
         return found.Result.Content.Single().Id;
     }
 
-    /// <summary>Acts on the renderer without waiting for the handler (the page re-renders as its calls come back).</summary>
-    private static void Do(IRenderedComponent<App> page, Func<IElement> find, Func<IElement, Task> act) =>
-        page.InvokeAsync(() => { _ = act(find()); }).Wait();
-
-    private static void Click(IRenderedComponent<App> page, Func<IElement> find) => Do(page, find, e => e.ClickAsync(new MouseEventArgs()));
 
     private static IElement Button(IRenderedComponent<App> page, string text) =>
         page.FindAll("button").Last(b => b.TextContent.Trim().Equals(text, StringComparison.OrdinalIgnoreCase));

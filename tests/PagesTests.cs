@@ -16,7 +16,6 @@ namespace Evberel.ChannelPortal.Tests;
 public class PagesTests : PortalTest
 {
     private const string BookingManager = "bea@acme.test";
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
     private static IElement Button(IRenderedComponent<App> page, string selector, string text) =>
         page.FindAll(selector).First(b => b.TextContent.Trim() == text);

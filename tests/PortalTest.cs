@@ -161,6 +161,15 @@ public abstract class PortalTest : BunitContext
         });
     }
 
+    protected static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    /// <summary>Finds and acts in one go on the renderer (the page re-renders as its calls come back), without waiting for the handler.</summary>
+    protected static void Do(IRenderedComponent<App> page, Func<AngleSharp.Dom.IElement> find, Func<AngleSharp.Dom.IElement, Task> act) =>
+        page.InvokeAsync(() => { _ = act(find()); }).Wait();
+
+    protected static void Click(IRenderedComponent<App> page, Func<AngleSharp.Dom.IElement> find) =>
+        Do(page, find, e => e.ClickAsync(new Microsoft.AspNetCore.Components.Web.MouseEventArgs()));
+
     protected NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
 
     /// <summary>Starts the app at an address, as the browser does: App bootstraps and the router renders the page.</summary>

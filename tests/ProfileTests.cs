@@ -10,7 +10,6 @@ namespace Evberel.ChannelPortal.Tests;
 /// <summary>Jobs J31-J38: the agents list, business profiles, their users and roles (seeded: te-acme with Alex and Bea; te-globe, disabled, with Gus).</summary>
 public class ProfileTests : PortalTest
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
     /// <summary>Well within the five seconds a banner stays: the page must not wait for its banner to close before it shows the change.</summary>
     private static readonly TimeSpan BeforeTheBannerCloses = TimeSpan.FromSeconds(3);
     private const string Bea = "bea@acme.test";

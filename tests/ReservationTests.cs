@@ -9,7 +9,6 @@ namespace Evberel.ChannelPortal.Tests;
 /// <summary>Jobs J21-J24: the reservations page of the seeded Draft booking (Olivia: Harbour Cruise, Afternoon Sailing 3 days out; Noah: City Pass).</summary>
 public class ReservationTests : PortalTest
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
     private static readonly string[] Sailings = { "Morning Sailing", "Afternoon Sailing", "Sunset Sailing" };
 
     private async Task<BookingDetails> DraftBooking()

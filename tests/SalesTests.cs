@@ -18,7 +18,6 @@ namespace Evberel.ChannelPortal.Tests;
 /// </summary>
 public class SalesTests : PortalTest
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
     private readonly List<(string Path, string Body)> _markRequests = new();
     private readonly List<string> _banners = new();
 
@@ -48,10 +47,6 @@ public class SalesTests : PortalTest
         return Open(address);
     }
 
-    private static void Do(IRenderedComponent<App> page, Func<IElement> find, Func<IElement, Task> act) =>
-        page.InvokeAsync(() => { _ = act(find()); }).Wait();
-
-    private static void Click(IRenderedComponent<App> page, Func<IElement> find) => Do(page, find, e => e.ClickAsync(new MouseEventArgs()));
 
     private static void Check(IRenderedComponent<App> page, Func<IElement> find) => Do(page, find, e => e.ChangeAsync(new ChangeEventArgs { Value = true }));
 
