@@ -196,7 +196,8 @@ public class AccountTests : PortalTest
     {
         await SignInAs(Agent);
         var app = Open("/account/settings");
-        app.WaitForAssertion(() => Assert.Equal("Alex", app.FindAll("input")[1].GetAttribute("value")), Wait);
+        // Save sits in the header's navigation actions, which render after the page.
+        app.WaitForAssertion(() => { Assert.Equal("Alex", app.FindAll("input")[1].GetAttribute("value")); Button(app, "Save"); }, Wait);
 
         app.FindAll("input")[1].Change("");
         Button(app, "Save").Click();
@@ -251,12 +252,12 @@ public class AccountTests : PortalTest
     public async Task ResponseHandlerErrorWithoutCallbacksOpensBannerWithFirstError()
     {
         var banners = new List<string>();
-        Api<IEvberelBannerService>().BannerRequested += (_, request) => banners.Add(request.Request.Message);
+        Api<IEvberelBannerService>().BannerRequested += (_, request) => banners.Add($"{request.Request.BannerVariant}: {request.Request.Message}");
 
         var result = await OnUi(() => Api<ResponseHandler>().HandleApiCall(Api<IAccountApi>().PasswordSet(new PasswordSetRequest { Token = "bogus", NewPassword = "x", ConfirmNewPassword = "x" })));
 
         Assert.False(result);
-        Assert.Equal(new[] { "Invalid token." }, banners);
+        Assert.Equal(new[] { "Error: Invalid token." }, banners);
     }
 
     [Fact]

@@ -161,7 +161,7 @@ public class BookingListTests : PortalTest
         var print = page.FindAll("a").Single(a => a.TextContent.Contains("Print Confirmation"));
         Assert.Equal("_blank", print.GetAttribute("target"));
 
-        Navigation.NavigateTo(print.GetAttribute("href"));
+        await page.InvokeAsync(() => Navigation.NavigateTo(print.GetAttribute("href")));
 
         page.WaitForAssertion(() =>
         {
@@ -183,6 +183,14 @@ public class BookingListTests : PortalTest
         Click(page, () => Button(page, "View Audit"));
         page.WaitForAssertion(() => Assert.Contains("2 Results", page.Markup), Wait);
         Assert.EndsWith("?page=1", Navigation.Uri);
+
+        // FILTER runs the same search as Enter: nobody called Sam changed this booking.
+        Do(page, () => page.Find("input[placeholder='User']"), e => e.ChangeAsync(new ChangeEventArgs { Value = "Sam" }));
+        Click(page, () => Button(page, "Filter"));
+        page.WaitForAssertion(() => Assert.Contains("0 Results", page.Markup), Wait);
+        Do(page, () => page.Find("input[placeholder='User']"), e => e.ChangeAsync(new ChangeEventArgs { Value = "" }));
+        Click(page, () => Button(page, "Filter"));
+        page.WaitForAssertion(() => Assert.Contains("2 Results", page.Markup), Wait);
 
         Do(page, () => page.FindAll("label").First(l => l.TextContent.Trim() == "Confirm Booking").QuerySelector("input"),
             e => e.ChangeAsync(new ChangeEventArgs { Value = true }));

@@ -186,7 +186,7 @@ public class PagesTests : PortalTest
     }
 
     [Fact]
-    public async Task ABannerThroughTheServiceTimesOutAfterItsOwnTimeEvenWhenItReplacedAnother()
+    public async Task ABannerThroughTheServiceTimesOutAfterItsOwnTimeEvenWhenItReplacedOrFollowedAnother()
     {
         var page = Open("/corporate/help");
         page.WaitForAssertion(() => Assert.NotNull(page.Find("h1")), Wait);
@@ -203,6 +203,13 @@ public class PagesTests : PortalTest
 
         await second.WaitAsync(Wait);
         Assert.True(clock.ElapsedMilliseconds >= 1400, $"closed after {clock.ElapsedMilliseconds} ms");
+
+        // One opened while the closed one fades out is not taken away with it.
+        Task<BannerResult> third = null;
+        await page.InvokeAsync(() => { third = banners.Open(new BannerRequest("Third", BannerVariant.Success, 1000)); });
+        await Task.Delay(300);
+        Assert.Contains("Third", page.Find("[data-context=evberel-banner-provider]").TextContent);
+        await third.WaitAsync(Wait);
         page.WaitForAssertion(() => Assert.Empty(page.Find("[data-context=evberel-banner-provider]").Children), Wait);
     }
 }

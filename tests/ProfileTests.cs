@@ -45,6 +45,7 @@ public class ProfileTests : PortalTest
         page.WaitForAssertion(() =>
         {
             Assert.Equal("/business-profile/te-acme", Row(page, "Acme Travel").QuerySelector("a").GetAttribute("href"));
+            Assert.Contains("hello@globe.test", Row(page, "Globe Holidays").TextContent);
             Assert.NotNull(Button(Row(page, "Acme Travel"), "Disable"));
             Assert.NotNull(Button(Row(page, "Globe Holidays"), "Enable"));
         }, Wait);
@@ -138,6 +139,8 @@ public class ProfileTests : PortalTest
         Click(page, () => page.FindAll("th button").First(h => h.TextContent.Contains("First Name")));
         page.WaitForAssertion(() => Assert.Equal(new[] { "Bea", "Alex" }, FirstNames()), Wait);
         Assert.EndsWith("?sortBy=FirstName&sortDirection=Desc", Navigation.Uri);
+        // The roles are a list, which can't be compared: their header is not a sort button.
+        Assert.True(page.FindAll("th button").First(h => h.TextContent.Contains("Roles")).HasAttribute("disabled"));
     }
 
     [Fact]
@@ -191,7 +194,7 @@ public class ProfileTests : PortalTest
         Fill(page, () => page.Find("input[placeholder='Email']"), "cleo@acme.test");
         Click(page, () => Button(page, "Register"));
 
-        page.WaitForAssertion(() => Assert.Contains("Successfully created user.", page.Markup), Wait);
+        page.WaitForAssertion(() => Assert.Contains("Successfully created user.", page.Find(".banner--success").TextContent), Wait);
         // The page awaits the banner, which stays five seconds, before it goes back.
         page.WaitForAssertion(() =>
         {

@@ -92,6 +92,7 @@ public class SalesTests : PortalTest
     {
         var page = await OpenAs(Seller, "/sales/bookings?filterBy=status%3DDraft%2BPending%2BConfirmed%2BPaid%2BWaitingPayment%2BIncomplete");
         page.WaitForAssertion(() => Assert.Equal(10, Column(page, 2).Count), Wait);
+        page.WaitForAssertion(() => Assert.Contains("(1-10 of 11)", page.Markup), Wait);
 
         Click(page, () => Button(page, "Export Bookings As Csv"));
 

@@ -1,3 +1,4 @@
+using Evberel.ChannelPortal.Components.Client;
 using Evberel.ChannelPortal.Components.Shared;
 using Evberel.ChannelPortal.ViewModel.Shared.Exceptions;
 using Evberel.ChannelPortal.ViewModel.Shared.Models;
@@ -49,7 +50,7 @@ public class ResponseHandler
         if (onError is null && onFailure is null && response.Errors?.Any() == true)
         {
             // Not awaited: the banner's task ends only when the banner closes.
-            _ = _bannerService.Open(response.Errors.First());
+            _ = _bannerService.Open(response.Errors.First(), BannerVariant.Error);
         }
 
         if (onError is not null)

@@ -50,7 +50,7 @@ public class TradingEntities : ComponentBase, IDisposable
     /// These are the column names SimpleTable shows. They must match the Name given to each
     /// SimpleTableColumn in BuildColumns.
     /// </summary>
-    private string _columnsToShow { get; } = "Name,Email,IsTradingEntityDisabled";
+    private string _columnsToShow { get; } = "Name,EmailAddress,IsTradingEntityDisabled";
     private List<KeyValuePair<string, string>> _items { get; set; } = null!;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

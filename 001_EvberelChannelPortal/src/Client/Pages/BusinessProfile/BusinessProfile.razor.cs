@@ -262,6 +262,8 @@ namespace Evberel.ChannelPortal.Client.Pages.BusinessProfile
                 columnsBuilder.AddAttribute(136, "Name", "RoleIds");
                 columnsBuilder.AddAttribute(137, "DisplayName", _localizer["Roles"].Value);
                 columnsBuilder.AddAttribute(138, "ChildContent", (RenderFragment<TradingEntityUser>)(user => cellBuilder => BuildRolesCell(cellBuilder, user)));
+                // RoleIds is a list, which can't be compared, so this column can't be sorted.
+                columnsBuilder.AddAttribute(149, "DisableSort", true);
                 columnsBuilder.CloseComponent();
             }));
             builder.CloseComponent();

@@ -277,10 +277,10 @@ public class Pagination : Microsoft.AspNetCore.Components.ComponentBase, IDispos
             _pagination.Pages.Add(new PaginationItem { Page = _pagination.TotalPages, IsLast = _pagination.Pages[_pagination.Pages.Count() - 3].Page != pagesToShow -1 });
         }
 
-        // For page 3 with PageSize 20 and 45 results, this gives 40 to 45. The upper value is
+        // For page 3 with PageSize 20 and 45 results, this gives 41 to 45. The upper value is
         // capped at TotalElements.
-        _showingResultsFrom = _currentPage * PageSize;
-        _showingResultsTo = _showingResultsFrom + PageSize > TotalElements ? TotalElements : _showingResultsFrom + PageSize;
+        _showingResultsFrom = _currentPage * PageSize + 1;
+        _showingResultsTo = _currentPage * PageSize + PageSize > TotalElements ? TotalElements : _currentPage * PageSize + PageSize;
         StateHasChanged();
     }
 

@@ -112,11 +112,15 @@ public class EvberelBannerProvider : ComponentBase, IDisposable
     }
 
     /// <summary>
-    /// Waits 100 ms so the dismissing style can show before the banner leaves the tree.
+    /// Waits 100 ms so the dismissing style can show before the banner leaves the tree; a banner
+    /// that opened meanwhile stays.
     /// </summary>
     private async void RemoveBanner()
     {
+        var closed = _source;
         await Task.Delay(100);
+        if (_source != closed)
+            return;
         _request = null;
         _source = null;
         _instance = null;

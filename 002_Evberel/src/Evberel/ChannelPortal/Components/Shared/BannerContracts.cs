@@ -10,7 +10,7 @@ public interface IEvberelBannerService
 {
     Task<BannerResult> Open(BannerRequest request);
 
-    Task<BannerResult> Open(string message, BannerVariant bannerVariant = BannerVariant.Error);
+    Task<BannerResult> Open(string message, BannerVariant bannerVariant = BannerVariant.Success);
 
     event EventHandler<BannerRequestSource>? BannerRequested;
 }
