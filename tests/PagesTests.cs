@@ -24,12 +24,15 @@ public class PagesTests : PortalTest
     public async Task J39_UpcomingInvoicesListTheNextRunsBookingsUnderItsDate()
     {
         await SignInAs(Agent);
+        var due = (await Api<BookingService>().SearchAgentUpcomingInvoices(new BookingSearchRequest { Page = 1, PageSize = 50 })).Content
+            .Select(b => b.AgentReferenceNumber).Order();
         var page = Open("/invoices");
 
+        // The page opens on what the back end counts as due.
         page.WaitForAssertion(() =>
         {
             Assert.Contains("Next invoice run: ", page.Find(".account-page-title").TextContent);
-            Assert.Contains("ACME-112", page.Find("table").TextContent);
+            Assert.Equal(due, page.FindAll("tbody tr").Select(r => r.QuerySelectorAll("td")[2].TextContent.Trim()).Order());
         }, Wait);
     }
 
@@ -40,7 +43,7 @@ public class PagesTests : PortalTest
         var result = await Api<BookingService>().SearchAgentUpcomingInvoices(new BookingSearchRequest { Page = 1, PageSize = 50 });
         var references = result.Content.Select(b => b.AgentReferenceNumber).ToList();
 
-        Assert.Contains("ACME-103", references);     // Confirmed
+        Assert.DoesNotContain("ACME-103", references); // Confirmed, not yet in a status the run takes
         Assert.Contains("ACME-114", references);     // Pending Payment
         Assert.DoesNotContain("ACME-101", references); // Draft
         Assert.DoesNotContain("ACME-108", references); // already in batch INV-0001

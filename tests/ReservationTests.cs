@@ -47,7 +47,7 @@ public class ReservationTests : PortalTest
     [Fact]
     public async Task J21_BrowseShowsTheDaysEventsWithCapacityAndKeepsTheChoicesInTheAddress()
     {
-        var booking = await DraftBooking();
+        var booking = await WithHarbourCruiseForNoah(await DraftBooking());
         var page = Open($"/bookings/{booking.Id}/reservations");
 
         page.WaitForAssertion(() =>
@@ -72,6 +72,17 @@ public class ReservationTests : PortalTest
 
         ClickTab(page, "#2 Time of day");
         page.WaitForAssertion(() => Assert.Contains("componentproductindex=1", Navigation.Uri), Wait);
+
+        // Another guest opens on their own first line that needs reservations (Noah's City Pass needs none).
+        var noah = booking.GuestBookingDetails[1];
+        var noahsCruise = noah.ProductDetails.Single(p => p.RequiresReservations);
+        Do(page, () => page.Find("select"), e => e.ChangeAsync(new Microsoft.AspNetCore.Components.ChangeEventArgs { Value = noah.Reference.ToString() }));
+        page.WaitForAssertion(() =>
+        {
+            Assert.Contains($"guest={noah.Reference}", Navigation.Uri);
+            Assert.Contains($"line={noahsCruise.BasketLineReference}", Navigation.Uri);
+            Assert.Contains($"coreproduct={noahsCruise.CoreProductId}", Navigation.Uri);
+        }, Wait);
     }
 
     [Theory]

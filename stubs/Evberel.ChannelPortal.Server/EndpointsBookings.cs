@@ -110,10 +110,10 @@ public static partial class Endpoints
             ? Search(s.Bookings.Where(b => b.AgentTradingEntityId == s.Me.Entity.Id), r)
             : Fail<BookingSearchResult>("Only agents have agent bookings."));
 
-        // The next invoice run takes the entity's confirmed bookings not yet in a batch, in the statuses a confirmed booking
-        // moves through (those the bookings list shows by default, so the page opens on them).
+        // The next invoice run takes the entity's bookings not yet in a batch, in the statuses a confirmed booking moves
+        // through (those the bookings list shows by default, so the page opens on them).
         api.MapPost(agent + "SearchUpcomingInvoices", (BookingSearchRequest r) => s.Me.Entity.IsBuyer && s.Me.Can(P.CanViewUpcomingInvoices)
-            ? Search(s.Bookings.Where(b => b.AgentTradingEntityId == s.Me.Entity.Id && b.Status is (BookingStatus.Confirmed or BookingStatus.Incomplete or BookingStatus.PendingPayment
+            ? Search(s.Bookings.Where(b => b.AgentTradingEntityId == s.Me.Entity.Id && b.Status is (BookingStatus.Incomplete or BookingStatus.PendingPayment
                 or BookingStatus.OnTrip or BookingStatus.CollectDetails or BookingStatus.DataCaptured) && !s.Batches.Any(x => x.BookingIds.Contains(b.Id))), r)
             : Fail<BookingSearchResult>("You may not view upcoming invoices."));
 

@@ -162,7 +162,8 @@ public partial class Store
         Layouts.AddRange(new[]
         {
             ("/", "FullWidthImageBanner", Json(new { ImageUrl = Svg("Welcome to the Channel Portal", "#1d5c7a") })),
-            ("/", "HtmlComponent", Json(new { HTML = "<h2>Welcome</h2><p>Make and manage bookings for your guests, reserve sailings and follow your invoices.</p>" })),
+            ("/", "HtmlComponent", Json(new { HTML = "<h2>Welcome</h2><p>Make and manage bookings for your guests, reserve sailings and follow your invoices.</p>"
+                + "<p><a href=\"/agent/bookings\">Agents: your bookings</a> &middot; <a href=\"/sales/bookings\">Sales staff: all bookings</a></p>" })),
             ("/", "MarkdownComponent", Json(new { Markdown = "### Getting started\n\n- **Agents**: open *Bookings* to create a booking.\n- **Sales staff**: open *Sales Bookings* and *Invoice Batches*." })),
             ("/", "ImageBanner", Json(new { Image = Svg("Harbour Cruise and Island Tour", "#2f7d4f"), Ratio = "10 / 3" })),
             ("/", "ImageComponent", Json(new { Url = Svg("City Pass", "#7a4b1d"), AspectRatio = "10 / 3", FitType = "cover" })),

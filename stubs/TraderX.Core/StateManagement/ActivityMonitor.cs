@@ -1,5 +1,6 @@
 // Stand-in for the maker's framework (TraderX.Core), which can't be had: tracks the tasks a page runs
-// so that ActivityStatusView can show loading, loaded or failed.
+// so that ActivityStatusView can show loading, loaded or failed. A monitor is initializing until it runs
+// a task; one that runs nothing while its page loads (an update monitor) is loaded once that load ends.
 namespace TraderX.Core.Shared.Client.StateManagement;
 
 public enum ActivityState
@@ -18,9 +19,12 @@ public interface IStateMonitor
 
 public class ActivityMonitor : IStateMonitor
 {
+    private static int _finishedRuns;
+    private readonly int _finishedRunsAtStart = _finishedRuns;
+    private ActivityState _state = ActivityState.Initializing;
     private int _running;
 
-    public ActivityState State { get; private set; } = ActivityState.Initializing;
+    public ActivityState State => _state == ActivityState.Initializing && _finishedRuns != _finishedRunsAtStart ? ActivityState.Loaded : _state;
     public event Action StateChanged;
 
     public async Task RunTask(Task task)
@@ -36,6 +40,7 @@ public class ActivityMonitor : IStateMonitor
         {
             var result = await task;
             _running--;
+            _finishedRuns++;
             if (_running == 0)
             {
                 SetState(ActivityState.Loaded);
@@ -46,6 +51,7 @@ public class ActivityMonitor : IStateMonitor
         catch
         {
             _running--;
+            _finishedRuns++;
             SetState(ActivityState.Failed);
             throw;
         }
@@ -59,7 +65,7 @@ public class ActivityMonitor : IStateMonitor
 
     private void SetState(ActivityState state)
     {
-        State = state;
+        _state = state;
         StateChanged?.Invoke();
     }
 }

@@ -699,7 +699,10 @@ using global::TraderX.Core.Shared.Client.StateManagement.States;
 
             if (guest.ProductDetails.All(product => product.BasketLineReference != selectedBasketLineReference))
             {
-                selectedBasketLineReference = guest.ProductDetails.First().BasketLineReference;
+                // The guest's first line that needs reservations, with its own core product.
+                var line = guest.ProductDetails.FirstOrDefault(product => product.RequiresReservations);
+                selectedBasketLineReference = (line ?? guest.ProductDetails.First()).BasketLineReference;
+                selectedCoreProductId = line?.CoreProductId ?? selectedCoreProductId;
             }
 
             var selectedVariant = _products
@@ -721,6 +724,7 @@ using global::TraderX.Core.Shared.Client.StateManagement.States;
                 { _selectedBasketLineReferenceKey, selectedBasketLineReference },
                 { _selectedIndexKey, 0 },
                 { _selectedComponentProductKey, selectedComponentProductId },
+                { _selectedCoreProductKey, selectedCoreProductId },
                 { _selectedGuestKey, guestReference }
             }));
         }
