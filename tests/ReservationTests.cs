@@ -188,7 +188,7 @@ public class ReservationTests : PortalTest
         Click(page, () => Button(page, "REFRESH"));
         // The editor asks for the booking as it is kept (not flattened); the holds come back later again.
         page.WaitForAssertion(() => Assert.True(ExpiresAt(Api<ReservationService>().StoreState.ReservationBookingDetails) > refreshed), Wait);
-        Assert.Equal(1, Api<ReservationService>().StoreState.ReservationBookingDetails.GuestBookingDetails[0].ProductDetails.Count);
+        Assert.Single(Api<ReservationService>().StoreState.ReservationBookingDetails.GuestBookingDetails[0].ProductDetails);
     }
 
     private static DateTime ExpiresAt(Response<BookingDetails> flat) => ExpiresAt(flat.Result);
