@@ -3,6 +3,7 @@ using Evberel.ChannelPortal.Client;
 using Evberel.ChannelPortal.Client.State.User;
 using Evberel.ChannelPortal.ViewModel.Shared.Api;
 using Evberel.ChannelPortal.ViewModel.Shared.Models;
+using Evberel.ChannelPortal.ViewModel.Shared.Models.TradingEntity;
 using TraderX.Core.LocalAuthenticationModule.Shared;
 
 namespace Evberel.ChannelPortal.Tests;
@@ -98,6 +99,20 @@ public class ProfileTests : PortalTest
 
         page.WaitForAssertion(() => Assert.Contains(message, page.Markup), Wait);
         Assert.Equal(2, (await Api<ITradingEntityApi>().ListTradingEntities()).Result.Count);
+    }
+
+    [Fact]
+    public void J32_ARequestWithNoCustomerChosenFailsTheModalsValidation()
+    {
+        var request = new TradingEntityRequest
+        {
+            WholesalerName = "Zeta Trips", WholesalerEmailAddress = "office@zeta.test",
+            UserFirstName = "Zed", UserLastName = "Zeta", UserEmailAddress = "zed@zeta.test"
+        };
+        var results = new List<System.ComponentModel.DataAnnotations.ValidationResult>();
+
+        Assert.False(System.ComponentModel.DataAnnotations.Validator.TryValidateObject(request, new(request), results, true));
+        Assert.Equal("A Customer must be selected.", Assert.Single(results).ErrorMessage);
     }
 
     [Fact]

@@ -20,9 +20,11 @@ namespace Evberel.ChannelPortal.ViewModel.Shared.Models.TradingEntity
         public string WholesalerEmailAddress { get; set; }
 
         /// <summary>
-        /// The initial value is 0, and an int always has a value.
+        /// The initial value is 0, and an int always has a value, so Range is what reports a
+        /// missing customer.
         /// </summary>
         [Required(ErrorMessage = "A Customer must be selected.")]
+        [Range(1, int.MaxValue, ErrorMessage = "A Customer must be selected.")]
         public int CustomerId { get; set; } = 0;
 
         [Required(ErrorMessage = "Admin First Name is required.")]
