@@ -25,7 +25,7 @@ public class Breadcrumbs : ComponentBase
                 // Matching is by link value, so an earlier entry sharing the last link is also
                 // shown as active.
                 builder.AddAttribute(3, "class", "breadcrumb-item " + (item.Value == _lastItem ? "active" : string.Empty));
-                builder.AddAttribute(4, "aria-current", "page");
+                builder.AddAttribute(4, "aria-current", item.Value == _lastItem ? "page" : null);
                 if (item.Value == _lastItem)
                 {
                     builder.OpenElement(5, "a");

@@ -14,6 +14,7 @@ public class Debouncer< T >
 	private readonly int _debounceTime;
 	private System.Timers.Timer? _timer;
 	private T? _value;
+	private readonly object _timerLock = new();
 
 	public EventCallback< T > ValueUpdated;
 
@@ -31,8 +32,11 @@ public class Debouncer< T >
 
 			// Each set discards the pending timer before starting a new one, so a change restarts
 			// the full delay rather than firing early.
-			UnsetTimer();
-			SetTimer();
+			lock ( _timerLock )
+			{
+				UnsetTimer();
+				SetTimer();
+			}
 		}
 	}
 
@@ -58,8 +62,13 @@ public class Debouncer< T >
 	private void TimerTicked( object? sender, EventArgs e )
 	{
 		// The timer is torn down before notifying, so it fires once per burst of changes and
-		// reports the latest value.
-		UnsetTimer();
+		// reports the latest value. A tick of a timer that a later set has replaced is dropped.
+		lock ( _timerLock )
+		{
+			if ( sender != _timer )
+				return;
+			UnsetTimer();
+		}
 		ValueUpdated.InvokeAsync( Value );
 	}
 }

@@ -59,7 +59,7 @@ public class RadioCard<TOption> : ComponentBase
         builder.CloseElement();
     }
 
-    internal async void SelectOption(TOption option)
+    internal async Task SelectOption(TOption option)
     {
         await OptionSelected.InvokeAsync(option);
     }

@@ -48,9 +48,9 @@ public class RadioCardOption<TOption> : ComponentBase
         builder.CloseElement();
     }
 
-    private void OnClick()
+    private Task OnClick()
     {
-        Parent.SelectOption(Value);
+        return Parent.SelectOption(Value);
     }
 
     private bool IsSelected()

@@ -51,8 +51,12 @@ public class SelectInput<TValue> : BaseInput<TValue>
     protected override bool TryParseValueFromString(string value, out TValue result, out string validationErrorMessage)
     {
         // Invariant culture makes the same option text parse the same way in every user locale.
-        BindConverter.TryConvertTo(value, System.Globalization.CultureInfo.InvariantCulture, out result!);
-        validationErrorMessage = null;
-        return true;
+        if (BindConverter.TryConvertTo(value, System.Globalization.CultureInfo.InvariantCulture, out result!))
+        {
+            validationErrorMessage = null;
+            return true;
+        }
+        validationErrorMessage = $"The {DisplayName ?? FieldIdentifier.FieldName} field is not valid.";
+        return false;
     }
 }

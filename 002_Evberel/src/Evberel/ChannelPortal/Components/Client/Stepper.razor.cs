@@ -40,6 +40,12 @@ public class Stepper : ComponentBase
       StateHasChanged();
    }
 
+   internal void RemoveStep(StepperStep step)
+   {
+      _steps.Remove(step);
+      StateHasChanged();
+   }
+
    protected override void BuildRenderTree(RenderTreeBuilder __builder)
    {
       __builder.OpenElement(0, "div");

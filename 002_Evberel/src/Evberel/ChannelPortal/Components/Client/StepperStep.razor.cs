@@ -6,7 +6,7 @@ namespace Evberel.ChannelPortal.Components.Client;
 /// <summary>
 /// Step descriptor that renders nothing itself. It only registers with its parent Stepper.
 /// </summary>
-public class StepperStep : ComponentBase
+public class StepperStep : ComponentBase, IDisposable
 {
    [CascadingParameter]
    public Stepper? Stepper { get; set; }
@@ -22,13 +22,18 @@ public class StepperStep : ComponentBase
 
    protected override void OnInitialized()
    {
-      // Requires an enclosing Stepper, or this throws. Steps are never removed, so re-created
-      // steps register again.
+      // Requires an enclosing Stepper, or this throws. A removed step unregisters in Dispose, so a
+      // re-created step is listed once.
       Stepper!.AddStep(this);
       base.OnInitialized();
    }
 
    protected override void BuildRenderTree(RenderTreeBuilder __builder)
    {
+   }
+
+   public void Dispose()
+   {
+      Stepper?.RemoveStep(this);
    }
 }

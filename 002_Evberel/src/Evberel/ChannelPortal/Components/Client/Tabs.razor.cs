@@ -13,7 +13,7 @@ namespace Evberel.ChannelPortal.Components.Client;
 /// Tab strip that collects TabsPanel children, renders one button per panel, and shows only the
 /// active panel's content.
 /// </summary>
-public class Tabs : ComponentBase
+public class Tabs : ComponentBase, IAsyncDisposable
 {
    [Parameter]
    public bool Even { get; set; }
@@ -254,5 +254,11 @@ public class Tabs : ComponentBase
    {
       _panels.Remove(tabsPanel);
       StateHasChanged();
+   }
+
+   public async ValueTask DisposeAsync()
+   {
+      if (_script != null)
+         await _script.DisposeAsync();
    }
 }

@@ -469,11 +469,10 @@ public partial class StoryBook : ComponentBase
             form.OpenComponent<DateInput<DateTime?>>(72);
             form.AddAttribute(73, "DisplayName", "Date Of Birth");
             form.AddAttribute(74, "Required", true);
-            // 6570 days is 18 × 365, ignoring leap days, so Max is about 18 years ago. 36500 days
-            // (100 × 365) makes Min about 100 years ago. Each is formatted yyyy-MM-dd to match a
-            // date input.
-            form.AddAttribute(75, "Max", (DateTime.Now - TimeSpan.FromDays(6570)).ToString("yyyy-MM-dd"));
-            form.AddAttribute(76, "Min", (DateTime.Now - TimeSpan.FromDays(36500)).ToString("yyyy-MM-dd"));
+            // Max is 18 years ago and Min 100 years ago, counted in years as the validators count
+            // them. Each is formatted yyyy-MM-dd to match a date input.
+            form.AddAttribute(75, "Max", DateTime.Now.AddYears(-18).ToString("yyyy-MM-dd"));
+            form.AddAttribute(76, "Min", DateTime.Now.AddYears(-100).ToString("yyyy-MM-dd"));
             // AddBinding uses sequence to sequence + 3, so attributes after it start 4 later: 77
             // to 81, 90 to 94, 124 to 128.
             AddBinding(form, 77, () => _example.DateOfBirth, _example.DateOfBirth, value => _example.DateOfBirth = value);
@@ -1153,8 +1152,7 @@ public partial class StoryBook : ComponentBase
         }
 
         /// <summary>
-        /// The 18-year and 100-year limits are counted in years here, while the picker limits above
-        /// are counted in 365-day blocks.
+        /// The 18-year and 100-year limits are counted in years here, as are the picker limits above.
         /// </summary>
         [MinDate(typeof(DateTime), Operator.MinusYears, 18, "Date must be at least 18 years in the past")]
         [MaxDate(typeof(DateTime), Operator.MinusYears, 100, "Date cannot be more than 100 years in the past")]
