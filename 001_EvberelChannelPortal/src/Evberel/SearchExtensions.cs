@@ -37,9 +37,9 @@ namespace Evberel
             // Only the query part of the current address is read. The fragment and path are
             // ignored.
             var queryDictionary = QueryHelpers.ParseQuery(new Uri(_navigationManager.Uri).Query);
-            // int.Parse throws on a non-numeric or overflowing page value, such as "page=abc". A
-            // missing page falls back to 1.
-            var page = queryDictionary.TryGetValue(PageUrlKey, out var key) ? int.Parse(key) : 1;
+            // A missing, non-numeric or overflowing page value, such as "page=abc", falls back
+            // to 1.
+            var page = queryDictionary.TryGetValue(PageUrlKey, out var key) && int.TryParse(key, out var parsedPage) ? parsedPage : 1;
             // The StringValues are cast to string. If the same key appears more than once, the
             // values are joined with commas.
             var sortBy = queryDictionary.TryGetValue(SortUrlKey, out var sortQuery) ? (string)sortQuery : "";

@@ -345,7 +345,7 @@ public class SimpleTable<TItem> : ComponentBase, IDisposable
         {
             "right" => isHeader ? "justify-content-end" : "text-end",
             "center" => isHeader ? "justify-content-center" : "text-center",
-            "top" => isHeader ? "" : "align-baseline",
+            "top" => isHeader ? "" : "align-top",
             _ => ""
         };
     }

@@ -98,13 +98,13 @@ public partial class StackablePrimaryAccordion
         base.OnInitialized();
     }
 
-    public void ToggleExpanded()
+    public async Task ToggleExpanded()
     {
         if (!DisableExpansion)
         {
             this._expanded = !this._expanded;
-            // Toggled is not awaited, so this method returns before the handler finishes.
-            this.Toggled.InvokeAsync();
+            // Toggled is awaited, so a failing handler reaches the renderer's error handling.
+            await this.Toggled.InvokeAsync();
         }
     }
 

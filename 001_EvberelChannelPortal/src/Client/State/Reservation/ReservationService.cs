@@ -88,9 +88,9 @@ namespace Evberel.ChannelPortal.Client.State.Reservation
                     },
                     response =>
                     {
-                        // Mutates the current state record in place rather than making a copy, so
-                        // the error text from an earlier failure stays in ErrorMessage after a
-                        // successful add.
+                        // Clears the error text of an earlier failure, then sets the details on the
+                        // copied record.
+                        _state = _state with { ErrorMessage = string.Empty };
                         _state.ReservationBookingDetails = response;
                         succeeded = true;
 
@@ -121,6 +121,7 @@ namespace Evberel.ChannelPortal.Client.State.Reservation
                     },
                     response =>
                     {
+                        _state = _state with { ErrorMessage = string.Empty };
                         _state.ReservationBookingDetails = response;
 
                         Publish(ReservationEvents.ReservationRemoved);

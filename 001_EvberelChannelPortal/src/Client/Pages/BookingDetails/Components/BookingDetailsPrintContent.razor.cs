@@ -234,7 +234,6 @@ public class BookingDetailsPrintContent : ComponentBase
 
         builder.CloseElement();
         builder.CloseElement();
-        builder.CloseElement();
 
         builder.OpenElement(35, "div");
         builder.AddAttribute(36, "class", "mt-4 booking-details-print-content-table");
@@ -254,6 +253,7 @@ public class BookingDetailsPrintContent : ComponentBase
             RenderProduct(builder, 42, product);
         }
 
+        builder.CloseElement();
         builder.CloseElement();
         builder.CloseElement();
     }

@@ -158,14 +158,13 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingDetails.Components
             {
                 foreach (var reservation in OrderedReservations(context))
                 {
-                    if (reservation.ReservationStartTime.HasValue)
-                    {
-                        content.OpenElement(0, "div");
-                        content.AddAttribute(1, "class", "py-2");
-                        content.AddAttribute(2, ScopeAttribute);
-                        content.AddContent(3, _cultureProvider.FormatDate(reservation.ReservationStartTime.Value, "d"));
-                        content.CloseElement();
-                    }
+                    // A reservation with no start time keeps a blank line, so the lines stay level
+                    // with the Reservation column.
+                    content.OpenElement(0, "div");
+                    content.AddAttribute(1, "class", "py-2");
+                    content.AddAttribute(2, ScopeAttribute);
+                    content.AddContent(3, reservation.ReservationStartTime.HasValue ? _cultureProvider.FormatDate(reservation.ReservationStartTime.Value, "d") : "\u00A0");
+                    content.CloseElement();
                 }
             });
 
@@ -173,20 +172,24 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingDetails.Components
             {
                 foreach (var reservation in OrderedReservations(context))
                 {
-                    // A line appears only when both ends are known. A reservation missing either
-                    // one adds no line here.
+                    // The times show only when both ends are known. A reservation missing either
+                    // one keeps a blank line, so the lines stay level with the Reservation column.
+                    content.OpenElement(0, "div");
+                    content.AddAttribute(1, "class", "py-2");
+                    content.AddAttribute(2, ScopeAttribute);
                     if (reservation.ReservationStartTime.HasValue && reservation.ReservationEndTime.HasValue)
                     {
-                        content.OpenElement(0, "div");
-                        content.AddAttribute(1, "class", "py-2");
-                        content.AddAttribute(2, ScopeAttribute);
                         // "hh:mm tt" is always a 12-hour clock, and the AM/PM designator comes
                         // from the current thread culture, not from _cultureProvider.
                         content.AddContent(3, reservation.ReservationStartTime.Value.ToString("hh:mm tt"));
                         content.AddContent(4, " - ");
                         content.AddContent(5, reservation.ReservationEndTime.Value.ToString("hh:mm tt"));
-                        content.CloseElement();
                     }
+                    else
+                    {
+                        content.AddContent(6, "\u00A0");
+                    }
+                    content.CloseElement();
                 }
             });
 

@@ -45,6 +45,7 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList.Components
         // them back.
         private const string _dateFormat = "yyyy-MM-dd";
         private string _path;
+        private BookingSearchRequest _latestRequest;
 
         protected override async Task OnInitializedAsync()
         {
@@ -193,7 +194,12 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList.Components
                 }
             };
             _searchTerm = searchTerm;
-            _searchResult = await Search(request);
+            _latestRequest = request;
+            var searchResult = await Search(request);
+            // A search started later for a newer address has replaced the request; this older
+            // result is dropped so it can't overwrite the newer one.
+            if (request == _latestRequest)
+                _searchResult = searchResult;
             //The filters are already applied no need to update the url.
         }
 

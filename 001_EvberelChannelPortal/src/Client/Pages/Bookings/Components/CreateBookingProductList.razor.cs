@@ -53,9 +53,8 @@ namespace Evberel.ChannelPortal.Client.Pages.Bookings.Components
                     builder.OpenComponent<StackablePrimaryAccordion>(7);
                     builder.AddAttribute(8, "DisableExpansion", CategoryProducts == null || !CategoryProducts.Any());
                     // Marks only the final category by reference, so the accordion can style the
-                    // end of the stack. This compares against the unsorted list's last item, not
-                    // the last one rendered.
-                    builder.AddAttribute(9, "LastAccordion", ReferenceEquals(productCategory, CategoryProducts.Last()));
+                    // end of the stack. This compares against the last item in the order rendered.
+                    builder.AddAttribute(9, "LastAccordion", ReferenceEquals(productCategory, CategoryProducts.OrderBy(pc => pc.DisplayOrder.HasValue).ThenBy(pc => pc.DisplayOrder).Last()));
                     builder.AddAttribute(10, "Header", (RenderFragment)(header =>
                     {
                         header.OpenElement(11, "span");
@@ -92,7 +91,7 @@ namespace Evberel.ChannelPortal.Client.Pages.Bookings.Components
         /// <summary>
         /// Passes the chosen product up to the parent. Nothing else here reacts to the selection.
         /// </summary>
-        private async void HandleProductSelected(EProductResponse p) =>
+        private async Task HandleProductSelected(EProductResponse p) =>
             await ProductSelected.InvokeAsync(p);
     }
 }

@@ -146,7 +146,7 @@ public class ReservationFilters : ComponentBase
     /// <summary>
     /// Fires an event that notifies parent of applied filter values changing
     /// </summary>
-    private async void FireAppliedFiltersChangedEvent()
+    private async Task FireAppliedFiltersChangedEvent()
     {
         // Hands over the same dictionary instance this component keeps editing, until the next
         // OnParametersSet replaces it with a copy.

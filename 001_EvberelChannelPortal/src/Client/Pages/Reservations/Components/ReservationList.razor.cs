@@ -220,21 +220,21 @@ public class ReservationList : ComponentBase
 
     #region [ Events ]
 
-    private async void RemoveReservations()
+    private async Task RemoveReservations()
     {
         // Hands the action to the parent; this component changes no list itself, and the new list
         // arrives back through Reservations.
         await RemoveAllReservations.InvokeAsync();
     }
 
-    private async void OnRemoveReservation(BookingReservation reservation)
+    private async Task OnRemoveReservation(BookingReservation reservation)
     {
         // The parent decides how to remove the given reservation and passes the updated list back
         // as a parameter.
         await RemoveReservation.InvokeAsync(reservation);
     }
 
-    private async void ApplyToAll()
+    private async Task ApplyToAll()
     {
         await ApplyToAllClicked.InvokeAsync();
     }

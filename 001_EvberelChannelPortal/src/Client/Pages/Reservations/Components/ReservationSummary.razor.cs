@@ -117,10 +117,9 @@ namespace Evberel.ChannelPortal.Client.Pages.Reservations.Components
                             // state is the accordion's state after the toggle.
                             card.AddAttribute(33, "Toggled", EventCallback.Factory.Create(this, () =>
                                 UpdateExpandedProducts.InvokeAsync((GetProductKey(guest, product), StackableAccordions[GetProductKey(guest, product)].IsExpanded))));
-                            // LastOrDefault looks at all of the guest's products, not just the
-                            // filtered ones, so when the last product needs no reservations no
-                            // accordion gets LastAccordion.
-                            card.AddAttribute(34, "LastAccordion", product == guest.ProductDetails.LastOrDefault());
+                            // LastOrDefault looks at the same filtered products, so the guest's
+                            // last accordion gets LastAccordion.
+                            card.AddAttribute(34, "LastAccordion", product == guest.ProductDetails.LastOrDefault(p => p.RequiresReservations));
                             card.AddAttribute(35, "DisableBorder", true);
                             // The indexer throws KeyNotFoundException if the parent has not added
                             // a key for this guest and product, so ProductsExpanded must hold
