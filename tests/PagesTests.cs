@@ -132,10 +132,18 @@ public class PagesTests : PortalTest
         Button(page, "[data-context=evberel-modal-provider] button", "Right On!").Click();
         page.WaitForAssertion(() => Assert.Empty(page.Find("[data-context=evberel-modal-provider]").Children), Wait);
 
+        // A double click closes the banner once, and the page keeps what was chosen on it.
+        Click(page, () => page.FindAll(".advanced-dropdown__custom-select__option")[1]);
+        page.WaitForAssertion(() => Assert.StartsWith("Demi Dingo", page.Find(".advanced-dropdown__custom-select__placeholder").TextContent.Trim()), Wait);
         Button(page, "button", "Open Error Banner").Click();
         page.WaitForAssertion(() => Assert.Contains("Snap.", page.Find("[data-context=evberel-banner-provider]").TextContent), Wait);
-        page.Find(".banner").Click();
+        Do(page, () => page.Find(".banner"), async banner =>
+        {
+            await banner.ClickAsync(new MouseEventArgs());
+            await banner.ClickAsync(new MouseEventArgs());
+        });
         page.WaitForAssertion(() => Assert.Empty(page.Find("[data-context=evberel-banner-provider]").Children), Wait);
+        Assert.StartsWith("Demi Dingo", page.Find(".advanced-dropdown__custom-select__placeholder").TextContent.Trim());
     }
 
     [Theory]
@@ -179,11 +187,25 @@ public class PagesTests : PortalTest
         var page = Open("/corporate/help");
         page.WaitForAssertion(() => Assert.NotNull(page.Find("h1")), Wait);
 
-        Task<ModalResult> opened = null;
-        await page.InvokeAsync(() => { opened = Api<IEvberelModalService>().Open(new ModalRequest(typeof(ActionModal), null, false, true,
-            new Dictionary<string, object> { { "Title", "Sure?" }, { "ActionText", "Yes" } })); });
-        page.WaitForAssertion(() => Button(page, "[data-context=evberel-modal-provider] button", "Yes").Click(), Wait);
+        var modals = Api<IEvberelModalService>();
+        ModalRequest Ask(string action) => new(typeof(ActionModal), null, false, true, new Dictionary<string, object> { { "Title", "Sure?" }, { "ActionText", action } });
 
+        // The caller opens its next modal as soon as the answer comes: that one stays, until a modal opened over it
+        // ends it as cancelled.
+        Task<ModalResult> opened = null, next = null;
+        async Task<ModalResult> AskTwice()
+        {
+            var answer = await modals.Open(Ask("Yes"));
+            next = modals.Open(Ask("Next"));
+            return answer;
+        }
+        await page.InvokeAsync(() => { opened = AskTwice(); });
+        page.WaitForAssertion(() => Button(page, "[data-context=evberel-modal-provider] button", "Yes").Click(), Wait);
+        Assert.Equal(new ModalResult(true, false), await opened.WaitAsync(Wait));
+        await page.InvokeAsync(() => { opened = modals.Open(Ask("Last")); });
+        Assert.Equal(new ModalResult(null, true), await next.WaitAsync(Wait));
+
+        page.WaitForAssertion(() => Button(page, "[data-context=evberel-modal-provider] button", "Last").Click(), Wait);
         Assert.Equal(new ModalResult(true, false), await opened.WaitAsync(Wait));
         page.WaitForAssertion(() => Assert.Empty(page.Find("[data-context=evberel-modal-provider]").Children), Wait);
     }
@@ -196,13 +218,14 @@ public class PagesTests : PortalTest
         var banners = Api<IEvberelBannerService>();
 
         var clock = Stopwatch.StartNew();
-        Task<BannerResult> second = null;
+        Task<BannerResult> first = null, second = null;
         await page.InvokeAsync(() =>
         {
-            _ = banners.Open(new BannerRequest("First", BannerVariant.Information, 200));
+            first = banners.Open(new BannerRequest("First", BannerVariant.Information, 200));
             second = banners.Open(new BannerRequest("Second", BannerVariant.Success, 1500));
         });
         page.WaitForAssertion(() => Assert.Contains("Second", page.Find("[data-context=evberel-banner-provider]").TextContent), Wait);
+        Assert.True((await first.WaitAsync(TimeSpan.Zero)).Cancelled);
 
         await second.WaitAsync(Wait);
         Assert.True(clock.ElapsedMilliseconds >= 1400, $"closed after {clock.ElapsedMilliseconds} ms");
@@ -214,5 +237,20 @@ public class PagesTests : PortalTest
         Assert.Contains("Third", page.Find("[data-context=evberel-banner-provider]").TextContent);
         await third.WaitAsync(Wait);
         page.WaitForAssertion(() => Assert.Empty(page.Find("[data-context=evberel-banner-provider]").Children), Wait);
+
+        // One the caller opens as soon as its own closes by hand stays too.
+        Task<BannerResult> next = null;
+        async Task OneAfterAnother()
+        {
+            await banners.Open(new BannerRequest("Fourth", BannerVariant.Information, 0));
+            next = banners.Open(new BannerRequest("Next", BannerVariant.Success, 0));
+        }
+        await page.InvokeAsync(() => { _ = OneAfterAnother(); });
+        page.WaitForAssertion(() => Assert.Contains("Fourth", page.Find("[data-context=evberel-banner-provider]").TextContent), Wait);
+        page.Find(".banner").Click();
+        await Task.Delay(300);
+        Assert.Contains("Next", page.Find("[data-context=evberel-banner-provider]").TextContent);
+        page.Find(".banner").Click();
+        Assert.True((await next.WaitAsync(Wait)).Cancelled);
     }
 }

@@ -85,6 +85,21 @@ public class ReservationTests : PortalTest
         }, Wait);
     }
 
+    [Fact]
+    public async Task J21_TheWeekAfterATravelSundayWithATimePagesBackToThatSunday()
+    {
+        var booking = await DraftBooking();
+        var sunday = booking.TravelDate.Date.AddDays((7 - (int)booking.TravelDate.DayOfWeek) % 7);
+        booking.TravelDate = new DateTimeOffset(sunday.AddHours(10), TimeSpan.Zero);
+        await Api<IAgentBookingDetailsApi>().UpdateBooking(booking);
+        var page = Open($"/bookings/{booking.Id}/reservations?guest={booking.GuestBookingDetails[0].Reference}&{Filters(sunday.AddDays(1))}");
+        page.WaitForAssertion(() => Assert.NotNull(Day(page, sunday.AddDays(7))), Wait);
+
+        Assert.False(page.Find(".week-selector__icon button").HasAttribute("disabled"));
+        Click(page, () => page.Find(".week-selector__icon button"));
+        page.WaitForAssertion(() => Assert.DoesNotContain("--disabled", Day(page, sunday).ClassName), Wait);
+    }
+
     [Theory]
     [InlineData(",1=11", new[] { "Morning Sailing" })]
     [InlineData(",1=12", new[] { "Afternoon Sailing", "Sunset Sailing" })]

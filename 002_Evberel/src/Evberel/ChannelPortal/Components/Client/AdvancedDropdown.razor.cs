@@ -77,6 +77,7 @@ public class AdvancedDropdown<TItem> : ComponentBase, IDisposable
     private ElementReference _customDropdownReference;
 
     private IJSObjectReference? _handler;
+    private DotNetObjectReference<AdvancedDropdown<TItem>>? _objectReference;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -178,7 +179,7 @@ public class AdvancedDropdown<TItem> : ComponentBase, IDisposable
         if (_handler != null && !_handlerAdded)
         {
             _handlerAdded = true;
-            await _handler.InvokeVoidAsync("AddDropdownClickHandler", _customDropdownReference, _componentId, DotNetObjectReference.Create(this));
+            await _handler.InvokeVoidAsync("AddDropdownClickHandler", _customDropdownReference, _componentId, _objectReference = DotNetObjectReference.Create(this));
         }
     }
 
@@ -253,13 +254,15 @@ public class AdvancedDropdown<TItem> : ComponentBase, IDisposable
 
     /// <summary>
     /// async void: the removal call is not awaited by disposal, and nothing happens if the import
-    /// never finished.
+    /// never finished. The object reference and the module are released after it.
     /// </summary>
     public async void Dispose()
     {
         if (_handler != null)
         {
             await _handler.InvokeVoidAsync("RemoveDropdownClickHandler", _componentId);
+            _objectReference?.Dispose();
+            await _handler.DisposeAsync();
         }
     }
 }

@@ -52,7 +52,7 @@ public class DateInput<TValue> : BaseInput<TValue>, IDisposable
             content.AddAttribute(4, "id", _id);
             content.AddAttribute(5, "type", _typeAttributeValue);
             content.AddAttribute(6, "value", BindConverter.FormatValue(CurrentValueAsString));
-            content.AddAttribute(7, "placeholder", "yy/mm/dd");
+            content.AddAttribute(7, "placeholder", DateInputPlaceholder);
             content.AddAttribute(8, "max", MaxDate);
             content.AddAttribute(9, "onchange", EventCallback.Factory.CreateBinder(this, value => CurrentValueAsString = value, CurrentValueAsString));
             content.AddAttribute(10, "class", CssClass);
@@ -129,11 +129,15 @@ public class DateInput<TValue> : BaseInput<TValue>, IDisposable
 
     /// <summary>
     /// async void: the removal call is not awaited by disposal; skipped if the import never finished.
+    /// The module is released after it.
     /// </summary>
     public async void Dispose()
     {
         if (_handler != null)
+        {
             await _handler.InvokeVoidAsync("JSRemoveYearMaxListener", _id);
+            await _handler.DisposeAsync();
+        }
     }
 
     #endregion

@@ -61,6 +61,7 @@ namespace Evberel.ChannelPortal.Components.Client
         bool _hasAttached = false;
 
         IJSObjectReference script = default!;
+        DotNetObjectReference<Dropdown>? _objectReference;
         [Inject] IJSRuntime JS { get; set; } = default!;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -149,7 +150,7 @@ namespace Evberel.ChannelPortal.Components.Client
                     _hasAttached = true;
                     // The created object reference lets the script call ForceClose on this
                     // instance.
-                    await script.InvokeVoidAsync("AttachCloseEvent", DropdownRef, DotNetObjectReference.Create(this));
+                    await script.InvokeVoidAsync("AttachCloseEvent", DropdownRef, _objectReference = DotNetObjectReference.Create(this));
                 }
             }
 
@@ -195,12 +196,15 @@ namespace Evberel.ChannelPortal.Components.Client
 
         /// <summary>
         /// Both script calls are started but not awaited, so Dispose returns before they complete.
-        /// Nothing is called when the import never finished.
+        /// Nothing is called when the import never finished. The object reference and the module are
+        /// released after them.
         /// </summary>
         public void Dispose()
         {
             script?.InvokeVoidAsync("RemoveCloseEvent");
             script?.InvokeVoidAsync("removeEventListener");
+            _objectReference?.Dispose();
+            script?.DisposeAsync();
         }
     }
 }

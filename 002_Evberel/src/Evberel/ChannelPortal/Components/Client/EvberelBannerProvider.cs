@@ -60,16 +60,19 @@ public class EvberelBannerProvider : ComponentBase, IDisposable
     }
 
     /// <summary>
-    /// async void because it is an event handler; a new request replaces the current one without
-    /// completing the previous caller's task.
+    /// async void because it is an event handler; a new request replaces the current one, and the
+    /// previous caller's task completes as cancelled.
     /// </summary>
     private async void EvberelBannerServiceOnBannerRequested(object? sender, BannerRequestSource request)
     {
+        // A banner that is fading out already has its result.
+        var replaced = _dismissing ? null : _source;
         _dismissing = false;
         _source = request.Source;
         _request = request.Request;
         _instance = new BannerInstance {Cancel = CloseBanner, Close = CloseBanner};
         StateHasChanged();
+        replaced?.SetResult(new BannerResult(null, true));
 
         // A timeout of zero or less keeps the banner until it is closed by hand.
         if (request.Request.Timeout > 0)
@@ -84,19 +87,19 @@ public class EvberelBannerProvider : ComponentBase, IDisposable
 
     /// <summary>
     /// Cancel path: completes with a null result marked as cancelled, and does nothing when no
-    /// banner is open.
+    /// banner is open or it is already closing.
     /// </summary>
     public void CloseBanner()
     {
         //calling _source.SetResult  (set the result as empty banner result)
-        if (_source is not null)
+        if (_source is not null && !_dismissing)
         {
-            // The result is set before the 100 ms removal delay, so the caller resumes while the
-            // banner is still fading out.
-            _source.SetResult(new BannerResult(null, true));
             _dismissing = true;
             StateHasChanged();
             RemoveBanner();
+            // The result is set before the 100 ms removal delay, so the caller resumes while the
+            // banner is still fading out; and last, so a banner the caller opens at once stays.
+            _source.SetResult(new BannerResult(null, true));
         }
     }
 
@@ -105,10 +108,13 @@ public class EvberelBannerProvider : ComponentBase, IDisposable
     /// </summary>
     private void CloseBanner(object result)
     {
-        _source!.SetResult(new BannerResult(result, false));
+        if (_dismissing)
+            return;
+
         _dismissing = true;
         StateHasChanged();
         RemoveBanner();
+        _source!.SetResult(new BannerResult(result, false));
     }
 
     /// <summary>

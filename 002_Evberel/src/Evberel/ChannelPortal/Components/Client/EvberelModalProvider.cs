@@ -62,13 +62,19 @@ public class EvberelModalProvider : ComponentBase, IDisposable
         base.OnInitialized();
     }
 
+    /// <summary>
+    /// A new request replaces an open modal, whose caller's task completes as cancelled; one that
+    /// is being dismissed gets its result from RemoveModal.
+    /// </summary>
     private void EvberelModalServiceOnModalRequested(object? sender, ModalRequestSource request)
     {
+        var replaced = _dismissing ? null : _source;
         _source = request.Source;
         _request = request.Request;
         _dismissing = false;
         _instance = new ModalInstance {Cancel = CloseModal, Close = CloseModal};
         StateHasChanged();
+        replaced?.SetResult(new ModalResult(null, true));
     }
 
     public void CloseModal()
@@ -95,17 +101,22 @@ public class EvberelModalProvider : ComponentBase, IDisposable
 
     /// <summary>
     /// The result is set only after the 200 ms delay, so the caller resumes once the modal has been
-    /// removed. Dismissing is reset so the next modal can open.
+    /// removed, and a modal it opens at once stays. Dismissing is reset so the next modal can open;
+    /// a modal that opened during the delay is left in place.
     /// </summary>
     private async void RemoveModal(object? result, bool wasCancelled)
     {
+        var source = _source;
         await Task.Delay(200);        
-        _source!.SetResult(new ModalResult(result, wasCancelled));
-        _request = null;
-        _source = null;
-        _instance = null;
-        _dismissing = false;
-        StateHasChanged();
+        if (_source == source)
+        {
+            _request = null;
+            _source = null;
+            _instance = null;
+            _dismissing = false;
+            StateHasChanged();
+        }
+        source!.SetResult(new ModalResult(result, wasCancelled));
     }
     
     public void Dispose() 

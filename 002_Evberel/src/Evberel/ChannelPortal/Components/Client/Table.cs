@@ -205,7 +205,7 @@ public class Table<T> : ComponentBase where T : notnull
 
             builder.CloseElement();
 
-            if (ExpandableTemplate is not null && _expandedRows.Contains(IdFunc(row)))
+            if (ExpandableTemplate is not null && IdFunc is not null && _expandedRows.Contains(IdFunc(row)))
             {
                 builder.OpenElement(47, "tr");
                 builder.AddAttribute(48, "class", "table__expandable-row");
@@ -298,7 +298,7 @@ public class Table<T> : ComponentBase where T : notnull
     /// A new column starts descending; clicking the same column again flips between ascending and
     /// descending. Skip and Take are kept.
     /// </summary>
-    private async void SortByProperty(string property) => await Refresh(_request with
+    private async Task SortByProperty(string property) => await Refresh(_request with
     {
         SortDirection = property != _request.SortBy
             ? TableSortDirection.Descending
@@ -325,6 +325,9 @@ public class Table<T> : ComponentBase where T : notnull
 
         if (Hide.Any())
             _columns = _columns.Where(c => !Hide.Contains(c.PropertyName)).ToList();
+
+        if (_show.Any())
+            _columns = _columns.Where(c => _show.Contains(c.PropertyName)).ToList();
     }
 
     internal void Register(TableColumn<T> column)
@@ -340,6 +343,7 @@ public class Table<T> : ComponentBase where T : notnull
             Name = !string.IsNullOrWhiteSpace(column.Alias) ? column.Alias : column.Name,
             PropertyName = column.Name,
             Sortable = column.Sortable,
+            GetValue = source => typeof(T).GetProperty(column.Name)?.GetValue(source),
             ChildContent = column.ChildContent
         };
 

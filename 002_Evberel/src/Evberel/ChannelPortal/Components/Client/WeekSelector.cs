@@ -40,9 +40,9 @@ namespace Evberel.ChannelPortal.Components.Client
 
         /// <summary>
         /// Back is blocked when the day before this Monday is earlier than EarliestSelectableDate;
-        /// the DateTime is converted to DateTimeOffset for this comparison.
+        /// calendar dates only are compared, as for the days themselves.
         /// </summary>
-        private bool _backDisabled => (Monday.AddDays(-1)).Date < EarliestSelectableDate;
+        private bool _backDisabled => (Monday.AddDays(-1)).Date < EarliestSelectableDate.Date;
 
         private string _backIconClass => _backDisabled ? "week-selector__icon--disabled" : "";
 
