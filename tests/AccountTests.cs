@@ -91,6 +91,20 @@ public class AccountTests : PortalTest
     }
 
     [Fact]
+    public async Task J2_ARequestThatFailsLeavesTheFormUsable()
+    {
+        var app = Open("/forgot-password");
+        app.WaitForAssertion(() => app.Find("input#email"), Wait);
+        await Server.DisposeAsync();
+
+        app.Find("input#email").Change(Booker);
+        app.Find("form").Submit();
+
+        app.WaitForAssertion(() => Assert.False(app.Find("button[type=submit]").HasAttribute("disabled")), Wait);
+        Assert.DoesNotContain("If the email you have provided exists in our system", app.Markup);
+    }
+
+    [Fact]
     public async Task J3_PasswordSetFromLinkLetsNewPasswordSignIn()
     {
         await Api<AccountService>().PasswordReset(new ForgotPasswordRequest { Email = Booker });

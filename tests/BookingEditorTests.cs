@@ -200,6 +200,20 @@ public class BookingEditorTests : PortalTest
     }
 
     [Fact]
+    public async Task J14_AGuestsLineOfAnotherVariantThanTheirFirstValidOneKeepsItsQuantityInTheModal()
+    {
+        // Noah, now an adult, still holds his child City Pass.
+        var draft = await Booking("ACME-101");
+        draft.GuestBookingDetails[1].DateOfBirth = new DateTime(1990, 1, 1);
+        var page = Edit((await Api<IAgentBookingDetailsApi>().UpdateBooking(draft)).Result);
+
+        ChooseProduct(page, "City Pass");
+
+        page.WaitForAssertion(() => Assert.Equal(new[] { "0", "0", "1" },
+            page.FindAll(".evberel-modal .quantity-input__value").Select(i => i.GetAttribute("value"))), Wait);
+    }
+
+    [Fact]
     public async Task J14_OnAConfirmedBookingOnlyTheNewlyAddedLineHasAnEditableQuantity()
     {
         var confirmed = await Booking("ACME-103");
@@ -374,6 +388,25 @@ public class BookingEditorTests : PortalTest
         var olivia = draft.GuestBookingDetails[0];
         page.WaitForAssertion(() => Assert.Contains($"/bookings/{draft.Id}/reservations?guest={olivia.Reference}&coreproduct={olivia.ProductDetails[0].CoreProductId}", Navigation.Uri), Wait);
         Assert.Contains("Booking Successfully Saved As Draft", page.Markup);
+    }
+
+    [Fact]
+    public async Task J20_ReserveStaysInTheEditorWhenTheDraftCantBeSaved()
+    {
+        var draft = await Booking("ACME-101");
+        draft.GuestBookingDetails[1].ProductDetails.Add(new BookingProductDetail { VariantId = 1022, Quantity = 1, BasketLineReference = Guid.NewGuid().ToString(), Reservations = new() });
+        var page = Edit((await Api<IAgentBookingDetailsApi>().UpdateBooking(draft)).Result);
+        Click(page, () => GuestButton(page, "Olivia Brown", 1));
+        ModalButton(page, "Remove");
+        page.WaitForAssertion(() => Assert.DoesNotContain("Olivia Brown", page.Markup), Wait);
+
+        Click(page, () => Button(page, "Reserve"));
+
+        const string refused = "The booking is invalid. Please resolve all errors before saving the booking.";
+        page.WaitForAssertion(() => Assert.Contains(refused, page.Markup), Wait);
+        page.WaitForAssertion(() => Assert.DoesNotContain(refused, page.Markup), Wait);
+        Assert.EndsWith($"/bookings/edit/{draft.Id}", Navigation.Uri);
+        Assert.Equal(2, (await Stored(draft.Id)).GuestBookingDetails.Count);
     }
 
     [Fact]

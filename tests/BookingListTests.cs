@@ -106,7 +106,12 @@ public class BookingListTests : PortalTest
 
         SelectRow(page, "ACME-102");
         page.WaitForAssertion(() => Assert.False(Button(page, "Confirm Selected Bookings").HasAttribute("disabled")), Wait);
-        Click(page, () => Button(page, "Confirm Selected Bookings"));
+        // Disabled as soon as it is pressed, so a second press can't send the same bookings again.
+        await page.InvokeAsync(() =>
+        {
+            _ = Button(page, "Confirm Selected Bookings").ClickAsync(new MouseEventArgs());
+            Assert.True(Button(page, "Confirm Selected Bookings").HasAttribute("disabled"));
+        });
 
         page.WaitForAssertion(() =>
         {

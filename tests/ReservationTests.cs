@@ -85,6 +85,20 @@ public class ReservationTests : PortalTest
         }, Wait);
     }
 
+    [Fact]
+    public async Task J21_AGuestWithoutALineToReserveCanChangeToAGuestWithOne()
+    {
+        var booking = await DraftBooking();
+        var olivia = booking.GuestBookingDetails[0];
+        var page = Open($"/bookings/{booking.Id}/reservations?guest={booking.GuestBookingDetails[1].Reference}");
+        page.WaitForAssertion(() => Assert.Contains("filterBy=date", Navigation.Uri), Wait);
+
+        Do(page, () => page.Find("select"), e => e.ChangeAsync(new Microsoft.AspNetCore.Components.ChangeEventArgs { Value = olivia.Reference.ToString() }));
+
+        page.WaitForAssertion(() => Assert.Contains($"line={olivia.ProductDetails[0].BasketLineReference}", Navigation.Uri), Wait);
+        Assert.Contains($"guest={olivia.Reference}", Navigation.Uri);
+    }
+
     [Theory]
     [InlineData(",1=11", new[] { "Morning Sailing" })]
     [InlineData(",1=12", new[] { "Afternoon Sailing", "Sunset Sailing" })]
@@ -189,6 +203,25 @@ public class ReservationTests : PortalTest
         // The editor asks for the booking as it is kept (not flattened); the holds come back later again.
         page.WaitForAssertion(() => Assert.True(ExpiresAt(Api<ReservationService>().StoreState.ReservationBookingDetails) > refreshed), Wait);
         Assert.Single(Api<ReservationService>().StoreState.ReservationBookingDetails.GuestBookingDetails[0].ProductDetails);
+    }
+
+    [Fact]
+    public async Task J24_ReleasingTheLastHoldClearsTheCountdownAtOnce()
+    {
+        var booking = await DraftBooking();
+        var page = Open($"/bookings/{booking.Id}/reservations");
+        page.WaitForAssertion(() =>
+        {
+            Assert.Contains("Reservations expire in 00:3", page.Markup);
+            Assert.Contains("evberel-multi-select-card__option--active", Card(page, "Afternoon Sailing").ClassName);
+        }, Wait);
+
+        await page.InvokeAsync(() =>
+        {
+            _ = Card(page, "Afternoon Sailing").ClickAsync(new Microsoft.AspNetCore.Components.Web.MouseEventArgs());
+            Assert.DoesNotContain("Reservations expire in", page.Markup);
+        });
+        page.WaitForAssertion(() => Assert.Contains("20 Remaining", Card(page, "Afternoon Sailing").TextContent), Wait);
     }
 
     private static DateTime ExpiresAt(Response<BookingDetails> flat) => ExpiresAt(flat.Result);

@@ -23,7 +23,7 @@ public class SalesTests : PortalTest
 
     public SalesTests()
     {
-        // Records what the page sends to mark batches, behind TokenHandler on the "API" client.
+        // Records what the page sends to mark batches, and its loads of one batch's header, behind TokenHandler on the "API" client.
         Services.Configure<HttpClientFactoryOptions>("API", o => o.HttpMessageHandlerBuilderActions.Add(b => b.AdditionalHandlers.Add(new MarkRecorder(_markRequests))));
     }
 
@@ -31,9 +31,9 @@ public class SalesTests : PortalTest
     {
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
-            if (request.RequestUri!.AbsolutePath.Contains("/MarkBatch"))
+            if (request.RequestUri!.AbsolutePath.Contains("/MarkBatch") || request.RequestUri.AbsolutePath.EndsWith("/BatchInformationByBatchId"))
             {
-                var body = await request.Content!.ReadAsStringAsync(cancellationToken);
+                var body = request.Content is null ? "" : await request.Content.ReadAsStringAsync(cancellationToken);
                 lock (requests) requests.Add((request.RequestUri.AbsolutePath, body));
             }
             return await base.SendAsync(request, cancellationToken);
@@ -210,5 +210,34 @@ public class SalesTests : PortalTest
         page.WaitForAssertion(() => Assert.Equal("PAID", Row(page, "ACME-110").QuerySelectorAll("td")[4].TextContent.Trim()), Wait);
         Assert.Contains("Successfully update bookings.", _banners);
         Assert.Equal("WAITING PAYMENT", Row(page, "ACME-111").QuerySelectorAll("td")[4].TextContent.Trim());
+    }
+
+    [Fact]
+    public async Task J30_ABatchLeftWhileItLoadsIsNotReloadedWhenBatchesAreMarkedLater()
+    {
+        var page = await BothBatches();
+        var batch = page.FindAll("tbody tr a").Single(a => a.TextContent.Trim() == "INV-0001").GetAttribute("href");
+        // The batch is opened and left again before its bookings and header have loaded.
+        await page.InvokeAsync(async () =>
+        {
+            Navigation.NavigateTo(batch);
+            for (var i = 0; i < 100 && !Api<Client.Services.BreadcrumbsHandler>().List().Any(b => b.Key == "Invoice Batch"); i++)
+            {
+                await Task.Yield();
+            }
+            Navigation.NavigateTo("/sales/invoicebatches");
+        });
+        // Its header is still asked for; nothing on the page renders once it comes.
+        for (var i = 0; i < 100 && _markRequests.Count == 0; i++)
+        {
+            await Task.Delay(100);
+        }
+        page.WaitForAssertion(() => Assert.Equal(new[] { "INV-0001" }, Column(page, 1)), Wait);
+
+        Check(page, () => Row(page, "INV-0001").QuerySelector("input[type=checkbox]"));
+        Click(page, () => Button(page, "Mark as Paid"));
+
+        page.WaitForAssertion(() => Assert.Contains("Successfully marked 1 batches as paid", _banners), Wait);
+        Assert.Single(_markRequests, r => r.Path.EndsWith("/BatchInformationByBatchId"));
     }
 }

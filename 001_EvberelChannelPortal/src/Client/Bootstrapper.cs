@@ -61,8 +61,12 @@ public class Bootstrapper : IBootstrapper
             {
                 // Any failure while validating or logging in lands here. Expired or malformed
                 // tokens are among them, because token lifetime is still checked by default. The
-                // bad token is cleared, and no Changed handler is attached on this path.
+                // bad token is cleared first, then the Changed handler is attached as on the
+                // no-token path, so a later sign-in still logs in.
                 _authState.Token.SetItem(null);
+                _subscriptions.Subscribe(
+                    () => { _authState.Token.Changed += TokenOnChanged; },
+                    () => { _authState.Token.Changed -= TokenOnChanged; });
             }
         }
         else

@@ -136,9 +136,10 @@ public class ForgotPassword : ComponentBase
 
     /// <summary>
     /// The handler renders explicitly around the await. The first render disables the button and
-    /// hides the previous confirmation while the request runs; the second shows the result.
+    /// hides the previous confirmation while the request runs; the second shows the result. A
+    /// request that throws reaches the app's error boundary, which builds the page afresh.
     /// </summary>
-    private async void HandleValidSubmit()
+    private async Task HandleValidSubmit()
     {
         _disabled = true;
         // Cleared before resending so a repeated submit does not show the old confirmation while

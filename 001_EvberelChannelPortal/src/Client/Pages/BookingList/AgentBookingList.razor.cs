@@ -226,8 +226,10 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList
         private async Task BulkConfirmBookings()
         {
             // Disables the confirm button while the request is in flight. This prevents a second
-            // click from submitting the same ids again.
+            // click from submitting the same ids again. The button lives in the navigation
+            // subtree, so the setter is asked to re-render it.
             _confirming = true;
+            _contentSetter.RefreshContent();
             var result = await _bookingService.BulkConfirmBooking(_selectedBookings);
             if (result.FailedBookings.Any())
             {
@@ -246,6 +248,7 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList
             // refreshed so statuses reflect the server.
             _selectedBookings = new();
             _confirming = false;
+            _contentSetter.RefreshContent();
             // The reload also drops rows that are no longer Draft or Pending out of the selectable
             // set.
             _bookingListTable.Refresh();

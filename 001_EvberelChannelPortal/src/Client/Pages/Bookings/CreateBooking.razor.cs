@@ -1182,9 +1182,9 @@ public class CreateBooking : ComponentBase, IDisposable
 
         await SaveAsDraft();
 
-        // An empty Id means the save did not produce a booking, for example because validation
-        // failed, so the page stays put.
-        if (!string.IsNullOrWhiteSpace(_bookingDetails.Id))
+        // An empty Id means the save did not produce a booking, and failed validation means the
+        // save was refused, so in either case the page stays put.
+        if (!string.IsNullOrWhiteSpace(_bookingDetails.Id) && !_validationFailed)
         {
             // Both guest and product are needed for the guest-specific reservation route.
             // Otherwise the general booking reservations route is used.

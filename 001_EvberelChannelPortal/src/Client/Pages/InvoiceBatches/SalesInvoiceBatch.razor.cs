@@ -63,13 +63,13 @@ public partial class SalesInvoiceBatch : IDisposable
 
     private async Task InitializePage()
     {
-        // Bookings are searched before the batch header is fetched; the event subscription is made
-        // only after both loads finish.
-        await Search();
-        _invoice = await _invoiceService.GetInvoiceBatchById(BatchId);
+        // The event subscription is made before the loads, so a Dispose that comes while they run
+        // removes it. Bookings are searched before the batch header is fetched.
         _globalServiceLayer.Subscribe(ReloadTable, 
             InvoiceEvents.BookingsStatusChanged,
             InvoiceEvents.InvoiceUpdated);
+        await Search();
+        _invoice = await _invoiceService.GetInvoiceBatchById(BatchId);
     }
 
     /// <summary>

@@ -692,9 +692,11 @@ using global::TraderX.Core.Shared.Client.StateManagement.States;
         {
             var guest = _bookingDetails.GuestBookingDetails.First(g => g.Reference == guestReference);
             var selectedBasketLineReference = _selectedBasketLineReference;
+            // No line is chosen yet when the guest the page opened on has none that needs
+            // reservations; then there is no core product either, until a guest has such a line.
             var selectedCoreProductId = _bookingDetails.GuestBookingDetails
-                .First(g => g.ProductDetails.Any(p => p.BasketLineReference == _selectedBasketLineReference))
-                .ProductDetails.First(p => p.BasketLineReference == _selectedBasketLineReference)
+                .FirstOrDefault(g => g.ProductDetails.Any(p => p.BasketLineReference == _selectedBasketLineReference))
+                ?.ProductDetails.First(p => p.BasketLineReference == _selectedBasketLineReference)
                 .CoreProductId;
 
             if (guest.ProductDetails.All(product => product.BasketLineReference != selectedBasketLineReference))
@@ -707,12 +709,12 @@ using global::TraderX.Core.Shared.Client.StateManagement.States;
 
             var selectedVariant = _products
                 .SelectMany(product => product.EProductVariantInfos)
-                .First(variant => variant.CoreProductId == selectedCoreProductId);
+                .FirstOrDefault(variant => variant.CoreProductId == selectedCoreProductId);
 
             var selectedComponentProductId = _selectedComponentProductId;
             if (selectedComponentProductId != selectedCoreProductId)
             {
-                if (selectedVariant.ComponentProducts.Any(componentProduct => componentProduct.AllowReservation)
+                if (selectedVariant?.ComponentProducts.Any(componentProduct => componentProduct.AllowReservation) == true
                     && selectedVariant.ComponentProducts.All(componentProduct => componentProduct.CoreProductId != selectedComponentProductId))
                 {
                     selectedComponentProductId = selectedVariant.ComponentProducts.First(componentProduct => componentProduct.AllowReservation).CoreProductId;

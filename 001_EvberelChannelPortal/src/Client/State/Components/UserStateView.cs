@@ -42,10 +42,12 @@ public class UserStateView : ComponentBase, IDisposable
 
     void UpdateState(IStore store)
     {
-        // Stores that are not UserState are ignored.
+        // Stores that are not UserState are ignored. The call comes from the event layer rather
+        // than a UI event, so the re-render is asked for here.
         if (store is UserState state)
         {
             _userState = state;
+            StateHasChanged();
         }
     }
 

@@ -6,7 +6,7 @@ namespace Evberel.ChannelPortal.Client.State.Pattern;
 /// Redraws only after a callback for Watch has fired since the last render, and each render clears
 /// the flag again.
 /// </summary>
-public class EventWatcher : ComponentBase
+public class EventWatcher : ComponentBase, IDisposable
 {
     [Parameter]
     [EditorRequired]
@@ -26,6 +26,11 @@ public class EventWatcher : ComponentBase
         ServiceLayer.Subscribe(Callback, new[]{Watch});
     }
 
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
+    {
+        builder.AddContent(0, ChildContent);
+    }
+
     protected override void OnAfterRender(bool firstRender)
     {
         _shouldRender = false;
@@ -34,6 +39,7 @@ public class EventWatcher : ComponentBase
     private void Callback(IStore state)
     {
         _shouldRender = true;
+        StateHasChanged();
     }
 
     public void Dispose()

@@ -55,8 +55,8 @@ public abstract class ServiceBase<T> : IService<T> where T : IStore, new()
     }
     
     /// <summary>
-    /// Publishes Loading, runs the work, then publishes Loaded. If the work throws, the state stays
-    /// Loading and no Loaded notice is sent.
+    /// Publishes Loading, runs the work, then publishes Loaded. If the work throws, Failed is
+    /// published instead and the exception goes on to the caller.
     /// </summary>
     protected void Run(Action expression)
     {
@@ -64,7 +64,16 @@ public abstract class ServiceBase<T> : IService<T> where T : IStore, new()
         // published.
         _state = SetState.Invoke(Pattern.StoreState.Loading);
         _serviceLayer.Publish(_state);
-        expression();
+        try
+        {
+            expression();
+        }
+        catch
+        {
+            _state = SetState.Invoke(Pattern.StoreState.Failed);
+            _serviceLayer.Publish(_state);
+            throw;
+        }
         _state = SetState.Invoke(Pattern.StoreState.Loaded);
         _serviceLayer.Publish(_state);
     }
@@ -72,7 +81,16 @@ public abstract class ServiceBase<T> : IService<T> where T : IStore, new()
     {
         _state = SetState.Invoke(Pattern.StoreState.Loading);
         _serviceLayer.Publish(_state);
-        await expression();
+        try
+        {
+            await expression();
+        }
+        catch
+        {
+            _state = SetState.Invoke(Pattern.StoreState.Failed);
+            _serviceLayer.Publish(_state);
+            throw;
+        }
         _state = SetState.Invoke(Pattern.StoreState.Loaded);
         _serviceLayer.Publish(_state);
     }
@@ -81,7 +99,17 @@ public abstract class ServiceBase<T> : IService<T> where T : IStore, new()
     {
         _state = SetState.Invoke(Pattern.StoreState.Loading);
         _serviceLayer.Publish(_state);
-        var result = expression();
+        T2 result;
+        try
+        {
+            result = expression();
+        }
+        catch
+        {
+            _state = SetState.Invoke(Pattern.StoreState.Failed);
+            _serviceLayer.Publish(_state);
+            throw;
+        }
         _state = SetState.Invoke(Pattern.StoreState.Loaded);
         _serviceLayer.Publish(_state);
         return result;
@@ -91,7 +119,17 @@ public abstract class ServiceBase<T> : IService<T> where T : IStore, new()
     {
         _state = SetState.Invoke(Pattern.StoreState.Loading);
         _serviceLayer.Publish(_state);
-        var result = await expression();
+        T2 result;
+        try
+        {
+            result = await expression();
+        }
+        catch
+        {
+            _state = SetState.Invoke(Pattern.StoreState.Failed);
+            _serviceLayer.Publish(_state);
+            throw;
+        }
         _state = SetState.Invoke(Pattern.StoreState.Loaded);
         _serviceLayer.Publish(_state);
         return result;

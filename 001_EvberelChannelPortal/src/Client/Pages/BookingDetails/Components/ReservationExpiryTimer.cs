@@ -28,11 +28,14 @@ public class ReservationExpiryTimer : ComponentBase, IDisposable
 
     protected override async Task OnParametersSetAsync()
     {
-        // Only non-permanent reservations have an expiry. If there are none, nothing here changes.
+        // Only non-permanent reservations have an expiry. If there are none, the countdown and its
+        // timer are cleared.
         if (Reservations == null ||
             !Reservations.Any() ||
             Reservations.All(reservation => reservation.Permanent))
         {
+            _expiryTime = null;
+            _timer?.Dispose();
             return;
         }
 
@@ -51,8 +54,8 @@ public class ReservationExpiryTimer : ComponentBase, IDisposable
                    async _ =>
                    {
                        // The remaining time is worked out again from the current UTC time on each
-                       // tick.
-                       _timeToNextExpiry = _expiryTime.Value.Subtract(DateTime.UtcNow);
+                       // tick, from this timer's own expiry, so a late tick after a clear still has one.
+                       _timeToNextExpiry = soonestExpiry.ExpiresAtUtc.Value.Subtract(DateTime.UtcNow);
 
                        await InvokeAsync(StateHasChanged);
                    },

@@ -62,6 +62,11 @@ public class AddGuestModal : ComponentBase, IDisposable
     {
         // Sequence numbers in this builder must stay constant literals that are unique within each
         // fragment. The diffing relies on them to match frames between renders.
+        // Nothing is drawn until OnInitializedAsync has set the model after the configuration load.
+        if (_guestBookingDetails is null)
+        {
+            return;
+        }
         builder.OpenComponent<EditForm>(0);
         builder.AddAttribute(1, "Model", _guestBookingDetails);
         builder.AddAttribute(2, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, HandleValidSubmit));

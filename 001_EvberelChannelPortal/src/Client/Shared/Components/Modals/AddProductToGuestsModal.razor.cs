@@ -71,19 +71,18 @@ namespace Evberel.ChannelPortal.Client.Shared.Components.Modals
 
                 //find the current quantity for the variant on the line
                 decimal quantity;
-                // The quantity lookup matches on the default variant, not on variantId. A guest
-                // whose line holds a different variant therefore starts with a quantity of 0 even
-                // though that variant is preselected.
+                // The quantity lookup matches on variantId, the variant that is preselected, so a
+                // guest whose line holds another variant than the default keeps its quantity.
                 if (BookingStatus is not BookingStatus.Pending and not BookingStatus.InProgress)
                 {
                     quantity = guest.ProductDetails
-                        .FirstOrDefault(detail => detail.EProductId == Product.Id && detail.VariantId == defaultVariant?.Id)?.Quantity ?? 0;
+                        .FirstOrDefault(detail => detail.EProductId == Product.Id && detail.VariantId == variantId)?.Quantity ?? 0;
                 }
                 else
                 {
                     //get the quantity for the "new line"
                     quantity = guest.ProductDetails
-                        .FirstOrDefault(detail => detail is {NewLine: true, EProductId: var eproductId} && eproductId == Product.Id && detail.VariantId == defaultVariant?.Id)?.Quantity ?? 0;
+                        .FirstOrDefault(detail => detail is {NewLine: true, EProductId: var eproductId} && eproductId == Product.Id && detail.VariantId == variantId)?.Quantity ?? 0;
                 }
 
                 var variant = variantId == null ? null : Product.EProductVariantInfos.FirstOrDefault(v => v.Id == variantId);

@@ -33,7 +33,7 @@ public class Pagination : Microsoft.AspNetCore.Components.ComponentBase, IDispos
     private int _showingResultsFrom;
     private int _showingResultsTo;
     private string _baseUrl = "";
-    private PaginationList _pagination;
+    private PaginationList _pagination = new PaginationList();
 
     /// <summary>
     ///  Maximum number of results to display per page
