@@ -510,7 +510,7 @@ using global::TraderX.Core.Shared.Client.StateManagement.States;
         {
             (_appliedFilters, _dateFilterValue, _selectedComponentProductId, _selectedGuestReference, _selectedCoreProductId, _selectedBasketLineReference, _selectedIndex, _selectedComponentProductIndex) = GetVariablesFromUrl();
 
-            var selectedProductDetail = GetBookingProductDetail(_selectedBasketLineReference, _selectedComponentProductId);
+            var selectedProductDetail = GetBookingProductDetail(_selectedBasketLineReference, _selectedCoreProductId);
             var request = new EventSearchRequest
             {
                 EProductId = selectedProductDetail?.EProductId ?? 0,

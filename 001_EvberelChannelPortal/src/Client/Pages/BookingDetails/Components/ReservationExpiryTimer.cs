@@ -45,6 +45,8 @@ public class ReservationExpiryTimer : ComponentBase, IDisposable
 
         if (_expiryTime.HasValue)
         {
+            // Worked out now as well, so the first render does not show the expired message.
+            _timeToNextExpiry = _expiryTime.Value.Subtract(DateTime.UtcNow);
             // Dispose the old timer first so repeated parameter updates don't leave several timers
             // running.
             _timer?.Dispose();

@@ -158,10 +158,10 @@ public class Pagination : Microsoft.AspNetCore.Components.ComponentBase, IDispos
 
         var uri = new Uri(NavigationManager.Uri);
 
-        if (QueryHelpers.ParseQuery(uri.Query).TryGetValue("page", out var page))
+        // A non-numeric page value is ignored, and the current page stays as it was.
+        if (QueryHelpers.ParseQuery(uri.Query).TryGetValue("page", out var page) && int.TryParse(page, out var pageNumber))
         {
-            // A non-numeric page value makes int.Parse throw.
-            _currentPage = int.Parse(page) - 1;
+            _currentPage = pageNumber - 1;
         }
 
         _pagination = new PaginationList();
@@ -229,9 +229,9 @@ public class Pagination : Microsoft.AspNetCore.Components.ComponentBase, IDispos
     private void CreatePagination()
     {
         var uri = new Uri(NavigationManager.Uri);
-        if (QueryHelpers.ParseQuery(uri.Query).TryGetValue("page", out var page))
+        if (QueryHelpers.ParseQuery(uri.Query).TryGetValue("page", out var page) && int.TryParse(page, out var pageNumber))
         {
-            _currentPage = int.Parse(page) - 1;
+            _currentPage = pageNumber - 1;
         }
 
         // With no page size or no results the model is not rebuilt, which avoids dividing by zero.
@@ -274,7 +274,7 @@ public class Pagination : Microsoft.AspNetCore.Components.ComponentBase, IDispos
 
         if (pagesToShow < _pagination.TotalPages)//add last page
         {
-            _pagination.Pages.Add(new PaginationItem { Page = _pagination.TotalPages, IsLast = _pagination.Pages[_pagination.Pages.Count() - 3].Page != pagesToShow -1 });
+            _pagination.Pages.Add(new PaginationItem { Page = _pagination.TotalPages, IsLast = _pagination.Pages[_pagination.Pages.Count() - 1].Page != _pagination.TotalPages - 1 });
         }
 
         // For page 3 with PageSize 20 and 45 results, this gives 41 to 45. The upper value is
