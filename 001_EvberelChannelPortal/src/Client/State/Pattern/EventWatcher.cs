@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 
 namespace Evberel.ChannelPortal.Client.State.Pattern;
 
@@ -26,7 +27,7 @@ public class EventWatcher : ComponentBase, IDisposable
         ServiceLayer.Subscribe(Callback, new[]{Watch});
     }
 
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.AddContent(0, ChildContent);
     }
