@@ -66,102 +66,102 @@ using global::TraderX.Core.Shared.Client.StateManagement.States;
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
             __builder.OpenComponent<Microsoft.AspNetCore.Components.Web.PageTitle>(0);
-            __builder.AddAttribute(1, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-                __builder2.AddContent(2, ChannelPortalExtensions.AdjustTitle(_pageTitle));
+            __builder.AddAttribute(1, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((titleBuilder) => {
+                titleBuilder.AddContent(2, ChannelPortalExtensions.AdjustTitle(_pageTitle));
             }
             ));
             __builder.CloseComponent();
             __builder.AddMarkupContent(3, "\r\n\r\n");
             __builder.OpenComponent<Evberel.ChannelPortal.Client.Shared.Helpers.NavigationContentSetter>(4);
-            __builder.AddAttribute(5, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-                __builder2.OpenComponent<Evberel.ChannelPortal.Components.Client.Breadcrumbs>(6);
-                __builder2.AddAttribute(7, "Items", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>>(_items));
-                __builder2.CloseComponent();
-                __builder2.AddMarkupContent(8, "\r\n    ");
-                __builder2.OpenComponent<Evberel.ChannelPortal.Client.Shared.Components.Molecules.NavigationAction>(9);
-                __builder2.AddAttribute(10, "Actions", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                    __builder3.OpenComponent<Button>(11);
-                    __builder3.AddAttribute(12, "Href", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(_bookingLink));
-                    __builder3.AddAttribute(13, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
-                        __builder4.AddContent(14, _localizer["Done"]);
+            __builder.AddAttribute(5, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((navigationBuilder) => {
+                navigationBuilder.OpenComponent<Evberel.ChannelPortal.Components.Client.Breadcrumbs>(6);
+                navigationBuilder.AddAttribute(7, "Items", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>>(_items));
+                navigationBuilder.CloseComponent();
+                navigationBuilder.AddMarkupContent(8, "\r\n    ");
+                navigationBuilder.OpenComponent<Evberel.ChannelPortal.Client.Shared.Components.Molecules.NavigationAction>(9);
+                navigationBuilder.AddAttribute(10, "Actions", (Microsoft.AspNetCore.Components.RenderFragment)((actionsBuilder) => {
+                    actionsBuilder.OpenComponent<Button>(11);
+                    actionsBuilder.AddAttribute(12, "Href", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(_bookingLink));
+                    actionsBuilder.AddAttribute(13, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((buttonBuilder) => {
+                        buttonBuilder.AddContent(14, _localizer["Done"]);
                     }
                     ));
-                    __builder3.CloseComponent();
+                    actionsBuilder.CloseComponent();
                 }
                 ));
-                __builder2.CloseComponent();
+                navigationBuilder.CloseComponent();
             }
             ));
             __builder.CloseComponent();
             __builder.AddMarkupContent(15, "\r\n\r\n");
             __builder.OpenComponent<global::TraderX.Core.Essentials.Client.Components.ActivityStatusView>(16);
             __builder.AddAttribute(17, "Monitor", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TraderX.Core.Shared.Client.StateManagement.IStateMonitor>(_activityMonitor));
-            __builder.AddAttribute(18, "Loaded", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-                __builder2.OpenElement(19, "div");
-                __builder2.AddAttribute(20, "class", "d-flex flex-column");
-                __builder2.OpenElement(21, "div");
-                __builder2.AddAttribute(22, "class", "d-flex align-items-center");
-                __builder2.OpenComponent<Evberel.ChannelPortal.Client.Shared.Components.Atoms.ChannelPortalPageTitle>(23);
-                __builder2.AddAttribute(24, "Title", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(_localizer["Reservation For:"]));
-                __builder2.CloseComponent();
-                __builder2.AddMarkupContent(25, "\r\n                ");
-                __builder2.OpenElement(26, "div");
-                __builder2.AddAttribute(27, "class", "col-3");
-                __builder2.OpenComponent<Microsoft.AspNetCore.Components.Forms.EditForm>(28);
-                __builder2.AddAttribute(29, "Model", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(_bookingDetails));
-                __builder2.AddAttribute(30, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<Microsoft.AspNetCore.Components.Forms.EditContext>)((context) => (__builder3) => {
-                    __builder3.OpenComponent<SelectInput<Guid?>>(31);
-                    __builder3.AddAttribute(32, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.Guid>>(_selectedGuestReference));
-                    __builder3.AddAttribute(33, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Nullable<System.Guid>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Nullable<System.Guid>>(this, GuestChanged)));
-                    __builder3.AddAttribute(34, "ValueExpression", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<System.Func<System.Nullable<System.Guid>>>>(() => _selectedGuestReference));
-                    __builder3.AddAttribute(35, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
+            __builder.AddAttribute(18, "Loaded", (Microsoft.AspNetCore.Components.RenderFragment)((loadedBuilder) => {
+                loadedBuilder.OpenElement(19, "div");
+                loadedBuilder.AddAttribute(20, "class", "d-flex flex-column");
+                loadedBuilder.OpenElement(21, "div");
+                loadedBuilder.AddAttribute(22, "class", "d-flex align-items-center");
+                loadedBuilder.OpenComponent<Evberel.ChannelPortal.Client.Shared.Components.Atoms.ChannelPortalPageTitle>(23);
+                loadedBuilder.AddAttribute(24, "Title", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(_localizer["Reservation For:"]));
+                loadedBuilder.CloseComponent();
+                loadedBuilder.AddMarkupContent(25, "\r\n                ");
+                loadedBuilder.OpenElement(26, "div");
+                loadedBuilder.AddAttribute(27, "class", "col-3");
+                loadedBuilder.OpenComponent<Microsoft.AspNetCore.Components.Forms.EditForm>(28);
+                loadedBuilder.AddAttribute(29, "Model", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(_bookingDetails));
+                loadedBuilder.AddAttribute(30, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<Microsoft.AspNetCore.Components.Forms.EditContext>)((context) => (formBuilder) => {
+                    formBuilder.OpenComponent<SelectInput<Guid?>>(31);
+                    formBuilder.AddAttribute(32, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.Guid>>(_selectedGuestReference));
+                    formBuilder.AddAttribute(33, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Nullable<System.Guid>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Nullable<System.Guid>>(this, GuestChanged)));
+                    formBuilder.AddAttribute(34, "ValueExpression", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<System.Func<System.Nullable<System.Guid>>>>(() => _selectedGuestReference));
+                    formBuilder.AddAttribute(35, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((optionsBuilder) => {
                         foreach (BookingGuestDetail option in _bookingDetails.GuestBookingDetails)
                         {
-                            __Blazor.Evberel.ChannelPortal.Client.Pages.Reservations.AgentReservations.TypeInference.CreateSelectInputOption_0<Guid>(__builder4, 36, 37, option.Reference, 38, (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
-                                __builder5.AddContent(39, option.FullName);
+                            __Blazor.Evberel.ChannelPortal.Client.Pages.Reservations.AgentReservations.TypeInference.CreateSelectInputOption_0<Guid>(optionsBuilder, 36, 37, option.Reference, 38, (Microsoft.AspNetCore.Components.RenderFragment)((optionBuilder) => {
+                                optionBuilder.AddContent(39, option.FullName);
                             }
                             ));
                         }
                     }
                     ));
-                    __builder3.CloseComponent();
+                    formBuilder.CloseComponent();
                 }
                 ));
-                __builder2.CloseComponent();
-                __builder2.CloseElement();
-                __builder2.AddMarkupContent(40, "\r\n                <div class=\"flex-grow-1\"></div>");
+                loadedBuilder.CloseComponent();
+                loadedBuilder.CloseElement();
+                loadedBuilder.AddMarkupContent(40, "\r\n                <div class=\"flex-grow-1\"></div>");
                 if (_bookingDetails.GuestBookingDetails.Any(guest => guest.ProductDetails.Any(product => product.HasTemporaryReservations)))
                 {
-                    __builder2.OpenComponent<Evberel.ChannelPortal.Client.Pages.BookingDetails.Components.ReservationExpiryTimer>(41);
-                    __builder2.AddAttribute(42, "Reservations", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.IEnumerable<Evberel.ChannelPortal.ViewModel.Shared.Models.BookingReservation>>(_bookingDetails.GuestBookingDetails.SelectMany(guest => guest.ProductDetails).SelectMany(product => product.Reservations)));
-                    __builder2.AddAttribute(43, "OnRefresh", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, RefreshReservations)));
-                    __builder2.CloseComponent();
+                    loadedBuilder.OpenComponent<Evberel.ChannelPortal.Client.Pages.BookingDetails.Components.ReservationExpiryTimer>(41);
+                    loadedBuilder.AddAttribute(42, "Reservations", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.IEnumerable<Evberel.ChannelPortal.ViewModel.Shared.Models.BookingReservation>>(_bookingDetails.GuestBookingDetails.SelectMany(guest => guest.ProductDetails).SelectMany(product => product.Reservations)));
+                    loadedBuilder.AddAttribute(43, "OnRefresh", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, RefreshReservations)));
+                    loadedBuilder.CloseComponent();
                 }
-                __builder2.CloseElement();
-                __builder2.AddMarkupContent(44, "\r\n            ");
-                __builder2.OpenComponent<global::TraderX.Core.Essentials.Client.Components.ActivityStatusView>(45);
-                __builder2.AddAttribute(46, "Monitor", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TraderX.Core.Shared.Client.StateManagement.IStateMonitor>(_updatingActivityMonitor));
-                __builder2.AddAttribute(47, "Loading", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                    __builder3.OpenComponent<LoadingBar>(48);
-                    __builder3.CloseComponent();
+                loadedBuilder.CloseElement();
+                loadedBuilder.AddMarkupContent(44, "\r\n            ");
+                loadedBuilder.OpenComponent<global::TraderX.Core.Essentials.Client.Components.ActivityStatusView>(45);
+                loadedBuilder.AddAttribute(46, "Monitor", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TraderX.Core.Shared.Client.StateManagement.IStateMonitor>(_updatingActivityMonitor));
+                loadedBuilder.AddAttribute(47, "Loading", (Microsoft.AspNetCore.Components.RenderFragment)((loadingBuilder) => {
+                    loadingBuilder.OpenComponent<LoadingBar>(48);
+                    loadingBuilder.CloseComponent();
                 }
                 ));
-                __builder2.CloseComponent();
-                __builder2.CloseElement();
+                loadedBuilder.CloseComponent();
+                loadedBuilder.CloseElement();
                 if (_bookingDetails is not null)
                 {
-                    __builder2.OpenElement(49, "div");
-                    __builder2.AddAttribute(50, "class", "row");
-                    __builder2.OpenElement(51, "div");
-                    __builder2.AddAttribute(52, "class", "col-9 pe-0");
+                    loadedBuilder.OpenElement(49, "div");
+                    loadedBuilder.AddAttribute(50, "class", "row");
+                    loadedBuilder.OpenElement(51, "div");
+                    loadedBuilder.AddAttribute(52, "class", "col-9 pe-0");
                     if (_currentGuest?.ProductDetails != null && _currentGuest.ProductDetails.Any())
                     {
-                        __builder2.OpenComponent<Tabs>(53);
-                        __builder2.AddAttribute(54, "LabelTypography", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Evberel.ChannelPortal.Components.Client.Typography>(Typography.Body));
-                        __builder2.AddAttribute(55, "TabSelected", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.String>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, HandleProductSelected)));
-                        __builder2.AddAttribute(56, "Scrollable", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true));
-                        __builder2.AddAttribute(57, "SelectedTab", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(_selectedTab));
-                        __builder2.AddAttribute(58, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
+                        loadedBuilder.OpenComponent<Tabs>(53);
+                        loadedBuilder.AddAttribute(54, "LabelTypography", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Evberel.ChannelPortal.Components.Client.Typography>(Typography.Body));
+                        loadedBuilder.AddAttribute(55, "TabSelected", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.String>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, HandleProductSelected)));
+                        loadedBuilder.AddAttribute(56, "Scrollable", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true));
+                        loadedBuilder.AddAttribute(57, "SelectedTab", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(_selectedTab));
+                        loadedBuilder.AddAttribute(58, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((tabsBuilder) => {
                             foreach (var product in _currentGuest.ProductDetails.Where(p => p.RequiresReservations))
                             {
                                 var eProduct = _products.FirstOrDefault(eProduct => eProduct.Id == product.EProductId);
@@ -170,147 +170,147 @@ using global::TraderX.Core.Shared.Client.StateManagement.States;
                                 {
                                     var eProductVariant = eProduct.EProductVariantInfos.FirstOrDefault(p => p.Id == product.VariantId);
 
-                                    __builder3.OpenComponent<TabsPanel>(59);
-                                    __builder3.AddAttribute(60, "Labels", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<System.String>>(new List<string> { product.ProductFullName }));
-                                    __builder3.AddAttribute(61, "Key", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(GetProductTabKey(product)));
-                                    __builder3.AddAttribute(62, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
-                                        __builder4.OpenComponent<TextCard>(63);
-                                        __builder4.AddAttribute(64, "CardContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
-                                            __builder5.OpenElement(65, "div");
-                                            __builder5.AddAttribute(66, "class", "d-flex flex-column gap-3");
-                                            __builder5.OpenComponent<Text>(67);
-                                            __builder5.AddAttribute(68, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) => {
-                                                __builder6.AddContent(69, (Microsoft.AspNetCore.Components.MarkupString)eProduct.AgentInfo);
+                                    tabsBuilder.OpenComponent<TabsPanel>(59);
+                                    tabsBuilder.AddAttribute(60, "Labels", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<System.String>>(new List<string> { product.ProductFullName }));
+                                    tabsBuilder.AddAttribute(61, "Key", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(GetProductTabKey(product)));
+                                    tabsBuilder.AddAttribute(62, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((tabBuilder) => {
+                                        tabBuilder.OpenComponent<TextCard>(63);
+                                        tabBuilder.AddAttribute(64, "CardContent", (Microsoft.AspNetCore.Components.RenderFragment)((cardBuilder) => {
+                                            cardBuilder.OpenElement(65, "div");
+                                            cardBuilder.AddAttribute(66, "class", "d-flex flex-column gap-3");
+                                            cardBuilder.OpenComponent<Text>(67);
+                                            cardBuilder.AddAttribute(68, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((textBuilder) => {
+                                                textBuilder.AddContent(69, (Microsoft.AspNetCore.Components.MarkupString)eProduct.AgentInfo);
                                             }
                                             ));
-                                            __builder5.CloseComponent();
-                                            __builder5.AddMarkupContent(70, "\r\n\r\n                                                        ");
-                                            __builder5.OpenComponent<Evberel.ChannelPortal.Client.Pages.Reservations.Components.ReservationFilters>(71);
-                                            __builder5.AddAttribute(72, "FilterOptions", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<Evberel.ChannelPortal.ViewModel.Shared.Models.ReservationFilter>>(_filters));
-                                            __builder5.AddAttribute(73, "AppliedFilters", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.Dictionary<System.Int32, System.Collections.Generic.List<System.Int32>>>(_appliedFilters));
-                                            __builder5.AddAttribute(74, "AppliedFiltersChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Collections.Generic.Dictionary<System.Int32, System.Collections.Generic.List<System.Int32>>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Collections.Generic.Dictionary<System.Int32, System.Collections.Generic.List<System.Int32>>>(this, AppliedFiltersChanged)));
-                                            __builder5.CloseComponent();
-                                            __builder5.AddMarkupContent(75, "\r\n\r\n                                                        ");
-                                            __builder5.OpenComponent<Evberel.ChannelPortal.Client.Pages.Reservations.Components.EventView>(76);
-                                            __builder5.AddAttribute(77, "SelectedDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.DateTime>>(_dateFilterValue));
-                                            __builder5.AddAttribute(78, "ComponentProducts", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<Evberel.ChannelPortal.ViewModel.Shared.Models.EProduct.EProductComponentResponse>>(eProductVariant?.ComponentProducts));
-                                            __builder5.AddAttribute(79, "CurrentProductDetail", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Evberel.ChannelPortal.ViewModel.Shared.Models.BookingProductDetail>(product));
-                                            __builder5.AddAttribute(80, "Events", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<Evberel.ChannelPortal.ViewModel.Shared.Models.Event>>(_eventSearchResult?.Content));
-                                            __builder5.AddAttribute(81, "SelectedCoreProductId", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.Int32>>(_selectedComponentProductId));
-                                            __builder5.AddAttribute(82, "SelectedIndex", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.Int32>>(_selectedComponentProductIndex));
-                                            __builder5.AddAttribute(83, "EventTabSelected", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<(System.Int32, System.Int32)>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<(System.Int32, System.Int32)>(this, ((change) => {
+                                            cardBuilder.CloseComponent();
+                                            cardBuilder.AddMarkupContent(70, "\r\n\r\n                                                        ");
+                                            cardBuilder.OpenComponent<Evberel.ChannelPortal.Client.Pages.Reservations.Components.ReservationFilters>(71);
+                                            cardBuilder.AddAttribute(72, "FilterOptions", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<Evberel.ChannelPortal.ViewModel.Shared.Models.ReservationFilter>>(_filters));
+                                            cardBuilder.AddAttribute(73, "AppliedFilters", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.Dictionary<System.Int32, System.Collections.Generic.List<System.Int32>>>(_appliedFilters));
+                                            cardBuilder.AddAttribute(74, "AppliedFiltersChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Collections.Generic.Dictionary<System.Int32, System.Collections.Generic.List<System.Int32>>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Collections.Generic.Dictionary<System.Int32, System.Collections.Generic.List<System.Int32>>>(this, AppliedFiltersChanged)));
+                                            cardBuilder.CloseComponent();
+                                            cardBuilder.AddMarkupContent(75, "\r\n\r\n                                                        ");
+                                            cardBuilder.OpenComponent<Evberel.ChannelPortal.Client.Pages.Reservations.Components.EventView>(76);
+                                            cardBuilder.AddAttribute(77, "SelectedDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.DateTime>>(_dateFilterValue));
+                                            cardBuilder.AddAttribute(78, "ComponentProducts", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<Evberel.ChannelPortal.ViewModel.Shared.Models.EProduct.EProductComponentResponse>>(eProductVariant?.ComponentProducts));
+                                            cardBuilder.AddAttribute(79, "CurrentProductDetail", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Evberel.ChannelPortal.ViewModel.Shared.Models.BookingProductDetail>(product));
+                                            cardBuilder.AddAttribute(80, "Events", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<Evberel.ChannelPortal.ViewModel.Shared.Models.Event>>(_eventSearchResult?.Content));
+                                            cardBuilder.AddAttribute(81, "SelectedCoreProductId", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.Int32>>(_selectedComponentProductId));
+                                            cardBuilder.AddAttribute(82, "SelectedIndex", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.Int32>>(_selectedComponentProductIndex));
+                                            cardBuilder.AddAttribute(83, "EventTabSelected", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<(System.Int32, System.Int32)>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<(System.Int32, System.Int32)>(this, ((change) => {
     ComponentProductTabChanged(change.Item1, change.Item2);
 }
 ))));
-                                            __builder5.AddAttribute(84, "ParentHasActivities", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(eProductVariant.HasActivities));
-                                            __builder5.AddAttribute(85, "ReserveEvent", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<(System.Boolean, Evberel.ChannelPortal.ViewModel.Shared.Models.Event, System.Int32, System.Int32)>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<(System.Boolean, Evberel.ChannelPortal.ViewModel.Shared.Models.Event, System.Int32, System.Int32)>(this, async (v) => await ReserveEvent(v.Item1, v.Item2, product.BasketLineReference, product.Index, v.Item4, v.Item3))));
-                                            __builder5.AddAttribute(86, "TravelDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.DateTimeOffset>(_bookingDetails.TravelDate));
-                                            __builder5.AddAttribute(87, "FilterContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) => {
-                                                __builder6.OpenComponent<EditForm>(88);
-                                                __builder6.AddAttribute(89, "Model", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Object>(_dateFilterModel));
-                                                __builder6.AddAttribute(90, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<Microsoft.AspNetCore.Components.Forms.EditContext>)((context) => (__builder7) => {
-                                                    __builder7.OpenElement(91, "div");
-                                                    __builder7.AddAttribute(92, "class", "row");
-                                                    __builder7.OpenElement(93, "div");
-                                                    __builder7.AddAttribute(94, "class", "col-4");
-                                                    __builder7.OpenComponent<DateInput<System.Nullable<System.DateTime>>>(95);
-                                                    __builder7.AddAttribute(96, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.DateTime>>(_dateFilterValue));
-                                                    __builder7.AddAttribute(97, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Nullable<System.DateTime>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Nullable<System.DateTime>>(this, SetDate)));
-                                                    __builder7.AddAttribute(98, "ValueExpression", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<System.Func<System.Nullable<System.DateTime>>>>(() => _dateFilterValue));
-                                                    __builder7.AddAttribute(99, "ValidateFor", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<System.Func<System.Nullable<System.DateTime>>>>(() => _dateFilterValue));
-                                                    __builder7.AddAttribute(100, "min", _bookingDetails.TravelDate.ToString("yyyy-MM-dd"));
-                                                    __builder7.CloseComponent();
-                                                    __builder7.CloseElement();
-                                                    __builder7.CloseElement();
-                                                    __builder7.AddMarkupContent(101, "\r\n                                                                    ");
-                                                    __builder7.OpenComponent<WeekSelector>(102);
-                                                    __builder7.AddAttribute(103, "BaseDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.DateTime>(_dateFilterValue ?? DateTime.Now));
-                                                    __builder7.AddAttribute(104, "OnSetDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.DateTime>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.DateTime>(this, ((DateTime v) => { SetDate(v); }))));
-                                                    __builder7.AddAttribute(105, "EarliestSelectableDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.DateTimeOffset>(_bookingDetails.TravelDate));
-                                                    __builder7.CloseComponent();
-                                                    __builder7.AddMarkupContent(106, "\r\n                                                                    ");
-                                                    __builder7.OpenElement(107, "div");
-                                                    __builder7.AddAttribute(108, "class", "text-primary");
-                                                    __builder7.OpenComponent<Text>(109);
-                                                    __builder7.AddAttribute(110, "Class", "evberel-text--primary");
-                                                    __builder7.AddAttribute(111, "Typography", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Evberel.ChannelPortal.Components.Client.Typography>(Typography.Body));
-                                                    __builder7.AddAttribute(112, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder8) => {
-                                                        __builder8.AddContent(113, _dateFilterValue?.ToLongDateString());
+                                            cardBuilder.AddAttribute(84, "ParentHasActivities", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(eProductVariant.HasActivities));
+                                            cardBuilder.AddAttribute(85, "ReserveEvent", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<(System.Boolean, Evberel.ChannelPortal.ViewModel.Shared.Models.Event, System.Int32, System.Int32)>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<(System.Boolean, Evberel.ChannelPortal.ViewModel.Shared.Models.Event, System.Int32, System.Int32)>(this, async (v) => await ReserveEvent(v.Item1, v.Item2, product.BasketLineReference, product.Index, v.Item4, v.Item3))));
+                                            cardBuilder.AddAttribute(86, "TravelDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.DateTimeOffset>(_bookingDetails.TravelDate));
+                                            cardBuilder.AddAttribute(87, "FilterContent", (Microsoft.AspNetCore.Components.RenderFragment)((filterBuilder) => {
+                                                filterBuilder.OpenComponent<EditForm>(88);
+                                                filterBuilder.AddAttribute(89, "Model", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Object>(_dateFilterModel));
+                                                filterBuilder.AddAttribute(90, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<Microsoft.AspNetCore.Components.Forms.EditContext>)((context) => (formBuilder) => {
+                                                    formBuilder.OpenElement(91, "div");
+                                                    formBuilder.AddAttribute(92, "class", "row");
+                                                    formBuilder.OpenElement(93, "div");
+                                                    formBuilder.AddAttribute(94, "class", "col-4");
+                                                    formBuilder.OpenComponent<DateInput<System.Nullable<System.DateTime>>>(95);
+                                                    formBuilder.AddAttribute(96, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<System.DateTime>>(_dateFilterValue));
+                                                    formBuilder.AddAttribute(97, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Nullable<System.DateTime>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Nullable<System.DateTime>>(this, SetDate)));
+                                                    formBuilder.AddAttribute(98, "ValueExpression", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<System.Func<System.Nullable<System.DateTime>>>>(() => _dateFilterValue));
+                                                    formBuilder.AddAttribute(99, "ValidateFor", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<System.Func<System.Nullable<System.DateTime>>>>(() => _dateFilterValue));
+                                                    formBuilder.AddAttribute(100, "min", _bookingDetails.TravelDate.ToString("yyyy-MM-dd"));
+                                                    formBuilder.CloseComponent();
+                                                    formBuilder.CloseElement();
+                                                    formBuilder.CloseElement();
+                                                    formBuilder.AddMarkupContent(101, "\r\n                                                                    ");
+                                                    formBuilder.OpenComponent<WeekSelector>(102);
+                                                    formBuilder.AddAttribute(103, "BaseDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.DateTime>(_dateFilterValue ?? DateTime.Now));
+                                                    formBuilder.AddAttribute(104, "OnSetDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.DateTime>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.DateTime>(this, ((DateTime v) => { SetDate(v); }))));
+                                                    formBuilder.AddAttribute(105, "EarliestSelectableDate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.DateTimeOffset>(_bookingDetails.TravelDate));
+                                                    formBuilder.CloseComponent();
+                                                    formBuilder.AddMarkupContent(106, "\r\n                                                                    ");
+                                                    formBuilder.OpenElement(107, "div");
+                                                    formBuilder.AddAttribute(108, "class", "text-primary");
+                                                    formBuilder.OpenComponent<Text>(109);
+                                                    formBuilder.AddAttribute(110, "Class", "evberel-text--primary");
+                                                    formBuilder.AddAttribute(111, "Typography", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Evberel.ChannelPortal.Components.Client.Typography>(Typography.Body));
+                                                    formBuilder.AddAttribute(112, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((textBuilder) => {
+                                                        textBuilder.AddContent(113, _dateFilterValue?.ToLongDateString());
                                                     }
                                                     ));
-                                                    __builder7.CloseComponent();
-                                                    __builder7.CloseElement();
+                                                    formBuilder.CloseComponent();
+                                                    formBuilder.CloseElement();
                                                 }
                                                 ));
-                                                __builder6.CloseComponent();
+                                                filterBuilder.CloseComponent();
                                             }
                                             ));
-                                            __builder5.CloseComponent();
-                                            __builder5.CloseElement();
+                                            cardBuilder.CloseComponent();
+                                            cardBuilder.CloseElement();
                                         }
                                         ));
-                                        __builder4.CloseComponent();
+                                        tabBuilder.CloseComponent();
                                     }
                                     ));
-                                    __builder3.CloseComponent();
+                                    tabsBuilder.CloseComponent();
                                 }
                             }
                         }
                         ));
-                        __builder2.CloseComponent();
+                        loadedBuilder.CloseComponent();
                     }
-                    __builder2.CloseElement();
-                    __builder2.AddMarkupContent(114, "\r\n                ");
-                    __builder2.OpenComponent<Evberel.ChannelPortal.Client.Pages.Reservations.Components.ReservationSummary>(115);
-                    __builder2.AddAttribute(116, "OnApplyReservationToAll", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Evberel.ChannelPortal.ViewModel.Shared.Models.ApplyReservationToAllRequest>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Evberel.ChannelPortal.ViewModel.Shared.Models.ApplyReservationToAllRequest>(this, ApplyGuestsReservationsToAll)));
-                    __builder2.AddAttribute(117, "OnRemoveAllReservations", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Evberel.ChannelPortal.ViewModel.Shared.Models.ReleaseAllReservationsRequest>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Evberel.ChannelPortal.ViewModel.Shared.Models.ReleaseAllReservationsRequest>(this, RemoveAllGuestsReservations)));
-                    __builder2.AddAttribute(118, "OnRemoveReservation", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Evberel.ChannelPortal.ViewModel.Shared.Models.ReleaseReservationRequest>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Evberel.ChannelPortal.ViewModel.Shared.Models.ReleaseReservationRequest>(this, RemoveGuestsReservation)));
-                    __builder2.AddAttribute(119, "BookingDetails", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Evberel.ChannelPortal.ViewModel.Shared.Models.BookingDetails>(_bookingDetails));
-                    __builder2.AddAttribute(120, "ProductsExpanded", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.Dictionary<System.String, System.Boolean>>(_productsExpanded));
-                    __builder2.AddAttribute(121, "UpdateExpandedProducts", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<(System.String, System.Boolean)>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<(System.String, System.Boolean)>(this, UpdateExpandedProducts)));
-                    __builder2.CloseComponent();
-                    __builder2.CloseElement();
+                    loadedBuilder.CloseElement();
+                    loadedBuilder.AddMarkupContent(114, "\r\n                ");
+                    loadedBuilder.OpenComponent<Evberel.ChannelPortal.Client.Pages.Reservations.Components.ReservationSummary>(115);
+                    loadedBuilder.AddAttribute(116, "OnApplyReservationToAll", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Evberel.ChannelPortal.ViewModel.Shared.Models.ApplyReservationToAllRequest>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Evberel.ChannelPortal.ViewModel.Shared.Models.ApplyReservationToAllRequest>(this, ApplyGuestsReservationsToAll)));
+                    loadedBuilder.AddAttribute(117, "OnRemoveAllReservations", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Evberel.ChannelPortal.ViewModel.Shared.Models.ReleaseAllReservationsRequest>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Evberel.ChannelPortal.ViewModel.Shared.Models.ReleaseAllReservationsRequest>(this, RemoveAllGuestsReservations)));
+                    loadedBuilder.AddAttribute(118, "OnRemoveReservation", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Evberel.ChannelPortal.ViewModel.Shared.Models.ReleaseReservationRequest>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Evberel.ChannelPortal.ViewModel.Shared.Models.ReleaseReservationRequest>(this, RemoveGuestsReservation)));
+                    loadedBuilder.AddAttribute(119, "BookingDetails", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Evberel.ChannelPortal.ViewModel.Shared.Models.BookingDetails>(_bookingDetails));
+                    loadedBuilder.AddAttribute(120, "ProductsExpanded", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.Dictionary<System.String, System.Boolean>>(_productsExpanded));
+                    loadedBuilder.AddAttribute(121, "UpdateExpandedProducts", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<(System.String, System.Boolean)>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<(System.String, System.Boolean)>(this, UpdateExpandedProducts)));
+                    loadedBuilder.CloseComponent();
+                    loadedBuilder.CloseElement();
                 }
                 else
                 {
-                    __builder2.OpenComponent<Text>(122);
-                    __builder2.AddAttribute(123, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                        __builder3.AddContent(124, _localizer["Booking not found."]);
+                    loadedBuilder.OpenComponent<Text>(122);
+                    loadedBuilder.AddAttribute(123, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((textBuilder) => {
+                        textBuilder.AddContent(124, _localizer["Booking not found."]);
                     }
                     ));
-                    __builder2.CloseComponent();
+                    loadedBuilder.CloseComponent();
                 }
             }
             ));
-            __builder.AddAttribute(125, "Loading", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-                __builder2.OpenElement(126, "div");
-                __builder2.AddAttribute(127, "class", "mb-3 w-100");
-                __builder2.OpenComponent<Skeleton>(128);
-                __builder2.AddAttribute(129, "Width", "100%");
-                __builder2.AddAttribute(130, "Height", "50px");
-                __builder2.CloseComponent();
-                __builder2.CloseElement();
-                __builder2.AddMarkupContent(131, "\r\n        ");
-                __builder2.OpenElement(132, "div");
-                __builder2.AddAttribute(133, "class", "mb-3 w-100");
-                __builder2.OpenComponent<Skeleton>(134);
-                __builder2.AddAttribute(135, "Width", "100%");
-                __builder2.AddAttribute(136, "Height", "50px");
-                __builder2.CloseComponent();
-                __builder2.CloseElement();
-                __builder2.AddMarkupContent(137, "\r\n        ");
-                __builder2.OpenElement(138, "div");
-                __builder2.AddAttribute(139, "class", "d-flex w-100");
-                __builder2.OpenComponent<Skeleton>(140);
-                __builder2.AddAttribute(141, "Width", "75%");
-                __builder2.AddAttribute(142, "Height", "50vh");
-                __builder2.CloseComponent();
-                __builder2.AddMarkupContent(143, "\r\n            <div class=\"me-3\"></div>\r\n            ");
-                __builder2.OpenComponent<Skeleton>(144);
-                __builder2.AddAttribute(145, "Width", "25%");
-                __builder2.AddAttribute(146, "Height", "50vh");
-                __builder2.CloseComponent();
-                __builder2.CloseElement();
+            __builder.AddAttribute(125, "Loading", (Microsoft.AspNetCore.Components.RenderFragment)((loadingBuilder) => {
+                loadingBuilder.OpenElement(126, "div");
+                loadingBuilder.AddAttribute(127, "class", "mb-3 w-100");
+                loadingBuilder.OpenComponent<Skeleton>(128);
+                loadingBuilder.AddAttribute(129, "Width", "100%");
+                loadingBuilder.AddAttribute(130, "Height", "50px");
+                loadingBuilder.CloseComponent();
+                loadingBuilder.CloseElement();
+                loadingBuilder.AddMarkupContent(131, "\r\n        ");
+                loadingBuilder.OpenElement(132, "div");
+                loadingBuilder.AddAttribute(133, "class", "mb-3 w-100");
+                loadingBuilder.OpenComponent<Skeleton>(134);
+                loadingBuilder.AddAttribute(135, "Width", "100%");
+                loadingBuilder.AddAttribute(136, "Height", "50px");
+                loadingBuilder.CloseComponent();
+                loadingBuilder.CloseElement();
+                loadingBuilder.AddMarkupContent(137, "\r\n        ");
+                loadingBuilder.OpenElement(138, "div");
+                loadingBuilder.AddAttribute(139, "class", "d-flex w-100");
+                loadingBuilder.OpenComponent<Skeleton>(140);
+                loadingBuilder.AddAttribute(141, "Width", "75%");
+                loadingBuilder.AddAttribute(142, "Height", "50vh");
+                loadingBuilder.CloseComponent();
+                loadingBuilder.AddMarkupContent(143, "\r\n            <div class=\"me-3\"></div>\r\n            ");
+                loadingBuilder.OpenComponent<Skeleton>(144);
+                loadingBuilder.AddAttribute(145, "Width", "25%");
+                loadingBuilder.AddAttribute(146, "Height", "50vh");
+                loadingBuilder.CloseComponent();
+                loadingBuilder.CloseElement();
             }
             ));
             __builder.CloseComponent();
