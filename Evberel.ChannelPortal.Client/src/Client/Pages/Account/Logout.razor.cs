@@ -23,9 +23,9 @@ public class Logout : ComponentBase
 	protected override void BuildRenderTree(RenderTreeBuilder builder)
 	{
 		builder.OpenComponent<PageTitle>(0);
-		builder.AddAttribute(1, "ChildContent", (RenderFragment)((builder2) =>
+		builder.AddAttribute(1, "ChildContent", (RenderFragment)((titleBuilder) =>
 		{
-			builder2.AddContent(2, ((string)_localizer["Logout"]).AdjustTitle());
+			titleBuilder.AddContent(2, ((string)_localizer["Logout"]).AdjustTitle());
 		}
 		));
 		builder.CloseComponent();

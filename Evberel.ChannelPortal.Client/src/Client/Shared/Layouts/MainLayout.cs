@@ -19,53 +19,53 @@ namespace Evberel.ChannelPortal.Client.Shared.Layouts
             // Cascades this layout so child pages can reach it, mainly to call
             // SetNavigationContent.
             __builder.OpenComponent<CascadingValue<MainLayout>>(0);
-            __builder.AddAttribute(1, "Value", (object)this);
-            __builder.AddAttribute(2, "ChildContent", (RenderFragment)((__builder2) =>
+            __builder.AddAttribute(1, "Value", this);
+            __builder.AddAttribute(2, "ChildContent", (RenderFragment)((contentBuilder) =>
             {
-                __builder2.OpenElement(3, "div");
-                __builder2.AddAttribute(4, "class", "page");
+                contentBuilder.OpenElement(3, "div");
+                contentBuilder.AddAttribute(4, "class", "page");
                 // The b- attributes scope this layout's CSS isolation styles; every element styled
                 // by them needs the same attribute.
-                __builder2.AddAttribute(5, "b-29ziv26u77");
-                __builder2.OpenElement(6, "div");
-                __builder2.AddAttribute(7, "class", "sidebar pe-3");
-                __builder2.AddAttribute(8, "b-29ziv26u77");
-                __builder2.OpenComponent<Sidebar>(9);
-                __builder2.CloseComponent();
-                __builder2.CloseElement();
-                __builder2.AddMarkupContent(10, "\r\n        ");
-                __builder2.OpenElement(11, "main");
-                __builder2.AddAttribute(12, "class", "main");
-                __builder2.AddAttribute(13, "b-29ziv26u77");
-                __builder2.OpenElement(14, "div");
-                __builder2.AddAttribute(15, "class", "header");
-                __builder2.AddAttribute(16, "b-29ziv26u77");
-                __builder2.OpenComponent<Header>(17);
-                __builder2.CloseComponent();
+                contentBuilder.AddAttribute(5, "b-29ziv26u77");
+                contentBuilder.OpenElement(6, "div");
+                contentBuilder.AddAttribute(7, "class", "sidebar pe-3");
+                contentBuilder.AddAttribute(8, "b-29ziv26u77");
+                contentBuilder.OpenComponent<Sidebar>(9);
+                contentBuilder.CloseComponent();
+                contentBuilder.CloseElement();
+                contentBuilder.AddMarkupContent(10, "\r\n        ");
+                contentBuilder.OpenElement(11, "main");
+                contentBuilder.AddAttribute(12, "class", "main");
+                contentBuilder.AddAttribute(13, "b-29ziv26u77");
+                contentBuilder.OpenElement(14, "div");
+                contentBuilder.AddAttribute(15, "class", "header");
+                contentBuilder.AddAttribute(16, "b-29ziv26u77");
+                contentBuilder.OpenComponent<Header>(17);
+                contentBuilder.CloseComponent();
                 // The navigation bar is rendered only while a page has supplied content; passing
                 // null removes it.
                 if (_hasNavigationContent)
                 {
-                    __builder2.OpenElement(18, "div");
-                    __builder2.AddAttribute(19, "class", "w-100 bg-white px-4 py-2 d-flex flex-row align-items-center navigation-actions");
-                    __builder2.AddAttribute(20, "b-29ziv26u77");
+                    contentBuilder.OpenElement(18, "div");
+                    contentBuilder.AddAttribute(19, "class", "w-100 bg-white px-4 py-2 d-flex flex-row align-items-center navigation-actions");
+                    contentBuilder.AddAttribute(20, "b-29ziv26u77");
                     // Sequence numbers inside the conditional block stay fixed so the diff
                     // algorithm matches elements across renders.
-                    __builder2.AddContent(21, _navigationContent);
-                    __builder2.CloseElement();
+                    contentBuilder.AddContent(21, _navigationContent);
+                    contentBuilder.CloseElement();
                 }
-                __builder2.CloseElement();
-                __builder2.AddMarkupContent(22, "\r\n            ");
+                contentBuilder.CloseElement();
+                contentBuilder.AddMarkupContent(22, "\r\n            ");
                 // flex-grow-1 makes the body take the remaining space under the header.
-                __builder2.OpenElement(23, "div");
-                __builder2.AddAttribute(24, "class", "content flex-grow-1 pe-3 d-flex flex-column");
-                __builder2.AddAttribute(25, "b-29ziv26u77");
-                __builder2.AddContent(26, Body);
-                __builder2.CloseElement();
-                __builder2.OpenComponent<Footer>(27);
-                __builder2.CloseComponent();
-                __builder2.CloseElement();
-                __builder2.CloseElement();
+                contentBuilder.OpenElement(23, "div");
+                contentBuilder.AddAttribute(24, "class", "content flex-grow-1 pe-3 d-flex flex-column");
+                contentBuilder.AddAttribute(25, "b-29ziv26u77");
+                contentBuilder.AddContent(26, Body);
+                contentBuilder.CloseElement();
+                contentBuilder.OpenComponent<Footer>(27);
+                contentBuilder.CloseComponent();
+                contentBuilder.CloseElement();
+                contentBuilder.CloseElement();
             }
             ));
             __builder.CloseComponent();

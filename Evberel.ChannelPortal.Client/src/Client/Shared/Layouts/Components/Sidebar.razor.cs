@@ -149,7 +149,7 @@ namespace Evberel.ChannelPortal.Client.Shared.Layouts.Components
         {
             _globalServiceLayer.Subscribe(UpdateState, UserEvents.AuthReady);
             _userState = _userService.GetState();
-            RenderLinks();
+            BuildLinks();
             base.OnInitialized();
         }
 
@@ -162,7 +162,7 @@ namespace Evberel.ChannelPortal.Client.Shared.Layouts.Components
             if (store is UserState state)
             {
                 _userState = state;
-                RenderLinks();
+                BuildLinks();
                 StateHasChanged();
             }
         }
@@ -172,7 +172,7 @@ namespace Evberel.ChannelPortal.Client.Shared.Layouts.Components
         /// Order is buyer links, then seller links, then the profile; an entity that is both buyer
         /// and seller gets both groups.
         /// </summary>
-        private void RenderLinks()
+        private void BuildLinks()
         {
             _links = new List<NavigationLink>();
             if (_isBuyer)
