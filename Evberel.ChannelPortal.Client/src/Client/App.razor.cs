@@ -70,7 +70,7 @@ public class App : ComponentBase
                 authBuilder.CloseComponent();
                 authBuilder.OpenComponent<Router>(12);
                 authBuilder.AddAttribute(13, "AppAssembly", typeof(App).Assembly);
-                authBuilder.AddAttribute(14, "AdditionalAssemblies", (IEnumerable<Assembly>)_assemblies);
+                authBuilder.AddAttribute(14, "AdditionalAssemblies", _assemblies);
                 authBuilder.AddAttribute(15, "Found", (RenderFragment<RouteData>)(routeData => routeBuilder =>
                 {
                     // AuthorizeRouteView enforces [Authorize] on pages; pages without their own

@@ -18,7 +18,7 @@ public class Bootstrapper : IBootstrapper
     private readonly ITraderAuthenticationProvider _traderAuthenticationProvider;
     private readonly IAuthState _authState;
     private readonly IAuthenticationApi _authenticationApi;
-    private readonly IBootstrapState _bootstrapper;
+    private readonly IBootstrapState _bootstrapState;
     private bool _hasAuthed;
     private SubscriptionSet _subscriptions = new SubscriptionSet();
     
@@ -26,12 +26,12 @@ public class Bootstrapper : IBootstrapper
         ITraderAuthenticationProvider traderAuthenticationProvider, 
         IAuthState authState,
         IAuthenticationApi authenticationApi,
-        IBootstrapState bootstrapper)
+        IBootstrapState bootstrapState)
     {
         _traderAuthenticationProvider = traderAuthenticationProvider;
         _authState = authState;
         _authenticationApi = authenticationApi;
-        _bootstrapper = bootstrapper;
+        _bootstrapState = bootstrapState;
     }
     
     public async Task Bootstrap()
@@ -95,7 +95,7 @@ public class Bootstrapper : IBootstrapper
     private async Task<AuthenticationResult> PerformLogin(string token)
     {
         var result = await _authenticationApi.Auth();
-        _bootstrapper.AuthReady.SetResult();
+        _bootstrapState.AuthReady.SetResult();
         return result;
     }
 

@@ -152,7 +152,7 @@ public class ChannelPortalHttpClientCaller : IHttpClientCaller
         {
             throw new BadRequestException(await response.Content.ReadFromJsonAsync<ErrorResponse>(_jsonSerializerOptions));
         }
-        else if ((int)response.StatusCode > 400)
+        else if (response.StatusCode > HttpStatusCode.BadRequest)
         {
             // A 401 only navigates to /logout and does not throw, so the response is returned and
             // the public methods yield default.

@@ -18,8 +18,8 @@ public static class InvoiceExtensions
             case InvoiceStatus.Paid:
                 return ChipStatus.Invoiced;
             default:
-                // Unlisted statuses get the zero value of ChipStatus, not an explicit member.
-                return default(ChipStatus);
+                // Unlisted statuses get no chip status.
+                return ChipStatus.None;
         }
     }
     

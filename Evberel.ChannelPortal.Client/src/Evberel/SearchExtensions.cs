@@ -32,19 +32,19 @@ namespace Evberel
         ///  Parses the search query parameters.
         /// </summary>
         /// <returns>A tuple - searchTerm, page, sortBy, sortDirection</returns>
-        public static (string searchTerm, int page, string sortBy, string sortDirection) GetSearchParametersFromUrl(this NavigationManager _navigationManager)
+        public static (string searchTerm, int page, string sortBy, string sortDirection) GetSearchParametersFromUrl(this NavigationManager navigationManager)
         {
             // Only the query part of the current address is read. The fragment and path are
             // ignored.
-            var queryDictionary = QueryHelpers.ParseQuery(new Uri(_navigationManager.Uri).Query);
+            var queryDictionary = QueryHelpers.ParseQuery(new Uri(navigationManager.Uri).Query);
             // A missing, non-numeric or overflowing page value, such as "page=abc", falls back
             // to 1.
-            var page = queryDictionary.TryGetValue(PageUrlKey, out var key) && int.TryParse(key, out var parsedPage) ? parsedPage : 1;
+            var page = queryDictionary.TryGetValue(PageUrlKey, out var pageValue) && int.TryParse(pageValue, out var parsedPage) ? parsedPage : 1;
             // The StringValues are cast to string. If the same key appears more than once, the
             // values are joined with commas.
-            var sortBy = queryDictionary.TryGetValue(SortUrlKey, out var sortQuery) ? (string)sortQuery : "";
-            var sortDirection = queryDictionary.TryGetValue(SortDirectionKey, out sortQuery) ? (string)sortQuery : "";
-            var searchTerm = queryDictionary.TryGetValue(SearchUrlKey, out sortQuery) ? (string)sortQuery : "";
+            var sortBy = queryDictionary.TryGetValue(SortUrlKey, out var queryValue) ? (string)queryValue : "";
+            var sortDirection = queryDictionary.TryGetValue(SortDirectionKey, out queryValue) ? (string)queryValue : "";
+            var searchTerm = queryDictionary.TryGetValue(SearchUrlKey, out queryValue) ? (string)queryValue : "";
 
             return (searchTerm, page, sortBy, sortDirection);
         }
@@ -52,9 +52,9 @@ namespace Evberel
         /// <summary>
         ///  Updates the search query parameters.
         /// </summary>
-        public static string UpdateSearchParametersForUrl(this NavigationManager _navigationManager, string searchTerm, int page, string sortBy, string sortDirection, string uri = null)
+        public static string UpdateSearchParametersForUrl(this NavigationManager navigationManager, string searchTerm, int page, string sortBy, string sortDirection, string uri = null)
         {
-            uri = uri ?? _navigationManager.Uri;
+            uri = uri ?? navigationManager.Uri;
             // Keys not listed here are left untouched by GetUriWithQueryParameters. A null search
             // term or sort value takes that key out of the address.
             var queryParameters = new Dictionary<string, object>
@@ -65,7 +65,7 @@ namespace Evberel
                 { SortDirectionKey, sortDirection }
             };
 
-            return _navigationManager.GetUriWithQueryParameters(uri, queryParameters);
+            return navigationManager.GetUriWithQueryParameters(uri, queryParameters);
         }
 
         public class AppliedFilter
@@ -96,10 +96,10 @@ namespace Evberel
                 // the filterBy parameter is present.
                 foreach (var filter in ((string)filters).Split(','))
                 {
-                    if (TryDecodeSegment(filter, out var keyvaluePair))
+                    if (TryDecodeSegment(filter, out var keyValuePair))
                     {
-                        var filterKey = keyvaluePair.Key;
-                        var filterValue = keyvaluePair.Value;
+                        var filterKey = keyValuePair.Key;
+                        var filterValue = keyValuePair.Value;
                         appliedFilters.Add(new AppliedFilter { Key = filterKey, Value = filterValue });
                     }
                 }

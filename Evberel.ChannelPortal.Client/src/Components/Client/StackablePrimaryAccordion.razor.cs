@@ -77,7 +77,7 @@ public partial class StackablePrimaryAccordion
             return "stackable-primary-accordion__header__icon--active";
         }
     }
-    private object _accordianContainerClass
+    private object _accordionContainerClass
     {
         get
         {

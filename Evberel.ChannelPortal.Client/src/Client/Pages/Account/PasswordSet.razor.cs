@@ -59,9 +59,9 @@ public class PasswordSet : ComponentBase
 		builder.AddMarkupContent(2, "\r\n\r\n");
 
 		builder.OpenComponent<PageTitle>(3);
-		builder.AddAttribute(4, "ChildContent", (RenderFragment)((builder2) =>
+		builder.AddAttribute(4, "ChildContent", (RenderFragment)((titleBuilder) =>
 		{
-			builder2.AddContent(5, ((string)_localizer["Password Reset"]).AdjustTitle());
+			titleBuilder.AddContent(5, ((string)_localizer["Password Reset"]).AdjustTitle());
 		}
 		));
 		builder.CloseComponent();
@@ -69,123 +69,123 @@ public class PasswordSet : ComponentBase
 		builder.AddMarkupContent(6, "\r\n\r\n");
 
 		builder.OpenComponent<SignInTemplate>(7);
-		builder.AddAttribute(8, "ChildContent", (RenderFragment)((builder2) =>
+		builder.AddAttribute(8, "ChildContent", (RenderFragment)((templateBuilder) =>
 		{
-			builder2.OpenComponent<Microsoft.AspNetCore.Components.Forms.EditForm>(9);
-			builder2.AddAttribute(10, "Model", (object)_passwordSetRequest);
-			builder2.AddAttribute(11, "OnValidSubmit", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Forms.EditContext>(this, HandleValidSubmit));
-			builder2.AddAttribute(12, "ChildContent", (RenderFragment<Microsoft.AspNetCore.Components.Forms.EditContext>)((context) => ((builder3) =>
+			templateBuilder.OpenComponent<Microsoft.AspNetCore.Components.Forms.EditForm>(9);
+			templateBuilder.AddAttribute(10, "Model", _passwordSetRequest);
+			templateBuilder.AddAttribute(11, "OnValidSubmit", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Forms.EditContext>(this, HandleValidSubmit));
+			templateBuilder.AddAttribute(12, "ChildContent", (RenderFragment<Microsoft.AspNetCore.Components.Forms.EditContext>)((context) => ((formBuilder) =>
 			{
-				builder3.OpenComponent<Microsoft.AspNetCore.Components.Forms.DataAnnotationsValidator>(13);
-				builder3.CloseComponent();
-				builder3.AddMarkupContent(14, "\r\n\t\t");
-				builder3.OpenComponent<TextCard>(15);
-				builder3.AddAttribute(16, "CardContent", (RenderFragment)((builder4) =>
+				formBuilder.OpenComponent<Microsoft.AspNetCore.Components.Forms.DataAnnotationsValidator>(13);
+				formBuilder.CloseComponent();
+				formBuilder.AddMarkupContent(14, "\r\n\t\t");
+				formBuilder.OpenComponent<TextCard>(15);
+				formBuilder.AddAttribute(16, "CardContent", (RenderFragment)((cardBuilder) =>
 				{
-					builder4.OpenElement(17, "div");
-					builder4.AddAttribute(18, "class", "d-flex mb-2");
-					builder4.OpenComponent<Microsoft.AspNetCore.Components.Routing.NavLink>(19);
-					builder4.AddAttribute(20, "class", "btn btn-link px-0");
-					builder4.AddAttribute(21, "href", "/sign-in");
-					builder4.AddAttribute(22, "ChildContent", (RenderFragment)((builder5) =>
+					cardBuilder.OpenElement(17, "div");
+					cardBuilder.AddAttribute(18, "class", "d-flex mb-2");
+					cardBuilder.OpenComponent<Microsoft.AspNetCore.Components.Routing.NavLink>(19);
+					cardBuilder.AddAttribute(20, "class", "btn btn-link px-0");
+					cardBuilder.AddAttribute(21, "href", "/sign-in");
+					cardBuilder.AddAttribute(22, "ChildContent", (RenderFragment)((textBuilder) =>
 					{
-						builder5.AddContent(23, (string)_localizer["Return to Sign In"]);
+						textBuilder.AddContent(23, (string)_localizer["Return to Sign In"]);
 					}
 					));
-					builder4.CloseComponent();
-					builder4.CloseElement();
-					builder4.AddMarkupContent(24, "\r\n\r\n                ");
-					builder4.OpenComponent<Text>(25);
-					builder4.AddAttribute(26, "Class", "mb-2");
-					builder4.AddAttribute(27, "Typography", (object)Typography.H6);
-					builder4.AddAttribute(28, "ChildContent", (RenderFragment)((builder5) =>
+					cardBuilder.CloseComponent();
+					cardBuilder.CloseElement();
+					cardBuilder.AddMarkupContent(24, "\r\n\r\n                ");
+					cardBuilder.OpenComponent<Text>(25);
+					cardBuilder.AddAttribute(26, "Class", "mb-2");
+					cardBuilder.AddAttribute(27, "Typography", Typography.H6);
+					cardBuilder.AddAttribute(28, "ChildContent", (RenderFragment)((textBuilder) =>
 					{
-						builder5.AddContent(29, (string)_localizer["Password Reset"]);
+						textBuilder.AddContent(29, (string)_localizer["Password Reset"]);
 					}
 					));
-					builder4.CloseComponent();
-					builder4.AddMarkupContent(30, "\r\n\t\t\t\t");
-					builder4.OpenElement(31, "div");
-					builder4.AddAttribute(32, "class", "mb-2");
-					builder4.OpenComponent<TextInput>(33);
-					builder4.AddAttribute(34, "id", "newPassword");
-					builder4.AddAttribute(35, "type", "password");
-					builder4.AddAttribute(36, "Placeholder", (string)_localizer["New Password"]);
-					builder4.AddAttribute(37, "ValidateFor", (object)(Expression<Func<string>>)(() => _passwordSetRequest.NewPassword));
-					builder4.AddAttribute(38, "Value", _passwordSetRequest.NewPassword);
-					builder4.AddAttribute(39, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback<string>(this, __value => _passwordSetRequest.NewPassword = __value, _passwordSetRequest.NewPassword)));
-					builder4.AddAttribute(40, "ValueExpression", (object)(Expression<Func<string>>)(() => _passwordSetRequest.NewPassword));
-					builder4.CloseComponent();
-					builder4.CloseElement();
-					builder4.AddMarkupContent(41, "\r\n                ");
-					builder4.OpenElement(42, "div");
-					builder4.AddAttribute(43, "class", "mb-2");
-					builder4.OpenComponent<TextInput>(44);
-					builder4.AddAttribute(45, "id", "confirmNewPassword");
-					builder4.AddAttribute(46, "type", "password");
-					builder4.AddAttribute(47, "Placeholder", (string)_localizer["Confirm New Password"]);
-					builder4.AddAttribute(48, "ValidateFor", (object)(Expression<Func<string>>)(() => _passwordSetRequest.ConfirmNewPassword));
-					builder4.AddAttribute(49, "Value", _passwordSetRequest.ConfirmNewPassword);
-					builder4.AddAttribute(50, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback<string>(this, __value => _passwordSetRequest.ConfirmNewPassword = __value, _passwordSetRequest.ConfirmNewPassword)));
-					builder4.AddAttribute(51, "ValueExpression", (object)(Expression<Func<string>>)(() => _passwordSetRequest.ConfirmNewPassword));
-					builder4.CloseComponent();
-					builder4.CloseElement();
+					cardBuilder.CloseComponent();
+					cardBuilder.AddMarkupContent(30, "\r\n\t\t\t\t");
+					cardBuilder.OpenElement(31, "div");
+					cardBuilder.AddAttribute(32, "class", "mb-2");
+					cardBuilder.OpenComponent<TextInput>(33);
+					cardBuilder.AddAttribute(34, "id", "newPassword");
+					cardBuilder.AddAttribute(35, "type", "password");
+					cardBuilder.AddAttribute(36, "Placeholder", (string)_localizer["New Password"]);
+					cardBuilder.AddAttribute(37, "ValidateFor", (Expression<Func<string>>)(() => _passwordSetRequest.NewPassword));
+					cardBuilder.AddAttribute(38, "Value", _passwordSetRequest.NewPassword);
+					cardBuilder.AddAttribute(39, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback<string>(this, __value => _passwordSetRequest.NewPassword = __value, _passwordSetRequest.NewPassword)));
+					cardBuilder.AddAttribute(40, "ValueExpression", (Expression<Func<string>>)(() => _passwordSetRequest.NewPassword));
+					cardBuilder.CloseComponent();
+					cardBuilder.CloseElement();
+					cardBuilder.AddMarkupContent(41, "\r\n                ");
+					cardBuilder.OpenElement(42, "div");
+					cardBuilder.AddAttribute(43, "class", "mb-2");
+					cardBuilder.OpenComponent<TextInput>(44);
+					cardBuilder.AddAttribute(45, "id", "confirmNewPassword");
+					cardBuilder.AddAttribute(46, "type", "password");
+					cardBuilder.AddAttribute(47, "Placeholder", (string)_localizer["Confirm New Password"]);
+					cardBuilder.AddAttribute(48, "ValidateFor", (Expression<Func<string>>)(() => _passwordSetRequest.ConfirmNewPassword));
+					cardBuilder.AddAttribute(49, "Value", _passwordSetRequest.ConfirmNewPassword);
+					cardBuilder.AddAttribute(50, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback<string>(this, __value => _passwordSetRequest.ConfirmNewPassword = __value, _passwordSetRequest.ConfirmNewPassword)));
+					cardBuilder.AddAttribute(51, "ValueExpression", (Expression<Func<string>>)(() => _passwordSetRequest.ConfirmNewPassword));
+					cardBuilder.CloseComponent();
+					cardBuilder.CloseElement();
 					// Server messages are concatenated into this key, so a combined message with
 					// no localized entry falls back to the raw text.
 					if (!string.IsNullOrEmpty(error))
 					{
-						builder4.OpenComponent<Text>(52);
-						builder4.AddAttribute(53, "Class", "my-2 text-danger");
-						builder4.AddAttribute(54, "Typography", (object)Typography.Body2);
-						builder4.AddAttribute(55, "ChildContent", (RenderFragment)((builder5) =>
+						cardBuilder.OpenComponent<Text>(52);
+						cardBuilder.AddAttribute(53, "Class", "my-2 text-danger");
+						cardBuilder.AddAttribute(54, "Typography", Typography.Body2);
+						cardBuilder.AddAttribute(55, "ChildContent", (RenderFragment)((textBuilder) =>
 						{
-							builder5.AddContent(56, (string)_localizer[error]);
+							textBuilder.AddContent(56, (string)_localizer[error]);
 						}
 						));
-						builder4.CloseComponent();
-						builder4.AddMarkupContent(57, "\r\n                    <br>");
+						cardBuilder.CloseComponent();
+						cardBuilder.AddMarkupContent(57, "\r\n                    <br>");
 						if (tokenInvalid)
 						{
-							builder4.OpenComponent<Microsoft.AspNetCore.Components.Routing.NavLink>(58);
-							builder4.AddAttribute(59, "class", "btn-link");
-							builder4.AddAttribute(60, "href", "/forgot-password");
-							builder4.AddAttribute(61, "ChildContent", (RenderFragment)((builder5) =>
+							cardBuilder.OpenComponent<Microsoft.AspNetCore.Components.Routing.NavLink>(58);
+							cardBuilder.AddAttribute(59, "class", "btn-link");
+							cardBuilder.AddAttribute(60, "href", "/forgot-password");
+							cardBuilder.AddAttribute(61, "ChildContent", (RenderFragment)((textBuilder) =>
 							{
-								builder5.AddContent(62, (string)_localizer["Reset Password"]);
+								textBuilder.AddContent(62, (string)_localizer["Reset Password"]);
 							}
 							));
-							builder4.CloseComponent();
+							cardBuilder.CloseComponent();
 						}
 					}
 					// Hidden field carries the token inside the form model so it is submitted
 					// alongside the two passwords.
-					builder4.OpenComponent<Microsoft.AspNetCore.Components.Forms.InputText>(63);
-					builder4.AddAttribute(64, "id", "token");
-					builder4.AddAttribute(65, "type", "hidden");
-					builder4.AddAttribute(66, "Value", _passwordSetRequest.Token);
-					builder4.AddAttribute(67, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback<string>(this, __value => _passwordSetRequest.Token = __value, _passwordSetRequest.Token)));
-					builder4.AddAttribute(68, "ValueExpression", (object)(Expression<Func<string>>)(() => _passwordSetRequest.Token));
-					builder4.CloseComponent();
-					builder4.AddMarkupContent(69, "\r\n                ");
-					builder4.OpenElement(70, "div");
-					builder4.AddAttribute(71, "class", "my-4");
-					builder4.OpenComponent<Button>(72);
-					builder4.AddAttribute(73, "Type", (object)ButtonType.Submit);
-					builder4.AddAttribute(74, "Disabled", disabled);
-					builder4.AddAttribute(75, "CssClass", "d-flex w-100 justify-content-center");
-					builder4.AddAttribute(76, "ChildContent", (RenderFragment)((builder5) =>
+					cardBuilder.OpenComponent<Microsoft.AspNetCore.Components.Forms.InputText>(63);
+					cardBuilder.AddAttribute(64, "id", "token");
+					cardBuilder.AddAttribute(65, "type", "hidden");
+					cardBuilder.AddAttribute(66, "Value", _passwordSetRequest.Token);
+					cardBuilder.AddAttribute(67, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback<string>(this, __value => _passwordSetRequest.Token = __value, _passwordSetRequest.Token)));
+					cardBuilder.AddAttribute(68, "ValueExpression", (Expression<Func<string>>)(() => _passwordSetRequest.Token));
+					cardBuilder.CloseComponent();
+					cardBuilder.AddMarkupContent(69, "\r\n                ");
+					cardBuilder.OpenElement(70, "div");
+					cardBuilder.AddAttribute(71, "class", "my-4");
+					cardBuilder.OpenComponent<Button>(72);
+					cardBuilder.AddAttribute(73, "Type", ButtonType.Submit);
+					cardBuilder.AddAttribute(74, "Disabled", disabled);
+					cardBuilder.AddAttribute(75, "CssClass", "d-flex w-100 justify-content-center");
+					cardBuilder.AddAttribute(76, "ChildContent", (RenderFragment)((textBuilder) =>
 					{
-						builder5.AddContent(77, (string)_localizer["Set Password"]);
+						textBuilder.AddContent(77, (string)_localizer["Set Password"]);
 					}
 					));
-					builder4.CloseComponent();
-					builder4.CloseElement();
+					cardBuilder.CloseComponent();
+					cardBuilder.CloseElement();
 				}
 				));
-				builder3.CloseComponent();
+				formBuilder.CloseComponent();
 			}
 			)));
-			builder2.CloseComponent();
+			templateBuilder.CloseComponent();
 		}
 		));
 		builder.CloseComponent();
@@ -194,10 +194,10 @@ public class PasswordSet : ComponentBase
 	{
 		// The link may carry other query parameters; only "t" matters. A present but empty "t"
 		// still enables the form and the server then decides its validity.
-		if (QueryHelpers.ParseQuery(_navigationManager.ToAbsoluteUri(_navigationManager.Uri).Query).TryGetValue("t", out StringValues new_token))
+		if (QueryHelpers.ParseQuery(_navigationManager.ToAbsoluteUri(_navigationManager.Uri).Query).TryGetValue("t", out StringValues token))
 		{
 			disabled = false;
-			_passwordSetRequest.Token = new_token!;
+			_passwordSetRequest.Token = token!;
 		}
 		else
 		{

@@ -63,7 +63,7 @@ public class TradingEntities : ComponentBase, IDisposable
         builder.CloseComponent();
 
         builder.OpenComponent<ChannelPortalActivityStatusView>(3);
-        builder.AddAttribute(4, "Monitor", (IStateMonitor)_activityMonitor);
+        builder.AddAttribute(4, "Monitor", _activityMonitor);
         builder.AddAttribute(5, "Loaded", (RenderFragment)BuildLoadedContent);
         builder.CloseComponent();
     }
@@ -106,7 +106,7 @@ public class TradingEntities : ComponentBase, IDisposable
     private void BuildTable(RenderTreeBuilder builder)
     {
         builder.OpenComponent<SimpleTable<TradingEntityInfo>>(0);
-        builder.AddAttribute(1, "Items", (IEnumerable<TradingEntityInfo>)_tradingEntities);
+        builder.AddAttribute(1, "Items", _tradingEntities);
         builder.AddAttribute(2, "Show", _columnsToShow);
         builder.AddAttribute(3, "DisableClickableHeaders", true);
         builder.AddAttribute(4, "ChildContent", (RenderFragment)BuildColumns);

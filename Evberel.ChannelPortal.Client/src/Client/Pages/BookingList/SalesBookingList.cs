@@ -233,12 +233,12 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList
             var content = await _bookingService.GetBookingCsvTable(_bookingSearchRequest);
             // The CSV text is sent to the browser as UTF-8 bytes; the file name carries the local
             // date, for example SalesBooking_2024-03-05.csv.
-            var analysisReportBytes = Encoding.UTF8.GetBytes(content);
+            var csvBytes = Encoding.UTF8.GetBytes(content);
 
             await _jsRuntime.InvokeVoidAsync("BlazorDownloadFile",
                 $"SalesBooking_{DateTime.Now.ToString("yyyy-MM-dd")}.csv",
                 "text/plain",
-                analysisReportBytes);
+                csvBytes);
             // Only reached on success; an exception from the service or the JS call leaves
             // _loading true and the button disabled.
             _loading = false;

@@ -459,7 +459,7 @@ namespace Evberel.ChannelPortal.Client.Pages.BusinessProfile
         {
             // Only the third and fourth values of the URL search parameters, the sort column and
             // direction, are used here.
-            var (_, __, sortColumnField, sortDirection) = _navigationManager.GetSearchParametersFromUrl();
+            var (_, _, sortColumnField, sortDirection) = _navigationManager.GetSearchParametersFromUrl();
 
             // The sort field is matched by property name via reflection. An unknown or absent
             // field gives null, and the list then keeps the order the service returned.

@@ -94,7 +94,7 @@ public class RegisterUser : ComponentBase
             // The loading view watches the same monitor that wraps the registration call, so the
             // loading bar is shown only while RunTask is in progress.
             contentBuilder.OpenComponent<ActivityStatusView>(22);
-            contentBuilder.AddAttribute(23, "Monitor", (IStateMonitor)_activityMonitor);
+            contentBuilder.AddAttribute(23, "Monitor", _activityMonitor);
             contentBuilder.AddAttribute(24, "Loading", (RenderFragment)(loadingBuilder =>
             {
                 loadingBuilder.OpenComponent<LoadingBar>(25);

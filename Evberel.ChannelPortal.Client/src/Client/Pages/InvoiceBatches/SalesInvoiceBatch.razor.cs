@@ -89,7 +89,7 @@ public partial class SalesInvoiceBatch : IDisposable
         // work by navigating, which triggers HandleLocationChanged.
         var parameters = _navigationManager.GetSearchParametersFromUrl();
 
-        var searchResult = await _invoiceService.SearchBookingsByInvoiceId(new InvoiceBookingSearchRequest
+        _searchResult = await _invoiceService.SearchBookingsByInvoiceId(new InvoiceBookingSearchRequest
         {
             Page = parameters.page,
             PageSize = 10,
@@ -99,7 +99,6 @@ public partial class SalesInvoiceBatch : IDisposable
             SearchPattern = BatchId,
             SortField = string.IsNullOrEmpty(parameters.sortBy) ? "Id" : parameters.sortBy
         });
-        _searchResult = searchResult;
         StateHasChanged();
     }
 
@@ -144,7 +143,7 @@ public partial class SalesInvoiceBatch : IDisposable
     
     private string GetRowId(BookingIndex item) => item.Id;
 
-    private void UpdateSelectedBatchIds(List<string> ids)
+    private void UpdateSelectedBookingIds(List<string> ids)
     {
         _selectedBookingIds = ids;
     }

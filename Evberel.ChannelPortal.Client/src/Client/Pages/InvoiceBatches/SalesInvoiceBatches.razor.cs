@@ -118,12 +118,12 @@ namespace Evberel.ChannelPortal.Client.Pages.InvoiceBatches
                 Filters = new InvoiceSearchFilters()
                 {
                     Statuses = _appliedInvoiceStatusFilters,
-                    InvoiceDateFrom = _appliedInvoiceDateFromFilter.HasValue ? _appliedInvoiceDateFromFilter.Value : null,
-                    InvoiceDateTo = _appliedInvoiceDateToFilter.HasValue ? _appliedInvoiceDateToFilter.Value : null,
-                    MarkedAsPaidDateFrom = _appliedMarkedAsPaidDateFromFilter.HasValue ? _appliedMarkedAsPaidDateFromFilter.Value : null,
-                    MarkedAsPaidDateTo = _appliedMarkedAsPaidDateToFilter.HasValue ? _appliedMarkedAsPaidDateToFilter.Value : null,
-                    PaymentDueDateFrom = _appliedPaymentDueDateFromFilter.HasValue ? _appliedPaymentDueDateFromFilter.Value : null,
-                    PaymentDueDateTo = _appliedPaymentDueDateToFilter.HasValue ? _appliedPaymentDueDateToFilter.Value : null
+                    InvoiceDateFrom = _appliedInvoiceDateFromFilter,
+                    InvoiceDateTo = _appliedInvoiceDateToFilter,
+                    MarkedAsPaidDateFrom = _appliedMarkedAsPaidDateFromFilter,
+                    MarkedAsPaidDateTo = _appliedMarkedAsPaidDateToFilter,
+                    PaymentDueDateFrom = _appliedPaymentDueDateFromFilter,
+                    PaymentDueDateTo = _appliedPaymentDueDateToFilter
                 }
             });
 
@@ -274,7 +274,7 @@ namespace Evberel.ChannelPortal.Client.Pages.InvoiceBatches
             builder.CloseComponent();
 
             builder.OpenComponent<ChannelPortalActivityStatusView>(38);
-            builder.AddAttribute(39, "Monitor", (IStateMonitor)_activityMonitor);
+            builder.AddAttribute(39, "Monitor", _activityMonitor);
             builder.AddAttribute(40, "Loaded", (RenderFragment)RenderContent);
             builder.CloseComponent();
         }
@@ -341,7 +341,7 @@ namespace Evberel.ChannelPortal.Client.Pages.InvoiceBatches
             builder.OpenComponent<SimpleTable<InvoiceIndex>>(152);
             builder.AddAttribute(153, "Show", "BatchNumber,Agent,Date,Status,NumberOfBookings,MarkedAsPaidDate,PaymentDueDate,Total");
             // Null results are shown as an empty table rather than passed on as null.
-            builder.AddAttribute(154, "Items", (IEnumerable<InvoiceIndex>)(_searchResult?.Content ?? new List<InvoiceIndex>()));
+            builder.AddAttribute(154, "Items", _searchResult?.Content ?? new List<InvoiceIndex>());
             builder.AddAttribute(155, "SelectableItems", true);
             builder.AddAttribute(156, "IdFunc", (Func<InvoiceIndex, string>)(i => i.Id));
             builder.AddAttribute(157, "SelectedIdsChanged", EventCallback.Factory.Create<List<string>>(this, UpdateSelectedBatchIds));

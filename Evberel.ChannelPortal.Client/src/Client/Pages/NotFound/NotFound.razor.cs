@@ -10,5 +10,5 @@ public partial class NotFound
     /// Resolves the localized page-not-found message and home button text.
     /// </summary>
     [Inject]
-    private IStringLocalizer<NotFound> _Localizer { get; set; } = default!;
+    private IStringLocalizer<NotFound> _localizer { get; set; } = default!;
 }

@@ -26,7 +26,7 @@ public class NavigationContentSetter : ComponentBase, IDisposable
         if (firstRender)
         {
             // Checked only after the first render, so a missing cascaded MainLayout surfaces here.
-            if (!(Layout is not null))
+            if (Layout is null)
             {
                 throw new InvalidOperationException("NavigationContentSetter cannot be used outside of MainLayout");
             }

@@ -36,9 +36,8 @@ namespace Evberel.ChannelPortal.Client.Shared.TUICs
                 builder.CloseElement();
                 builder.OpenElement(8, "div");
                 builder.AddAttribute(9, "class", "col-12 col-md-9");
-                foreach (var faqItem in _faqSchema.FAQItems)
+                foreach (var item in _faqSchema.FAQItems)
                 {
-                    var item = faqItem;
                     builder.OpenComponent<Accordion>(10);
                     builder.AddAttribute(11, "DisableMargin", true);
                     builder.AddAttribute(12, "PlusIcon", true);

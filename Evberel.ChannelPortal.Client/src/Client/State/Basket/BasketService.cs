@@ -394,7 +394,7 @@ namespace Evberel.ChannelPortal.Client.State.Basket
                     // A line only matches when the quantity also equals the priced quantity. A
                     // price for a quantity that has since been edited is ignored and the line
                     // keeps its old price.
-                    var matchingProductDetail = guest?.ProductDetails.FirstOrDefault(p => p.BasketLineReference == basketLinePrice.LineId && p.Quantity == (decimal)basketLinePrice.Quantity);
+                    var matchingProductDetail = guest?.ProductDetails.FirstOrDefault(p => p.BasketLineReference == basketLinePrice.LineId && p.Quantity == basketLinePrice.Quantity);
 
                     if (matchingProductDetail is not null &&
                         matchingProductDetail.UnitPrice != basketLinePrice.UnitPrice)

@@ -137,10 +137,10 @@ namespace Evberel.ChannelPortal.Client.State.Booking
         /// Mutates the caller's object before sending, so the caller sees ContractorConfirmed even
         /// if the update call fails.
         /// </summary>
-        public async Task UpdateStatusToConfirmedEdit(BookingDetails _bookingDetails)
+        public async Task UpdateStatusToConfirmedEdit(BookingDetails bookingDetails)
         {
-            _bookingDetails.Status = BookingStatus.ContractorConfirmed;
-            await RunAsync(async () => { await _responseHandler.HandleApiCall(_agentBookingDetailsApi.UpdateBooking(_bookingDetails)); });
+            bookingDetails.Status = BookingStatus.ContractorConfirmed;
+            await RunAsync(async () => { await _responseHandler.HandleApiCall(_agentBookingDetailsApi.UpdateBooking(bookingDetails)); });
         }
 
         public async Task<bool> BulkUpdateStatusToDraft(List<string> selectedBookings, Func<Response<bool>, Task> onError)
@@ -158,9 +158,7 @@ namespace Evberel.ChannelPortal.Client.State.Booking
             await RunAsync(async () =>
             {
                 var confirmRequest = new BookingBulkConfirmRequest { BookingIds = selectedBookings };
-                var result = await _responseHandler.HandleApiCall(_agentBookingDetailsApi.BulkConfirmBooking(confirmRequest));
-
-                confirmResult = result;
+                confirmResult = await _responseHandler.HandleApiCall(_agentBookingDetailsApi.BulkConfirmBooking(confirmRequest));
             });
             return confirmResult;
         }

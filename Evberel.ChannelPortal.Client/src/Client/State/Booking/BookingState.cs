@@ -9,7 +9,7 @@ public record BookingState
 	: IStore
 {
 	/// <summary>
-	/// Defaults to a fresh StoreState, so a new BookingState needs no setup.
+	/// Defaults to Begin, so a new BookingState needs no setup.
 	/// </summary>
-	public StoreState StoreState { get; init; } = new();
+	public StoreState StoreState { get; init; } = StoreState.Begin;
 }

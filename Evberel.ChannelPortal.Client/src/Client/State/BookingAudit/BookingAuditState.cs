@@ -11,5 +11,5 @@ public record BookingAuditState
 	/// <summary>
 	/// Init-only; a status change produces a new BookingAuditState through with.
 	/// </summary>
-	public StoreState StoreState { get; init; } = new();
+	public StoreState StoreState { get; init; } = StoreState.Begin;
 }

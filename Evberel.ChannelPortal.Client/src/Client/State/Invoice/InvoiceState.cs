@@ -11,5 +11,5 @@ public record InvoiceState
 	/// <summary>
 	/// Init-only, so changing the status means building a new record with a with expression.
 	/// </summary>
-	public StoreState StoreState { get; init; } = new();
+	public StoreState StoreState { get; init; } = StoreState.Begin;
 }

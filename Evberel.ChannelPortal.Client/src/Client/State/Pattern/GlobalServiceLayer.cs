@@ -82,11 +82,11 @@ public class GlobalServiceLayer
     }
 
     // Subscribe to an event
-    public void Subscribe(Action<IStore> callback, Type store)
+    public void Subscribe(Action<IStore> callback, Type storeType)
     {
         // The key is the full type name, so the publish lookup only matches when the store's
         // runtime type is exactly this type and not a subtype.
-        var name = GetStoreName(store);
+        var name = GetStoreName(storeType);
         
         if (!_registeredCallbacks.ContainsKey(name))
             _registeredCallbacks.Add(name, new List<Action<IStore>>());
@@ -95,9 +95,9 @@ public class GlobalServiceLayer
     }
     
     // Unsubscribe to an event
-    public void Unsubscribe(Action<IStore> callback, Type store)
+    public void Unsubscribe(Action<IStore> callback, Type storeType)
     {
-        var name = GetStoreName(store);
+        var name = GetStoreName(storeType);
         
         if(callback is null)
             throw new ArgumentNullException(nameof(callback));
@@ -153,9 +153,9 @@ public class GlobalServiceLayer
     {
         return store.GetType().FullName;
     }
-    private string GetStoreName(Type store)
+    private string GetStoreName(Type storeType)
     {
-        return store.FullName;
+        return storeType.FullName;
     }
    
 }

@@ -41,7 +41,7 @@ public abstract class ServiceBase<T> : IService<T> where T : IStore, new()
         _serviceLayer = serviceLayer;
         // Casting through object relies on IService being covariant in T, and a second service for
         // the same T throws here.
-        _serviceLayer.RegisterProvider(typeof(T), (IService<IStore>)(object)this);
+        _serviceLayer.RegisterProvider(typeof(T), (IService<IStore>)this);
         // A new store starts as Loaded, so watchers show content before any operation has run.
         _state = new T(){StoreState = Pattern.StoreState.Loaded};
     }

@@ -15,7 +15,7 @@ public record ProductState
 	public EProductResponse? SelectedProduct { get; init; }
 
 	/// <summary>
-	/// Starts as a fresh StoreState when the initializer leaves it unset.
+	/// Starts at Begin when the initializer leaves it unset.
 	/// </summary>
-	public StoreState StoreState { get; init; } = new();
+	public StoreState StoreState { get; init; } = StoreState.Begin;
 }

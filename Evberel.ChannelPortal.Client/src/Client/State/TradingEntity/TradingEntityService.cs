@@ -64,24 +64,18 @@ public class TradingEntityService : ServiceBase<TradingEntityState>
     public async Task<TradingEntityInfo> GetAuthenticatedUserTradingIdentity()
     {
         // Passes no id and no onError callback to the handler, unlike the other calls.
-        var tradingEntityInfo = await _responseHandler.HandleApiCall(_tradingEntityApi.GetTradingEntity());
-
-        return tradingEntityInfo;
+        return await _responseHandler.HandleApiCall(_tradingEntityApi.GetTradingEntity());
     }
 
     public async Task<TradingEntityInfo> GetTradingEntityById(string tradingEntityId, System.Func<Response<TradingEntityInfo>, Task> onError)
     {
-        var result = await _responseHandler.HandleApiCall(_tradingEntityApi.GetTradingEntityById(tradingEntityId), onError);
-
-        return result;
+        return await _responseHandler.HandleApiCall(_tradingEntityApi.GetTradingEntityById(tradingEntityId), onError);
     }
 
     public async Task<TradingEntityUpdateInfo> UpdateTradingEntity(TradingEntityUpdateRequest request, System.Func<Response<TradingEntityUpdateInfo>, Task> onError)
     {
         // Fetching and updating publish no event, so subscribers are not told of these changes.
-        var result = await _responseHandler.HandleApiCall(_tradingEntityApi.UpdateTradingEntityDetails(request), onError);
-
-        return result;
+        return await _responseHandler.HandleApiCall(_tradingEntityApi.UpdateTradingEntityDetails(request), onError);
     }
 
     public async Task<TradingEntityInfo> ToggleTradingEntityStatus(TradingEntityToggleStatusRequest request, System.Func<Response<TradingEntityInfo>, Task> onError)
@@ -107,9 +101,7 @@ public class TradingEntityService : ServiceBase<TradingEntityState>
             IsAdmin = isAdmin,
             RoleIds = roleIds
         };
-        var result = await _responseHandler.HandleApiCall(_tradingEntityApi.UpdateUserRole(request));
-
-        return result;
+        return await _responseHandler.HandleApiCall(_tradingEntityApi.UpdateUserRole(request));
     }
 
     public async Task<Response<List<ECustomerInfo>>> ListAllECustomers()

@@ -85,7 +85,7 @@ public class UserService : ServiceBase<UserState>, IDisposable
     /// <summary>
     /// Copies the state with only StoreState replaced; every other field is kept.
     /// </summary>
-    public override Func<StoreState, UserState> SetState { get => (StoreState) => _state with { StoreState = StoreState }; }
+    public override Func<StoreState, UserState> SetState { get => storeState => _state with { StoreState = storeState }; }
 
     public UserState GetState()
     {
@@ -149,11 +149,11 @@ public class UserService : ServiceBase<UserState>, IDisposable
 
     private async Task<AuthenticationResult> PerformCoreLogin()
     {
-        var profileToRet = await AuthAndFetchUserDetails();
+        var authenticationResult = await AuthAndFetchUserDetails();
         // AuthReady is published only after the profile has loaded, so listeners see the filled-in
         // state.
         Publish(UserEvents.AuthReady);
-        return profileToRet;
+        return authenticationResult;
     }
 
     public async Task RefreshIdentity()

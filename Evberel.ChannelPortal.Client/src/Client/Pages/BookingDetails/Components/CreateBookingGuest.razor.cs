@@ -146,7 +146,7 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingDetails.Components
             // The format puts the date in slot {1} and the age in slot {0}, so translations can
             // reorder them freely. The date uses the short "d" pattern of the current culture.
             builder.AddAttribute(25, "ChildContent", (RenderFragment)(content => content.AddContent(26,
-                _localizer["- {1} (Age {0})", DateTimeExtensions.CalculateAge(Guest.DateOfBirth), _cultureProvider.FormatDate((DateTimeOffset)Guest.DateOfBirth, "d")].Value)));
+                _localizer["- {1} (Age {0})", DateTimeExtensions.CalculateAge(Guest.DateOfBirth), _cultureProvider.FormatDate(Guest.DateOfBirth, "d")].Value)));
             builder.CloseComponent();
 
             if (IsPrimaryContact)
@@ -354,20 +354,20 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingDetails.Components
                     // Matches the variant by VariantId across all products, not just the line's
                     // own product. When nothing matches, the result is null and the limits below
                     // fall back.
-                    var selectedProduct = _productVariants.FirstOrDefault(p => p.Id == product.VariantId);
+                    var selectedVariant = _productVariants.FirstOrDefault(p => p.Id == product.VariantId);
 
                     builder.OpenComponent<EditForm>(169);
                     // The EditForm model is the boxed quantity value. It gives the form a non-null
                     // model, but edits never write back through it. Changes travel only through
                     // the ValueChanged callback.
-                    builder.AddAttribute(170, "Model", (object)product.Quantity);
+                    builder.AddAttribute(170, "Model", product.Quantity);
                     builder.AddAttribute(171, "ChildContent", (RenderFragment<EditContext>)(context => form =>
                     {
                         form.OpenComponent<QuantityInput<decimal>>(172);
                         // When the variant is not found, both Min and Max fall back to 1, so the
                         // input is pinned to a quantity of exactly 1.
-                        form.AddAttribute(173, "Min", (decimal?)(selectedProduct?.MinPurchaseLimit ?? 1));
-                        form.AddAttribute(174, "Max", (decimal?)(selectedProduct?.MaxPurchaseLimit ?? 1));
+                        form.AddAttribute(173, "Min", (decimal?)(selectedVariant?.MinPurchaseLimit ?? 1));
+                        form.AddAttribute(174, "Max", (decimal?)(selectedVariant?.MaxPurchaseLimit ?? 1));
                         form.AddAttribute(175, "Value", product.Quantity);
                         // Passes the new value together with the line to the parent, which owns
                         // the state. product.Quantity is not updated here, so the input shows the

@@ -69,7 +69,7 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList.Components
                 return new TableRowHighlight();
             }
 
-            var tableComlumnHighlights = new List<TableColumnHighlight>();
+            var tableColumnHighlights = new List<TableColumnHighlight>();
 
             //Compare the date to the date check.
             if (booking.TravelDate.CalendarDayIsWithinDaysFromNow(_channelPortalBookingConfig.TimeWarningThresholdDays) || booking.TravelDate < DateTime.Now)
@@ -83,15 +83,15 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList.Components
                     _ => $"in {daysDifference} days"
                 };
 
-                tableComlumnHighlights.Add(new TableColumnHighlight() { HighlightMessage = dateMessage, ColumnName = "TravelDate" });
+                tableColumnHighlights.Add(new TableColumnHighlight() { HighlightMessage = dateMessage, ColumnName = "TravelDate" });
             }
             if (booking.Status == BookingStatus.PendingPayment)
             {
                 // A pending payment adds an entry with no column and no message, so the row is
                 // marked even when the travel date is not close.
-                tableComlumnHighlights.Add(new TableColumnHighlight() { HighlightMessage = string.Empty, ColumnName = string.Empty });
+                tableColumnHighlights.Add(new TableColumnHighlight() { HighlightMessage = string.Empty, ColumnName = string.Empty });
             }
-            return new TableRowHighlight() { ColumnHighlights = tableComlumnHighlights };
+            return new TableRowHighlight() { ColumnHighlights = tableColumnHighlights };
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList.Components
             var travelDateFrom = filtersDecoded.FirstOrDefault(f => f.Key == _travelDateFromFilterKey);
             var travelDateTo = filtersDecoded.FirstOrDefault(f => f.Key == _travelDateToFilterKey);
             var bookingStatus = filtersDecoded.FirstOrDefault(f => f.Key == _bookingStatusFilterKey);
-            var bookingRrternceNumber = filtersDecoded.FirstOrDefault(f => f.Key == _referenceNumberFilterKey);
+            var bookingReferenceNumber = filtersDecoded.FirstOrDefault(f => f.Key == _referenceNumberFilterKey);
 
 
             if (bookingStatus != null)
@@ -176,7 +176,7 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList.Components
             _appliedTravelDateToFilter = DateTime.TryParse(travelDateTo?.Value, out var toDate) ? toDate : null;
             // A missing reference becomes an empty string, not null, so the request always carries
             // a value.
-            _appliedReferenceNumberFilter = bookingRrternceNumber?.Value ?? string.Empty;
+            _appliedReferenceNumberFilter = bookingReferenceNumber?.Value ?? string.Empty;
 
             var request = new BookingSearchRequest
             {
@@ -188,8 +188,8 @@ namespace Evberel.ChannelPortal.Client.Pages.BookingList.Components
                 Filters = new BookingSearchFilters
                 {
                     Statuses = _appliedBookingStatusFilters,
-                    TravelDateFrom = _appliedTravelDateFromFilter != null ? _appliedTravelDateFromFilter.Value : null,
-                    TravelDateTo = _appliedTravelDateToFilter != null ? _appliedTravelDateToFilter.Value : null,
+                    TravelDateFrom = _appliedTravelDateFromFilter,
+                    TravelDateTo = _appliedTravelDateToFilter,
                     BookingReference = _appliedReferenceNumberFilter
                 }
             };

@@ -74,7 +74,7 @@ public partial class EventView : ComponentBase
         {
           // The attribute line is numbered only when it is non-empty and Quantity is not 1.
           // Otherwise it passes through unchanged, and GetNames drops it if it is empty.
-          string name2 = !string.IsNullOrEmpty(product.AttributeDescription) && product.Quantity != 1 ?
+          string attributeLine = !string.IsNullOrEmpty(product.AttributeDescription) && product.Quantity != 1 ?
                             $"#{i + 1} {product.AttributeDescription}" :
                             product.AttributeDescription;
 
@@ -86,7 +86,7 @@ public partial class EventView : ComponentBase
             Index = i,
             IsComponentProduct = true,
             TabKey = ReservationsHelper.GetTabKey(product.CoreProductId, i),
-            Names = GetNames(name2, product.ProductSummaryDescription)
+            Names = GetNames(attributeLine, product.ProductSummaryDescription)
           });
         }
       }
@@ -107,18 +107,18 @@ public partial class EventView : ComponentBase
     /// <summary>
     /// Empty or null names are skipped, so a tab can end up with zero, one or two labels.
     /// </summary>
-    private List<string> GetNames(string product, string product2)
+    private List<string> GetNames(string firstName, string secondName)
     {
       List<string> names = new List<string>();
 
-      if (!string.IsNullOrEmpty(product))
+      if (!string.IsNullOrEmpty(firstName))
       {
-        names.Add(product);
+        names.Add(firstName);
       }
 
-      if (!string.IsNullOrEmpty(product2))
+      if (!string.IsNullOrEmpty(secondName))
       {
-        names.Add(product2);
+        names.Add(secondName);
       }
 
       return names;

@@ -53,7 +53,7 @@ public class ReservationFilters : ComponentBase
                 builder.CloseComponent();
 
                 builder.OpenComponent<EditForm>(10);
-                builder.AddAttribute(11, "Model", (object)_editModel);
+                builder.AddAttribute(11, "Model", _editModel);
                 builder.AddAttribute(12, "ChildContent", (RenderFragment<EditContext>)(context => formBuilder =>
                 {
                     formBuilder.OpenComponent<MultiSelectDropdown<int>>(13);

@@ -172,8 +172,8 @@ public class ReservationList : ComponentBase
         builder.AddAttribute(41, "class", "d-flex gap-2 w-100 pt-3");
 
         builder.OpenComponent<Button>(42);
-        builder.AddAttribute(43, "Size", (object)ButtonSize.Medium);
-        builder.AddAttribute(44, "Variant", (object)Variant.Secondary);
+        builder.AddAttribute(43, "Size", ButtonSize.Medium);
+        builder.AddAttribute(44, "Variant", Variant.Secondary);
         builder.AddAttribute(45, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, RemoveReservations));
         builder.AddAttribute(46, "CssClass", "flex-grow-1");
         // When no localized resource exists, the localizer returns the key itself, so the key
@@ -184,8 +184,8 @@ public class ReservationList : ComponentBase
         builder.AddMarkupContent(49, "\r\n    ");
 
         builder.OpenComponent<Button>(50);
-        builder.AddAttribute(51, "Size", (object)ButtonSize.Medium);
-        builder.AddAttribute(52, "Variant", (object)Variant.Primary);
+        builder.AddAttribute(51, "Size", ButtonSize.Medium);
+        builder.AddAttribute(52, "Variant", Variant.Primary);
         // Only this button can be disabled; Remove All is always clickable.
         builder.AddAttribute(53, "Disabled", DisableApplyToAll);
         builder.AddAttribute(54, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ApplyToAll));

@@ -55,9 +55,7 @@ namespace Evberel.ChannelPortal.Client.Pages.Reservations.Components
         {
             builder.OpenComponent<TextCard>(0);
             builder.AddAttribute(1, "Class", "col-3 d-flex flex-column gap-3");
-            // The cast to the nullable enum matches the parameter's declared type, because the
-            // render tree passes the attribute value as an object.
-            builder.AddAttribute(2, "Variant", (EvberelTextCardColorVariants?)EvberelTextCardColorVariants.Secondary);
+            builder.AddAttribute(2, "Variant", EvberelTextCardColorVariants.Secondary);
             builder.AddAttribute(3, "CardContent", (RenderFragment)(card =>
             {
                 card.OpenComponent<Text>(4);
