@@ -23,9 +23,9 @@ public class Radio : ComponentBase
       __builder.AddMarkupContent(8, "\r\n    ");
       __builder.OpenComponent<Text>(9);
       __builder.AddAttribute(10, nameof(Text.Typography), (Typography)((Typography.Label2)));
-      __builder.AddAttribute(11, nameof(Text.ChildContent), (RenderFragment)((__builder2) =>
+      __builder.AddAttribute(11, nameof(Text.ChildContent), (RenderFragment)((textBuilder) =>
       {
-         __builder2.AddContent(12, ChildContent);
+         textBuilder.AddContent(12, ChildContent);
       }));
       __builder.CloseComponent();
       __builder.CloseElement();

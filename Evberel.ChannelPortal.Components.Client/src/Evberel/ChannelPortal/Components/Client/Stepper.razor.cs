@@ -74,19 +74,19 @@ public class Stepper : ComponentBase
             __builder.OpenComponent<NavLink>(4);
             __builder.AddAttribute(5, "href", step.Href);
             __builder.AddAttribute(6, "class", (string)(linkClass));
-            __builder.AddAttribute(7, nameof(NavLink.ChildContent), (RenderFragment)((__builder2) =>
+            __builder.AddAttribute(7, nameof(NavLink.ChildContent), (RenderFragment)((linkBuilder) =>
             {
-               __builder2.OpenElement(8, "div");
-               __builder2.AddAttribute(9, "class", "stepper__step");
-               __builder2.OpenComponent<Text>(10);
-               __builder2.AddAttribute(11, nameof(Text.Typography), (Typography)((Typography.Label3)));
-               __builder2.AddAttribute(12, nameof(Text.ChildContent), (RenderFragment)((__builder3) =>
+               linkBuilder.OpenElement(8, "div");
+               linkBuilder.AddAttribute(9, "class", "stepper__step");
+               linkBuilder.OpenComponent<Text>(10);
+               linkBuilder.AddAttribute(11, nameof(Text.Typography), (Typography)((Typography.Label3)));
+               linkBuilder.AddAttribute(12, nameof(Text.ChildContent), (RenderFragment)((textBuilder) =>
                {
                   // Display numbers are one-based, so index 0 shows as 1.
-                  __builder3.AddContent(13, stepIndex + 1);
+                  textBuilder.AddContent(13, stepIndex + 1);
                }));
-               __builder2.CloseComponent();
-               __builder2.CloseElement();
+               linkBuilder.CloseComponent();
+               linkBuilder.CloseElement();
             }));
             __builder.CloseComponent();
          }
@@ -96,9 +96,9 @@ public class Stepper : ComponentBase
             __builder.AddAttribute(15, "class", "stepper__step");
             __builder.OpenComponent<Text>(16);
             __builder.AddAttribute(17, nameof(Text.Typography), (Typography)((Typography.Label3)));
-            __builder.AddAttribute(18, nameof(Text.ChildContent), (RenderFragment)((__builder2) =>
+            __builder.AddAttribute(18, nameof(Text.ChildContent), (RenderFragment)((textBuilder) =>
             {
-               __builder2.AddContent(19, stepIndex + 1);
+               textBuilder.AddContent(19, stepIndex + 1);
             }));
             __builder.CloseComponent();
             __builder.CloseElement();
@@ -108,9 +108,9 @@ public class Stepper : ComponentBase
          __builder.AddAttribute(21, "class", "stepper__name");
          __builder.OpenComponent<Text>(22);
          __builder.AddAttribute(23, nameof(Text.Typography), (Typography)((Typography.Label3)));
-         __builder.AddAttribute(24, nameof(Text.ChildContent), (RenderFragment)((__builder2) =>
+         __builder.AddAttribute(24, nameof(Text.ChildContent), (RenderFragment)((textBuilder) =>
          {
-            __builder2.AddContent(25, step.Label);
+            textBuilder.AddContent(25, step.Label);
          }));
          __builder.CloseComponent();
          __builder.CloseElement();
@@ -122,9 +122,9 @@ public class Stepper : ComponentBase
       __builder.OpenComponent<CascadingValue<Stepper>>(26);
       __builder.AddAttribute(27, "Value", this);
       __builder.AddAttribute(28, "IsFixed", true);
-      __builder.AddAttribute(29, "ChildContent", (RenderFragment)((__builder2) =>
+      __builder.AddAttribute(29, "ChildContent", (RenderFragment)((contentBuilder) =>
       {
-         __builder2.AddContent(30, ChildContent);
+         contentBuilder.AddContent(30, ChildContent);
       }));
       __builder.CloseComponent();
       __builder.CloseElement();

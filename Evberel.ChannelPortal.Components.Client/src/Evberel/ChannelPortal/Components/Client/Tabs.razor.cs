@@ -142,106 +142,106 @@ public class Tabs : ComponentBase, IAsyncDisposable
       __builder.OpenComponent<CascadingValue<Tabs>>(0);
       __builder.AddAttribute(1, "Value", this);
       __builder.AddAttribute(2, "IsFixed", true);
-      __builder.AddAttribute(3, "ChildContent", (RenderFragment)((__builder2) =>
+      __builder.AddAttribute(3, "ChildContent", (RenderFragment)((contentBuilder) =>
       {
-         __builder2.OpenElement(4, "div");
-         __builder2.AddAttribute(5, "class", "tabs " + (FullWidth ? "tabs--full-width" : ""));
-         __builder2.OpenElement(6, "div");
-         __builder2.AddAttribute(7, "class", "d-flex");
+         contentBuilder.OpenElement(4, "div");
+         contentBuilder.AddAttribute(5, "class", "tabs " + (FullWidth ? "tabs--full-width" : ""));
+         contentBuilder.OpenElement(6, "div");
+         contentBuilder.AddAttribute(7, "class", "d-flex");
          if (Scrollable)
          {
-            __builder2.OpenComponent<Button>(8);
-            __builder2.AddAttribute(9, "CssClass", "tabs__button");
-            __builder2.AddAttribute(10, "OnClick", RuntimeHelpers.TypeCheck<EventCallback<Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new Action(ScrollLeft))));
-            __builder2.AddAttribute(11, "ChildContent", (RenderFragment)((__builder3) =>
+            contentBuilder.OpenComponent<Button>(8);
+            contentBuilder.AddAttribute(9, "CssClass", "tabs__button");
+            contentBuilder.AddAttribute(10, "OnClick", RuntimeHelpers.TypeCheck<EventCallback<Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new Action(ScrollLeft))));
+            contentBuilder.AddAttribute(11, "ChildContent", (RenderFragment)((buttonBuilder) =>
             {
-               __builder3.OpenComponent<Icon>(12);
-               __builder3.AddAttribute(13, "Markup", RuntimeHelpers.TypeCheck<string?>(("<g clip-path=\"url(#clip0_63_12790)\">\r\n<path d=\"M15.41 7.91L10.83 12.5L15.41 17.09L14 18.5L7.99997 12.5L14 6.5L15.41 7.91Z\" fill=\"currentColor\"/>\r\n</g>\r\n<defs>\r\n<clipPath id=\"clip0_63_12790\">\r\n<rect width=\"100%\" height=\"100%\" fill=\"transparent\" transform=\"translate(24 0.5) rotate(90)\"/>\r\n</clipPath>\r\n</defs>")));
-               __builder3.CloseComponent();
+               buttonBuilder.OpenComponent<Icon>(12);
+               buttonBuilder.AddAttribute(13, "Markup", RuntimeHelpers.TypeCheck<string?>(("<g clip-path=\"url(#clip0_63_12790)\">\r\n<path d=\"M15.41 7.91L10.83 12.5L15.41 17.09L14 18.5L7.99997 12.5L14 6.5L15.41 7.91Z\" fill=\"currentColor\"/>\r\n</g>\r\n<defs>\r\n<clipPath id=\"clip0_63_12790\">\r\n<rect width=\"100%\" height=\"100%\" fill=\"transparent\" transform=\"translate(24 0.5) rotate(90)\"/>\r\n</clipPath>\r\n</defs>")));
+               buttonBuilder.CloseComponent();
             }));
-            __builder2.CloseComponent();
+            contentBuilder.CloseComponent();
          }
-         __builder2.OpenElement(14, "div");
-         __builder2.AddAttribute(15, "class", "tabs__tabs flex-grow-1 " + (_labelClass));
-         __builder2.AddAttribute(16, "id", _id);
-         __builder2.OpenElement(17, "div");
-         __builder2.AddAttribute(18, "class", "d-flex " + (_contentClass) + " " + (_labelClass));
+         contentBuilder.OpenElement(14, "div");
+         contentBuilder.AddAttribute(15, "class", "tabs__tabs flex-grow-1 " + (_labelClass));
+         contentBuilder.AddAttribute(16, "id", _id);
+         contentBuilder.OpenElement(17, "div");
+         contentBuilder.AddAttribute(18, "class", "d-flex " + (_contentClass) + " " + (_labelClass));
 
          foreach (var item in _panels)
          {
-            __builder2.OpenElement(19, "button");
+            contentBuilder.OpenElement(19, "button");
             // The lambda captures the foreach variable, which is per-iteration in C#, so each
             // button selects its own panel.
-            __builder2.AddAttribute(20, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () =>
+            contentBuilder.AddAttribute(20, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () =>
             {
                SetActive(item);
             }));
-            __builder2.AddAttribute(21, "class", "tabs__tab " + (_labelClass) + " " + (_tabClass) + " " + ((item == ActivePanel) ? "tabs__tab--active" : ""));
-            __builder2.OpenElement(22, "div");
+            contentBuilder.AddAttribute(21, "class", "tabs__tab " + (_labelClass) + " " + (_tabClass) + " " + ((item == ActivePanel) ? "tabs__tab--active" : ""));
+            contentBuilder.OpenElement(22, "div");
             if (!string.IsNullOrEmpty(item.IconMarkup))
             {
-               __builder2.OpenComponent<Icon>(23);
-               __builder2.AddAttribute(24, "Markup", RuntimeHelpers.TypeCheck<string?>((item.IconMarkup)));
-               __builder2.AddAttribute(25, "Size", RuntimeHelpers.TypeCheck<int>((item.IconSize)));
-               __builder2.CloseComponent();
+               contentBuilder.OpenComponent<Icon>(23);
+               contentBuilder.AddAttribute(24, "Markup", RuntimeHelpers.TypeCheck<string?>((item.IconMarkup)));
+               contentBuilder.AddAttribute(25, "Size", RuntimeHelpers.TypeCheck<int>((item.IconSize)));
+               contentBuilder.CloseComponent();
             }
 
-            __builder2.OpenElement(26, "div");
-            __builder2.AddAttribute(27, "class", "d-flex flex-column");
+            contentBuilder.OpenElement(26, "div");
+            contentBuilder.AddAttribute(27, "class", "d-flex flex-column");
             // Each label renders on its own line in a column. An empty Labels list gives a button
             // with no text.
             foreach (string label in item.Labels)
             {
-               __builder2.OpenComponent<Text>(28);
-               __builder2.AddAttribute(29, "DisableMargin", RuntimeHelpers.TypeCheck<bool>(true));
-               __builder2.AddAttribute(30, "Typography", RuntimeHelpers.TypeCheck<Typography>((LabelTypography)));
-               __builder2.AddAttribute(31, "Class", "text-truncate");
-               __builder2.AddAttribute(32, "ChildContent", (RenderFragment)((__builder3) =>
+               contentBuilder.OpenComponent<Text>(28);
+               contentBuilder.AddAttribute(29, "DisableMargin", RuntimeHelpers.TypeCheck<bool>(true));
+               contentBuilder.AddAttribute(30, "Typography", RuntimeHelpers.TypeCheck<Typography>((LabelTypography)));
+               contentBuilder.AddAttribute(31, "Class", "text-truncate");
+               contentBuilder.AddAttribute(32, "ChildContent", (RenderFragment)((textBuilder) =>
                {
-                  __builder3.AddContent(33, label);
+                  textBuilder.AddContent(33, label);
                }));
-               __builder2.CloseComponent();
+               contentBuilder.CloseComponent();
             }
-            __builder2.CloseElement();
+            contentBuilder.CloseElement();
             if (!string.IsNullOrEmpty(item.SecondaryText))
             {
-               __builder2.OpenElement(34, "div");
-               __builder2.OpenComponent<Text>(35);
-               __builder2.AddAttribute(36, "DisableMargin", RuntimeHelpers.TypeCheck<bool>(true));
-               __builder2.AddAttribute(37, "Typography", RuntimeHelpers.TypeCheck<Typography>((LabelTypography)));
-               __builder2.AddAttribute(38, "Class", "mx-1 evberel-text--tertiary");
-               __builder2.AddAttribute(39, "ChildContent", (RenderFragment)((__builder3) =>
+               contentBuilder.OpenElement(34, "div");
+               contentBuilder.OpenComponent<Text>(35);
+               contentBuilder.AddAttribute(36, "DisableMargin", RuntimeHelpers.TypeCheck<bool>(true));
+               contentBuilder.AddAttribute(37, "Typography", RuntimeHelpers.TypeCheck<Typography>((LabelTypography)));
+               contentBuilder.AddAttribute(38, "Class", "mx-1 evberel-text--tertiary");
+               contentBuilder.AddAttribute(39, "ChildContent", (RenderFragment)((textBuilder) =>
                {
-                  __builder3.AddContent(40, item.SecondaryText);
+                  textBuilder.AddContent(40, item.SecondaryText);
                }));
-               __builder2.CloseComponent();
-               __builder2.CloseElement();
+               contentBuilder.CloseComponent();
+               contentBuilder.CloseElement();
             }
-            __builder2.CloseElement();
-            __builder2.CloseElement();
+            contentBuilder.CloseElement();
+            contentBuilder.CloseElement();
          }
-         __builder2.CloseElement();
-         __builder2.CloseElement();
+         contentBuilder.CloseElement();
+         contentBuilder.CloseElement();
          if (Scrollable)
          {
-            __builder2.OpenComponent<Button>(41);
-            __builder2.AddAttribute(42, "CssClass", "tabs__button");
-            __builder2.AddAttribute(43, "OnClick", RuntimeHelpers.TypeCheck<EventCallback<Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new Action(ScrollRight))));
-            __builder2.AddAttribute(44, "ChildContent", (RenderFragment)((__builder3) =>
+            contentBuilder.OpenComponent<Button>(41);
+            contentBuilder.AddAttribute(42, "CssClass", "tabs__button");
+            contentBuilder.AddAttribute(43, "OnClick", RuntimeHelpers.TypeCheck<EventCallback<Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new Action(ScrollRight))));
+            contentBuilder.AddAttribute(44, "ChildContent", (RenderFragment)((buttonBuilder) =>
             {
-               __builder3.OpenComponent<Icon>(45);
-               __builder3.AddAttribute(46, "Markup", RuntimeHelpers.TypeCheck<string?>(("<path fill=\"currentColor\" d=\"M8.59 16.59 13.17 12 8.59 7.41 10 6l6 6-6 6-1.41-1.41Z\"/>")));
-               __builder3.CloseComponent();
+               buttonBuilder.OpenComponent<Icon>(45);
+               buttonBuilder.AddAttribute(46, "Markup", RuntimeHelpers.TypeCheck<string?>(("<path fill=\"currentColor\" d=\"M8.59 16.59 13.17 12 8.59 7.41 10 6l6 6-6 6-1.41-1.41Z\"/>")));
+               buttonBuilder.CloseComponent();
             }));
-            __builder2.CloseComponent();
+            contentBuilder.CloseComponent();
          }
-         __builder2.CloseElement();
-         __builder2.AddMarkupContent(47, "\r\n        ");
-         __builder2.OpenElement(48, "div");
-         __builder2.AddAttribute(49, "class", "tabs__content");
-         __builder2.AddContent(50, ChildContent);
-         __builder2.CloseElement();
-         __builder2.CloseElement();
+         contentBuilder.CloseElement();
+         contentBuilder.AddMarkupContent(47, "\r\n        ");
+         contentBuilder.OpenElement(48, "div");
+         contentBuilder.AddAttribute(49, "class", "tabs__content");
+         contentBuilder.AddContent(50, ChildContent);
+         contentBuilder.CloseElement();
+         contentBuilder.CloseElement();
       }));
       __builder.CloseComponent();
    }

@@ -32,9 +32,9 @@ public class Toggle : ComponentBase
       __builder.AddMarkupContent(12, "\r\n    ");
       __builder.OpenComponent<Text>(13);
       __builder.AddAttribute(14, nameof(Text.Typography), (Typography)((Typography.Label2)));
-      __builder.AddAttribute(15, nameof(Text.ChildContent), (RenderFragment)((__builder2) =>
+      __builder.AddAttribute(15, nameof(Text.ChildContent), (RenderFragment)((textBuilder) =>
       {
-         __builder2.AddContent(16, ChildContent);
+         textBuilder.AddContent(16, ChildContent);
       }));
       __builder.CloseComponent();
       __builder.CloseElement();
