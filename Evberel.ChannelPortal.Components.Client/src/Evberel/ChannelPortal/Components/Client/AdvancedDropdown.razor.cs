@@ -76,7 +76,7 @@ public class AdvancedDropdown<TItem> : ComponentBase, IDisposable
     private Dictionary<string, TItem> _items;
     private ElementReference _customDropdownReference;
 
-    private IJSObjectReference? _handler;
+    private IJSObjectReference? _module;
     private DotNetObjectReference<AdvancedDropdown<TItem>>? _objectReference;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -165,7 +165,7 @@ public class AdvancedDropdown<TItem> : ComponentBase, IDisposable
 
     protected override async Task OnInitializedAsync()
     {
-        _handler = await _jsRuntime.InvokeAsync<IJSObjectReference>(
+        _module = await _jsRuntime.InvokeAsync<IJSObjectReference>(
               "import", "/_content/Evberel.ChannelPortal.Components.Client/Components/Molecules/AdvancedDropdown.razor.js");
 
         await base.OnInitializedAsync();
@@ -176,10 +176,10 @@ public class AdvancedDropdown<TItem> : ComponentBase, IDisposable
     /// </summary>
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
-        if (_handler != null && !_handlerAdded)
+        if (_module != null && !_handlerAdded)
         {
             _handlerAdded = true;
-            await _handler.InvokeVoidAsync("AddDropdownClickHandler", _customDropdownReference, _componentId, _objectReference = DotNetObjectReference.Create(this));
+            await _module.InvokeVoidAsync("AddDropdownClickHandler", _customDropdownReference, _componentId, _objectReference = DotNetObjectReference.Create(this));
         }
     }
 
@@ -258,11 +258,11 @@ public class AdvancedDropdown<TItem> : ComponentBase, IDisposable
     /// </summary>
     public async void Dispose()
     {
-        if (_handler != null)
+        if (_module != null)
         {
-            await _handler.InvokeVoidAsync("RemoveDropdownClickHandler", _componentId);
+            await _module.InvokeVoidAsync("RemoveDropdownClickHandler", _componentId);
             _objectReference?.Dispose();
-            await _handler.DisposeAsync();
+            await _module.DisposeAsync();
         }
     }
 }

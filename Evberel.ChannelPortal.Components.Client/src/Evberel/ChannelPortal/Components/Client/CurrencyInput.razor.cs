@@ -21,8 +21,7 @@ public class CurrencyInput<TValue> : BaseInput<TValue>
         get => GetValueToConvert(CurrentValueAsString);
         set
         {
-            string val = GetValueToConvert(value);
-            CurrentValueAsString = val;
+            CurrentValueAsString = GetValueToConvert(value);
         }
     }
 
@@ -55,8 +54,7 @@ public class CurrencyInput<TValue> : BaseInput<TValue>
 
         try
         {
-            var val = (TValue)Convert.ChangeType(value, typeof(TValue));
-            result = val;
+            result = (TValue)Convert.ChangeType(value, typeof(TValue));
             validationErrorMessage = null;
             return true;
         }

@@ -40,7 +40,7 @@ public class DateInput<TValue> : BaseInput<TValue>, IDisposable
     [Parameter]
     public string MaxDate { get; set; } = "9999-12-30";
 
-    private IJSObjectReference? _handler;
+    private IJSObjectReference? _module;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -64,7 +64,7 @@ public class DateInput<TValue> : BaseInput<TValue>, IDisposable
 
     protected override async Task OnInitializedAsync()
     {
-        _handler = await _jsRuntime.InvokeAsync<IJSObjectReference>(
+        _module = await _jsRuntime.InvokeAsync<IJSObjectReference>(
              "import", "/_content/Evberel.ChannelPortal.Components.Client/Components/Molecules/DateInput.razor.js");
 
         // Nullable forms are unwrapped so DateTime? passes the same check as DateTime.
@@ -89,7 +89,7 @@ public class DateInput<TValue> : BaseInput<TValue>, IDisposable
         {
             // Not awaited, so the message below is returned before the script call finishes; it is
             // skipped if the import has not completed.
-            _handler?.InvokeVoidAsync("MaxYearLengthCheck", value, _id, DotNetObjectReference.Create(this));
+            _module?.InvokeVoidAsync("MaxYearLengthCheck", value, _id, DotNetObjectReference.Create(this));
             // The format has a {0} slot, filled with DisplayName or else the bound field name.
             validationErrorMessage = string.Format(CultureInfo.InvariantCulture, _parsingErrorMessage, DisplayName ?? FieldIdentifier.FieldName);
             return false;
@@ -133,10 +133,10 @@ public class DateInput<TValue> : BaseInput<TValue>, IDisposable
     /// </summary>
     public async void Dispose()
     {
-        if (_handler != null)
+        if (_module != null)
         {
-            await _handler.InvokeVoidAsync("JSRemoveYearMaxListener", _id);
-            await _handler.DisposeAsync();
+            await _module.InvokeVoidAsync("JSRemoveYearMaxListener", _id);
+            await _module.DisposeAsync();
         }
     }
 

@@ -45,7 +45,7 @@ public class Debouncer< T >
 		if ( _timer is not null )
 		{
 			_timer.Enabled = false;
-			_timer.Elapsed -= new ElapsedEventHandler( TimerTicked );
+			_timer.Elapsed -= TimerTicked;
 			_timer.Dispose();
 			_timer = null;
 		}
@@ -54,7 +54,7 @@ public class Debouncer< T >
 	private void SetTimer()
 	{
 		_timer = new System.Timers.Timer( _debounceTime );
-		_timer.Elapsed += new ElapsedEventHandler( TimerTicked );
+		_timer.Elapsed += TimerTicked;
 		_timer.Enabled = true;
 		_timer.Start();
 	}
@@ -77,9 +77,9 @@ public class DebouncerCallback< T >
 {
 	private readonly Debouncer< T > _debouncer;
 
-	public DebouncerCallback( Func< T, Task > callback, int debouncerTimer = 250)
+	public DebouncerCallback( Func< T, Task > callback, int debounceTime = 250)
 	{
-		_debouncer = new Debouncer< T >( debouncerTimer ) { ValueUpdated = Microsoft.AspNetCore.Components.EventCallback.Factory.Create( this, ( T value ) => callback( value ) ) };
+		_debouncer = new Debouncer< T >( debounceTime ) { ValueUpdated = Microsoft.AspNetCore.Components.EventCallback.Factory.Create( this, ( T value ) => callback( value ) ) };
 	}
 
 	public void Invoke( T value )

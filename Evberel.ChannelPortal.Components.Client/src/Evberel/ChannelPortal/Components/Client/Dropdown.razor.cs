@@ -132,8 +132,7 @@ namespace Evberel.ChannelPortal.Components.Client
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
-            var objModule = await JS.InvokeAsync<IJSObjectReference>("import", "./_content/Evberel.ChannelPortal.Components.Client/Components/Molecules/Dropdown.razor.js");
-            script = objModule;
+            script = await JS.InvokeAsync<IJSObjectReference>("import", "./_content/Evberel.ChannelPortal.Components.Client/Components/Molecules/Dropdown.razor.js");
 
             await base.OnInitializedAsync();
         }

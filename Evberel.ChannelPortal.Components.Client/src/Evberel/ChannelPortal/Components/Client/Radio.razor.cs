@@ -22,7 +22,7 @@ public class Radio : ComponentBase
       __builder.CloseElement();
       __builder.AddMarkupContent(8, "\r\n    ");
       __builder.OpenComponent<Text>(9);
-      __builder.AddAttribute(10, nameof(Text.Typography), (Typography)((Typography.Label2)));
+      __builder.AddAttribute(10, nameof(Text.Typography), Typography.Label2);
       __builder.AddAttribute(11, nameof(Text.ChildContent), (RenderFragment)((textBuilder) =>
       {
          textBuilder.AddContent(12, ChildContent);

@@ -21,7 +21,7 @@ public class SelectInputOption<TValue> : ComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenElement(0, "option");
-        builder.AddAttribute(1, "value", (object?)Value);
+        builder.AddAttribute(1, "value", Value);
         builder.AddContent(2, ChildContent);
         builder.CloseElement();
     }

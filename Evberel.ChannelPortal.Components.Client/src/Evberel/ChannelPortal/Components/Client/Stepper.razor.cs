@@ -73,13 +73,13 @@ public class Stepper : ComponentBase
          {
             __builder.OpenComponent<NavLink>(4);
             __builder.AddAttribute(5, "href", step.Href);
-            __builder.AddAttribute(6, "class", (string)(linkClass));
+            __builder.AddAttribute(6, "class", linkClass);
             __builder.AddAttribute(7, nameof(NavLink.ChildContent), (RenderFragment)((linkBuilder) =>
             {
                linkBuilder.OpenElement(8, "div");
                linkBuilder.AddAttribute(9, "class", "stepper__step");
                linkBuilder.OpenComponent<Text>(10);
-               linkBuilder.AddAttribute(11, nameof(Text.Typography), (Typography)((Typography.Label3)));
+               linkBuilder.AddAttribute(11, nameof(Text.Typography), Typography.Label3);
                linkBuilder.AddAttribute(12, nameof(Text.ChildContent), (RenderFragment)((textBuilder) =>
                {
                   // Display numbers are one-based, so index 0 shows as 1.
@@ -95,7 +95,7 @@ public class Stepper : ComponentBase
             __builder.OpenElement(14, "div");
             __builder.AddAttribute(15, "class", "stepper__step");
             __builder.OpenComponent<Text>(16);
-            __builder.AddAttribute(17, nameof(Text.Typography), (Typography)((Typography.Label3)));
+            __builder.AddAttribute(17, nameof(Text.Typography), Typography.Label3);
             __builder.AddAttribute(18, nameof(Text.ChildContent), (RenderFragment)((textBuilder) =>
             {
                textBuilder.AddContent(19, stepIndex + 1);
@@ -107,7 +107,7 @@ public class Stepper : ComponentBase
          __builder.OpenElement(20, "div");
          __builder.AddAttribute(21, "class", "stepper__name");
          __builder.OpenComponent<Text>(22);
-         __builder.AddAttribute(23, nameof(Text.Typography), (Typography)((Typography.Label3)));
+         __builder.AddAttribute(23, nameof(Text.Typography), Typography.Label3);
          __builder.AddAttribute(24, nameof(Text.ChildContent), (RenderFragment)((textBuilder) =>
          {
             textBuilder.AddContent(25, step.Label);

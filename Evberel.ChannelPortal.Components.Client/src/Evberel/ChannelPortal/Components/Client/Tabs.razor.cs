@@ -64,8 +64,7 @@ public class Tabs : ComponentBase, IAsyncDisposable
    {
       // The JS module loads once per instance. The scroll buttons rely on _script and throw if
       // they are clicked before this import completes.
-      var module = await JS!.InvokeAsync<IJSObjectReference>("import", "/_content/Evberel.ChannelPortal.Components.Client/Components/Atoms/Tabs.razor.js");
-      _script = module;
+      _script = await JS!.InvokeAsync<IJSObjectReference>("import", "/_content/Evberel.ChannelPortal.Components.Client/Components/Atoms/Tabs.razor.js");
       await base.OnInitializedAsync();
    }
 
@@ -152,7 +151,7 @@ public class Tabs : ComponentBase, IAsyncDisposable
          {
             contentBuilder.OpenComponent<Button>(8);
             contentBuilder.AddAttribute(9, "CssClass", "tabs__button");
-            contentBuilder.AddAttribute(10, "OnClick", RuntimeHelpers.TypeCheck<EventCallback<Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new Action(ScrollLeft))));
+            contentBuilder.AddAttribute(10, "OnClick", RuntimeHelpers.TypeCheck<EventCallback<Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, ScrollLeft)));
             contentBuilder.AddAttribute(11, "ChildContent", (RenderFragment)((buttonBuilder) =>
             {
                buttonBuilder.OpenComponent<Icon>(12);
@@ -226,7 +225,7 @@ public class Tabs : ComponentBase, IAsyncDisposable
          {
             contentBuilder.OpenComponent<Button>(41);
             contentBuilder.AddAttribute(42, "CssClass", "tabs__button");
-            contentBuilder.AddAttribute(43, "OnClick", RuntimeHelpers.TypeCheck<EventCallback<Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new Action(ScrollRight))));
+            contentBuilder.AddAttribute(43, "OnClick", RuntimeHelpers.TypeCheck<EventCallback<Microsoft.AspNetCore.Components.Web.MouseEventArgs>>(EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, ScrollRight)));
             contentBuilder.AddAttribute(44, "ChildContent", (RenderFragment)((buttonBuilder) =>
             {
                buttonBuilder.OpenComponent<Icon>(45);

@@ -31,7 +31,7 @@ public class Toggle : ComponentBase
       __builder.CloseElement();
       __builder.AddMarkupContent(12, "\r\n    ");
       __builder.OpenComponent<Text>(13);
-      __builder.AddAttribute(14, nameof(Text.Typography), (Typography)((Typography.Label2)));
+      __builder.AddAttribute(14, nameof(Text.Typography), Typography.Label2);
       __builder.AddAttribute(15, nameof(Text.ChildContent), (RenderFragment)((textBuilder) =>
       {
          textBuilder.AddContent(16, ChildContent);

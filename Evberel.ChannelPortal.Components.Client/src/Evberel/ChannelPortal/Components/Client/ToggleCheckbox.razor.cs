@@ -45,7 +45,7 @@ public class ToggleCheckbox : BaseInput<bool?>
             wrapperBuilder.AddAttribute(6, "class", "checkbox " + _class);
             wrapperBuilder.OpenElement(7, "input");
             wrapperBuilder.AddAttribute(8, "disabled", Disabled);
-            wrapperBuilder.AddAttribute(9, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleStateOneChange));
+            wrapperBuilder.AddAttribute(9, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleTrueBoxChange));
             wrapperBuilder.AddAttribute(10, "type", "checkbox");
             wrapperBuilder.AddAttribute(11, "class", "checkbox__box");
             // Checked only when Value is true. Null and false both leave it clear.
@@ -64,7 +64,7 @@ public class ToggleCheckbox : BaseInput<bool?>
             wrapperBuilder.AddAttribute(21, "class", "checkbox " + _class);
             wrapperBuilder.OpenElement(22, "input");
             wrapperBuilder.AddAttribute(23, "disabled", Disabled);
-            wrapperBuilder.AddAttribute(24, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleStateTwoChange));
+            wrapperBuilder.AddAttribute(24, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleFalseBoxChange));
             wrapperBuilder.AddAttribute(25, "type", "checkbox");
             wrapperBuilder.AddAttribute(26, "class", "checkbox__box");
             // !null is null, so this box is checked only when Value is false.
@@ -88,7 +88,7 @@ public class ToggleCheckbox : BaseInput<bool?>
         return Value;
     }
 
-    private async Task HandleStateOneChange(ChangeEventArgs args)
+    private async Task HandleTrueBoxChange(ChangeEventArgs args)
     {
         // Ticking the first box sends true. Unticking it sends false, which checks the second box
         // instead.
@@ -99,7 +99,7 @@ public class ToggleCheckbox : BaseInput<bool?>
         await ValueChanged.InvokeAsync(isChecked);
     }
 
-    private async Task HandleStateTwoChange(ChangeEventArgs args)
+    private async Task HandleFalseBoxChange(ChangeEventArgs args)
     {
         // Inverted for the second box: ticking it sends false, unticking it sends true. No click
         // returns the value to null.

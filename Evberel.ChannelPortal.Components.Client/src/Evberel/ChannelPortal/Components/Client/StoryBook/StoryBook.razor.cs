@@ -135,8 +135,8 @@ public partial class StoryBook : ComponentBase
         // the theme.
         builder.AddMarkupContent(1, "<style b-9k5zyv35q1>\r\n    trader-edit-tools {\r\n        display: none;\r\n    }\r\n</style>");
 
-        // The first div closes at 170 and the second at 169, so both wrap every section. The theme
-        // style block is added after them.
+        // Both divs close after the last section, so both wrap every section. The theme style
+        // block is added after them.
         OpenDiv(builder, 2, "story-book");
         OpenDiv(builder, 5, "story-book__title");
         AddText(builder, 8, "Story Book", Typography.Display1);
@@ -490,9 +490,9 @@ public partial class StoryBook : ComponentBase
             OpenDiv(form, 100, "col-12 col-md-6");
             form.OpenComponent<MultiSelectDropdown<StoryBookClassExample.StoryBookGender>>(103);
             form.AddAttribute(104, "DisplayName", "Gender");
-            // A list-valued binding; RequiredList on PeferredGenders fails while the list is
+            // A list-valued binding; RequiredList on PreferredGenders fails while the list is
             // empty, which is its starting state.
-            AddBinding(form, 105, () => _example.PeferredGenders, _example.PeferredGenders, value => _example.PeferredGenders = value);
+            AddBinding(form, 105, () => _example.PreferredGenders, _example.PreferredGenders, value => _example.PreferredGenders = value);
             form.AddAttribute(109, "ChildContent", (RenderFragment)AddGenderOptions<MultiSelectDropdownOption<StoryBookClassExample.StoryBookGender>>);
             form.CloseComponent();
             form.CloseElement();
@@ -692,11 +692,9 @@ public partial class StoryBook : ComponentBase
         AddLabelled(builder, 3, "Stepper with A max and min value set.", stepper =>
         {
             stepper.OpenComponent<QuantityStepper>(0);
-            // Min and Max are cast to decimal? so the attribute value has the nullable type;
-            // StepAmount is a plain decimal.
-            stepper.AddAttribute(1, "Min", (decimal?)0m);
+            stepper.AddAttribute(1, "Min", 0m);
             stepper.AddAttribute(2, "StepAmount", 1m);
-            stepper.AddAttribute(3, "Max", (decimal?)10m);
+            stepper.AddAttribute(3, "Max", 10m);
             stepper.CloseComponent();
         });
         AddLabelled(builder, 11, "Stepper with increment and decrement set to 10.", stepper =>
@@ -1164,7 +1162,7 @@ public partial class StoryBook : ComponentBase
         /// </summary>
         public StoryBookGender Gender { get; set; } = StoryBookGender.None;
         [RequiredList(ErrorMessage = "You must choose at least 1 preferred gender")]
-        public List<StoryBookGender> PeferredGenders { get; set; } = new List<StoryBookGender>();
+        public List<StoryBookGender> PreferredGenders { get; set; } = new List<StoryBookGender>();
 
         [Required(ErrorMessage = "First Name is required")]
         public string? FirstName { get; set; }
