@@ -17,7 +17,7 @@ namespace Evberel.ChannelPortal.ViewModel.Shared.Extensions
             // Moves to day 1 before adding a month so AddMonths never clamps a short month;
             // 2024-01-31 gives 2024-02-01, then 2024-03-01, then 2024-02-29. The time is dropped
             // and the result is midnight of the last day.
-            return dt.Date.AddDays(1 - dt.Day).AddMonths(1).AddDays((double) -1);
+            return dt.Date.AddDays(1 - dt.Day).AddMonths(1).AddDays(-1);
         }
 
         /// <summary>
@@ -42,11 +42,11 @@ namespace Evberel.ChannelPortal.ViewModel.Shared.Extensions
         {
             // Each side is cut to midnight before subtracting, so 2 Jan 00:30 minus 1 Jan 23:30
             // counts as 1 day even though only an hour passed.
-            var dt = TruncateToCalendarDate(dt1) - TruncateToCalendarDate(dt2);
+            var difference = TruncateToCalendarDate(dt1) - TruncateToCalendarDate(dt2);
 
             // The cast truncates toward zero. The result is negative when dt1 is the earlier day.
             // Two midnights in different offsets can differ by a part-day, which is dropped.
-            return (int)dt.TotalDays;
+            return (int)difference.TotalDays;
         }
 
         /// <summary>
